@@ -1,0 +1,10 @@
+/// <summary>
+/// Button phases with distinct bit values 1, 2 and 4.
+/// </summary>
+[System.Serializable]
+public enum ButtonState
+{
+	Up = 1,
+	Down = 2,
+	Pressed = 4
+}

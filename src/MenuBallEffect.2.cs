@@ -1,0 +1,12 @@
+/*
+ * Holds the MenuGameState enum, which names the Main and Disconnected states.
+ */
+using UnityEngine;
+
+public class MenuBallEffect
+{
+    public enum MenuGameState {
+        Main,
+        Disconnected,
+    }
+}

@@ -4,6 +4,7 @@
 [System.Serializable]
 public enum ButtonState
 {
+	None = 0,
 	Up = 1,
 	Down = 2,
 	Pressed = 4

@@ -180,20 +180,6 @@ public partial class GameManager : MonoBehaviour {
 		yield return null;
 	}
 
-	public virtual IEnumerator AddToChatManOfTheMatch(){
-		yield return new WaitForSeconds(1.5f);
-		if (StatsManager.instance.status == 1){
-			// Sprawdź czy StatsManager ma policzone rankingi
-			if (StatsManager.instance.bestRanking != null && StatsManager.instance.bestRanking.Length > 0 && StatsManager.instance.statPlayers != null && StatsManager.instance.statPlayers.length > 0){
-				// bestRanking[0] indexes statPlayers to find the top-ranked player.
-				CStatPlayer manRecord = StatsManager.instance.statPlayers[StatsManager.instance.bestRanking[0]] as CStatPlayer;
-				if (manRecord != null){
-					AddCommandToChatAtServer("^2KRĄŻEK MECZU: ^0" + manRecord.nick);
-				}
-			}
-		}
-	}
-
 	IEnumerator AnimateNeonBall(GameObject ball){
 		while (ball != null){
 			Renderer rend = ball.GetComponent<Renderer>();

@@ -11,7 +11,6 @@ using System;
 using System.Security.Cryptography;
 using System.Collections.Generic;
 using UnityEngine;
-using NatTraversal;
 using Open.Nat;
 
 public partial class GameManager : MonoBehaviour

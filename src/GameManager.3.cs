@@ -121,7 +121,7 @@ object[] times = {time};
 		// this point.
 		if (ReplayManager.instance.isRecording) 
 		{
-CReplayFunc replayFunc = new CReplayFunc((int) ReplayFuncType.SetTime);
+CReplayFunc replayFunc = new CReplayFunc((byte) ReplayFuncID.SyncTime);
 replayFunc.@params.Add(time);
 			ReplayManager.instance.AddReplayFunc(replayFunc);
 		}
@@ -152,7 +152,7 @@ replayFunc.@params.Add(time);
 			}
 			if (ReplayManager.instance.isRecording)
 			{
-CReplayFunc replayFunc = new CReplayFunc((int) ReplayFuncType.SetPause);
+CReplayFunc replayFunc = new CReplayFunc((byte) ReplayFuncID.SetPause);
 replayFunc.@params.Add(p);
 replayFunc.@params.Add(ct);
 				ReplayManager.instance.AddReplayFunc(replayFunc);
@@ -219,7 +219,7 @@ replayFunc.@params.Add(ct);
 		playerNamesEnabled = PlayerPrefs.GetInt("playerNamesEnabled_", 1) == 1;
 		is30FPSOn = PlayerPrefs.GetInt("is30FPSOn", 0) == 1;
 		aaLevel = PlayerPrefs.GetInt("aaLevel", 4);
-		curveMode = (CurveMode) PlayerPrefs.GetInt("curveMode", (int) CurveMode.Best);
+		curveMode = (CurveMode) PlayerPrefs.GetInt("curveMode", (int) CurveMode.QE);
 		instance.teamShirtsCode = PlayerPrefs.GetString("teamShirtsCode", string.Empty);
 		// The raw stored index, including -1 when nothing was saved, is kept on TranslationManager
 		// before the fallback below is applied.
@@ -482,7 +482,7 @@ replayFunc.@params.Add(ct);
 		}
 		else if (Network.isServer)
 		{
-			NetworkManager.instance.AddToChatAtServer(chat, teamChat, Network.player);
+			NetworkManager.instance.AddToChatAtServer(chat, teamChat, Network.player, default(NetworkMessageInfo));
 		}
 		// Offline there is no server to route through, so the message is shown locally under the
 		// local player's nick, or an empty nick if there is none.
@@ -739,7 +739,7 @@ replayFunc.@params.Add(ct);
 		}
 		if (ReplayManager.instance.isRecording)
 		{
-CReplayFunc replayFunc = new CReplayFunc((int) ReplayFuncType.ChangeFloorHot);
+CReplayFunc replayFunc = new CReplayFunc((byte) ReplayFuncID.ChangeFloorHot);
 replayFunc.@params.Add(team);
 replayFunc.@params.Add(count);
 			ReplayManager.instance.AddReplayFunc(replayFunc);
@@ -763,19 +763,19 @@ replayFunc.@params.Add(count);
 		if (realStadiumState == RealStadiumState.OutWaiting && realStatetimer >= StaticVariables.outWaitingTime)
 		{
 			realStatetimer = 0;
-			StartCoroutine(ChangeRealStadiumState(isTennis ? RealStadiumState.Bounce : RealStadiumState.PlayStop, realStadiumStateRed));
+			StartCoroutine(ChangeRealStadiumState(isTennis ? RealStadiumState.NormalPlay : RealStadiumState.Out, realStadiumStateRed));
 			ResetBallAtRealStadiumPos();
 		}
 		else if (realStadiumState == RealStadiumState.CornerWaiting && realStatetimer >= StaticVariables.cornerWaitingTime)
 		{
 			realStatetimer = 0;
-			StartCoroutine(ChangeRealStadiumState(isTennis ? RealStadiumState.Bounce : RealStadiumState.PlayCorner, realStadiumStateRed));
+			StartCoroutine(ChangeRealStadiumState(isTennis ? RealStadiumState.NormalPlay : RealStadiumState.Corner, realStadiumStateRed));
 			ResetBallAtRealStadiumPos();
 		}
 		else if (realStadiumState == RealStadiumState.GoalKickWaiting && realStatetimer >= StaticVariables.goalKickWaitingTime)
 		{
 			realStatetimer = 0;
-			StartCoroutine(ChangeRealStadiumState(isTennis ? RealStadiumState.Bounce : RealStadiumState.PlayGoalKick, realStadiumStateRed));
+			StartCoroutine(ChangeRealStadiumState(isTennis ? RealStadiumState.NormalPlay : RealStadiumState.GoalKick, realStadiumStateRed));
 			ResetBallAtRealStadiumPos();
 		}
 		// While an out, corner or goal kick is pending, a shield of ballShieldRadius around the

@@ -635,7 +635,7 @@ public partial class GameManager : MonoBehaviour
 		// corner is active. Live play adds to player stats, while replay playback advances the
 		// clock only.
 		if(!isAfterGoal && !isAfterGame && !isAtCenter && !ReplayManager.instance.isPaused)
-			if(!isRealFootball || instance.realStadiumState == RealStadiumState.None)
+			if(!isRealFootball || instance.realStadiumState == RealStadiumState.NormalPlay)
 				if(!ReplayManager.instance.isPlaying)
 				{
 					if(!isPaused)

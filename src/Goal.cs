@@ -42,7 +42,7 @@ public class Goal : MonoBehaviour
 		{
 			if (!Network.isClient)
 			{
-				if (GameManager.instance.realStadiumState == GameState.StartMatch)
+				if (GameManager.instance.realStadiumState == RealStadiumState.NormalPlay)
 				{
 					bool flag = other.gameObject == GameManager.instance.ballObject;
 					if (!flag && GameManager.instance.extraBalls != null)

@@ -2,7 +2,6 @@
  * Moves a spectator camera rig that follows the ball. Each frame it fixes the yaw at -90 degrees
  * and copies the ball's x and z into this object's position, leaving y unchanged.
  */
-using SimpleJSON;
 
 using System;
 using System.Security.Cryptography;

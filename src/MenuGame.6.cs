@@ -10,7 +10,6 @@
  */
 using UnityEngine;
 using System;
-using VolleyballMasters;
 using UnityEngine.UI;
 using Open.Nat;
 

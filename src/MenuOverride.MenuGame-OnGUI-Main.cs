@@ -351,7 +351,7 @@ public partial class MenuGame : MonoBehaviour
         // effect on this frame's OnGUI.
         ApplyDistanceFogOnHills();
         UpdateSessionTime();
-        if (menuState == MenuGameState.Initial) DragService();
+        if (menuState == MenuGameState.Main) DragService();
         UpdateChatScroll();
         CheckPlayerOptions();
         // Mirrors the replay recorder's state once per frame so GUI code can read a plain field.
@@ -438,12 +438,12 @@ public partial class MenuGame : MonoBehaviour
         
         // The dim overlay is drawn before the alpha change below, so menuTransparency never fades
         // it.
-        if (menuState == MenuGameState.Initial || menuState == MenuGameState.Disconnected) DrawMenuDimOverlay();
+        if (menuState == MenuGameState.Main || menuState == MenuGameState.Disconnected) DrawMenuDimOverlay();
         Color savedGUIColor = GUI.color;
         // Scales only alpha. With a current alpha of 1 and menuTransparency 0.6, everything drawn
         // by MenuMain or MenuDisconnected gets alpha 0.6.
         GUI.color = new Color(savedGUIColor.r, savedGUIColor.g, savedGUIColor.b, savedGUIColor.a * menuTransparency);
-        if (menuState == MenuGameState.Initial) MenuMain();
+        if (menuState == MenuGameState.Main) MenuMain();
         else if (menuState == MenuGameState.Disconnected) MenuDisconnected();
         // Colour is restored before returning, so later GUI code is not faded.
         GUI.color = savedGUIColor;
@@ -623,7 +623,7 @@ public partial class MenuGame : MonoBehaviour
             // GUI.tooltip holds a reliable value only during Repaint, so the field is updated only
             // then.
             if (Event.current.type.Equals(EventType.Repaint)) tooltip = GUI.tooltip;
-            if (menuState == MenuGameState.Initial) DragService();
+            if (menuState == MenuGameState.Main) DragService();
             DragServiceGUI();
         }
 

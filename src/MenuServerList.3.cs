@@ -185,9 +185,9 @@ public partial class MenuServerList : MonoBehaviour
     /// isJoin is stored even when the state is already GameLoading, so a later call can switch
     /// between join and create without calling ShowDiv again.
     /// </summary>
-    public virtual void ShowGameLoadingScreen(bool isJoin)
+    public virtual void ShowGameLoadingScreen(bool message)
     {
-        this.isJoin = isJoin;
+        this.isJoin = message;
         if (menuState != MenuState.GameLoading)
         {
             menuState = MenuState.GameLoading;

@@ -14,7 +14,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.Networking.NetworkSystem;
 
 
-[Serializable]
 public partial class MenuServerList : MonoBehaviour
 {
     public virtual IEnumerator Start()

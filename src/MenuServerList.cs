@@ -17,7 +17,7 @@ using Steamworks;
 using UnityEngine;
 
 [Serializable]
-public class MenuServerList : MonoBehaviour
+public partial class MenuServerList : MonoBehaviour
 {
 	private int serverListScrollPosition = 0;
 

@@ -100,8 +100,8 @@ public class NetworkInputExchange : MonoBehaviour
                 ConvertSimpleToInputTmp();
                 heroControllerScript.inputHorizontal = inputHorizontalTmp;
                 heroControllerScript.rotationY = -90;
-                heroControllerScript.inputJump = ((inputJumpTmp != false) ? ButtonState.Pressed : ButtonState.Default);
-                heroControllerScript.inputFire = ((inputFireTmp != false) ? ButtonState.Pressed : ButtonState.Default);
+                heroControllerScript.inputJump = ((inputJumpTmp != false) ? ButtonState.Pressed : ButtonState.None);
+                heroControllerScript.inputFire = ((inputFireTmp != false) ? ButtonState.Pressed : ButtonState.None);
                 heroControllerScript.useRotationY = true;
             }
             else if (PredictionManager.instance.currentRigidbodyState >= 1 && (PredictionManager.instance.currentRigidbodyState - 1) < PredictionManager.instance.playerRigidbodyStates.Length)
@@ -144,8 +144,8 @@ public class NetworkInputExchange : MonoBehaviour
                         ConvertSimpleToInputTmp();
                         heroControllerScript.inputHorizontal = inputHorizontalTmp;
                         heroControllerScript.rotationY = -90;
-                        heroControllerScript.inputJump = ((inputJumpTmp != false) ? ButtonState.Pressed : ButtonState.Default);
-                        heroControllerScript.inputFire = ((inputFireTmp != false) ? ButtonState.Pressed : ButtonState.Default);
+                        heroControllerScript.inputJump = ((inputJumpTmp != false) ? ButtonState.Pressed : ButtonState.None);
+                        heroControllerScript.inputFire = ((inputFireTmp != false) ? ButtonState.Pressed : ButtonState.None);
                         heroControllerScript.useRotationY = true;
                         return;
                     }
@@ -255,8 +255,8 @@ public class NetworkInputExchange : MonoBehaviour
                         // rotationY is not in the packet, so the server passes on whatever value
                         // this field already holds.
                         heroControllerScript.rotationY = rotationY;
-                        heroControllerScript.inputJump = (inputJump != false) ? ButtonState.Pressed : ButtonState.Default;
-                        heroControllerScript.inputFire = (inputFire != false) ? ButtonState.Pressed : ButtonState.Default;
+                        heroControllerScript.inputJump = (inputJump != false) ? ButtonState.Pressed : ButtonState.None;
+                        heroControllerScript.inputFire = (inputFire != false) ? ButtonState.Pressed : ButtonState.None;
                         heroControllerScript.useRotationY = true;
                         // Updates only the first existing player whose object is this one: its
                         // jump and fire status and its msec clock.
@@ -273,7 +273,7 @@ public class NetworkInputExchange : MonoBehaviour
                                     // values gain 20000, and values over 5000 count as negative. A
                                     // client stamp of 100 against 19950 gives 150. A stamp of
                                     // 19950 against 100 gives 19850, which becomes -150.
-                                    float avg_msec_diff = msec - tmpPlayer.msec;
+                                    float avg_msec_diff = (float)(msec - tmpPlayer.msec);
                                     if (avg_msec_diff < 0)
                                         avg_msec_diff += 20000;
 

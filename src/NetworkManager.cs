@@ -945,7 +945,7 @@ public class NetworkManager : MonoBehaviour
     }
 
     [RPC]
-    void AddToChatAtServer(string message, bool teamOnly, NetworkPlayer networkPlayer, NetworkMessageInfo info)
+    public void AddToChatAtServer(string message, bool teamOnly, NetworkPlayer networkPlayer, NetworkMessageInfo info)
     {
         if(info.sender!=Network.player)
             networkPlayer = info.sender;
@@ -1003,7 +1003,7 @@ public class NetworkManager : MonoBehaviour
     }
     
     [RPC]
-    void S(int scoreRed, int scoreBlue, bool isAfterGoal, bool isAtCenter, bool isAfterGame, bool isOvertime, bool lastGoalRed, NetworkMessageInfo info)
+    public void S(int scoreRed, int scoreBlue, bool isAfterGoal, bool isAtCenter, bool isAfterGame, bool isOvertime, bool lastGoalRed, NetworkMessageInfo info)
     {
         if(!ReplayManager.instance.isPlaying && info.sender!=Network.connections[0])
             return;
@@ -1018,7 +1018,7 @@ public class NetworkManager : MonoBehaviour
 
         if(ReplayManager.instance.isRecording)
         {
-            CReplayFunc replayFunc = new CReplayFunc(ReplayActionType.Score);
+            CReplayFunc replayFunc = new CReplayFunc((byte)ReplayFuncID.SyncScores);
             replayFunc.@params.Add((object)scoreRed);
             replayFunc.@params.Add((object)scoreBlue);
             replayFunc.@params.Add((object)isAfterGoal);
@@ -1031,7 +1031,7 @@ public class NetworkManager : MonoBehaviour
     }
     
     [RPC]
-    void T(float time, NetworkMessageInfo info)
+    public void T(float time, NetworkMessageInfo info)
     {
         if(!ReplayManager.instance.isPlaying && info.sender!=Network.connections[0])
             return;
@@ -1040,14 +1040,14 @@ public class NetworkManager : MonoBehaviour
 
         if(ReplayManager.instance.isRecording)
         {
-            CReplayFunc replayFunc = new CReplayFunc(ReplayActionType.Timer);
+            CReplayFunc replayFunc = new CReplayFunc((byte)ReplayFuncID.SyncTime);
             replayFunc.@params.Add((object)time);
             ReplayManager.instance.AddReplayFunc(replayFunc);
         }
     }
     
     [RPC]
-    void U(int clipNr, Vector3 position, float volume)
+    public void U(int clipNr, Vector3 position, float volume)
     {
         AudioClip clip = null;
         if(clipNr==(int)AudioClipsLocal.MetalHit)
@@ -1107,7 +1107,7 @@ public class NetworkManager : MonoBehaviour
         {
             if(GameManager.instance.scorerName!=string.Empty)
             {
-                CReplayFunc replayFunc = new CReplayFunc(ReplayActionType.ScorerName);
+                CReplayFunc replayFunc = new CReplayFunc((byte)ReplayFuncID.SetScorerName);
                 replayFunc.@params.Add((object)GameManager.instance.scorerName);
                 ReplayManager.instance.AddReplayFunc(replayFunc);
             }

@@ -10,5 +10,9 @@ public enum RealStadiumState
 	OutWaiting,
 	Out,
 	CornerWaiting,
-	Corner
+	Corner,
+	// Named only by NetworkManager.A1; nothing sets them.
+	ChangeGoalClosed,
+	ChangeGoalOpened,
+	ChangeToFirstSeason
 }

@@ -14,7 +14,6 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using UnityEngine;
-using prime31;
 
 /// <summary>
 /// Statystyki meczowe i profile gracza - widoczne w lobby.

@@ -265,12 +265,12 @@ public partial class StatsManager : MonoBehaviour{
         if (canControl) {
             GUILayout.Space(4f);
             GUILayout.BeginHorizontal();
-            // In warm-up the button starts the match (Playing, 3); otherwise it stops it and
+            // In warm-up the button starts the match (Countdown, 3); otherwise it stops it and
             // returns to warm-up (Warmup, 1). The integer is sent alongside the enum in the RPCs.
             string actionLabel = isWarmupNow ? "▶ Rozpocznij Mecz" : "■ Przerwij Mecz";
             GUIStyle actionStyle = isWarmupNow ? tyBtnGreen : tyBtnDanger;
             if (GUILayout.Button(actionLabel, actionStyle, GUILayout.Width(170f), GUILayout.Height(28f))) {
-                RandomySendStartGame(blIdx, stIdx, isWarmupNow ? GameStatus.Playing : GameStatus.Warmup, isWarmupNow ? 3 : 1);
+                RandomySendStartGame(blIdx, stIdx, isWarmupNow ? GameStatus.Countdown : GameStatus.Warmup, isWarmupNow ? 3 : 1);
             }
             GUILayout.FlexibleSpace();
             GUILayout.EndHorizontal();

@@ -138,6 +138,7 @@ public partial class StatsManager : MonoBehaviour {
 		public float totalRating;
 		public float rating;
 		public string teamText = string.Empty;
+		public float BallAccuracyPct { get { return kicks > 0 ? 100f * accurateKicks / kicks : 0f; } }
 		public float AvgRating {
 			get {
 				// Zero or negative matches gives 0 instead of dividing by zero. Otherwise a

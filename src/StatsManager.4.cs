@@ -14,8 +14,7 @@ using UnityEngine;
 using System.Xml.Serialization;
 using UnityEngine.SceneManagement;
 
-[Serializable]
-public class StatsManager : MonoBehaviour
+public partial class StatsManager : MonoBehaviour
 {
 	/// <summary>
 	/// Draws one pass of the window: the frame, then the body chosen by showPlayer, then the shared

@@ -1,0 +1,9 @@
+// The GamePlay scene's builder.
+using UnityEngine;
+
+public static partial class Scenes
+{
+	static void BuildGamePlay()
+	{
+	}
+}

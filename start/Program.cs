@@ -1,0 +1,111 @@
+// The start program: does the engine's part. It registers a builder for each scene, loads the
+// first scene, runs frames and obeys an input script (a file, or stdin), one command a line:
+//   frames N | click CAPTION | type NAME-OR-VALUE TEXT | key KEYCODE | hold KEYCODE | release KEYCODE
+//   call OBJECT METHOD [ARG] | screen | quit
+// Options: --data DIR  --scene NAME  --script FILE
+using System;
+using System.IO;
+using UnityEngine;
+
+public static class Program
+{
+	static string lastScreen = "";
+
+	public static int Main(string[] args)
+	{
+		string data = null, scene = "MenuServerList", script = null;
+		for (int i = 0; i + 1 < args.Length; i += 2)
+		{
+			switch (args[i])
+			{
+				case "--data": data = args[i + 1]; break;
+				case "--scene": scene = args[i + 1]; break;
+				case "--script": script = args[i + 1]; break;
+				default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
+			}
+		}
+		if (data == null) data = Path.Combine(Directory.GetCurrentDirectory(), "data");
+		Directory.CreateDirectory(data);
+		Engine.DataFolder = Path.GetFullPath(data);
+		Scenes.Register();
+		Engine.LoadScene(scene);
+		Engine.Frame();
+		ShowScreen();
+		TextReader input = script != null ? new StreamReader(script) : Console.In;
+		string line;
+		while (!Engine.QuitRequested && (line = input.ReadLine()) != null)
+		{
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#")) continue;
+			Console.WriteLine("> " + line);
+			if (!Obey(line)) break;
+			ShowScreen();
+		}
+		if (!Engine.QuitRequested) Application.Quit();
+		return 0;
+	}
+
+	// Carries out one script line; false ends the run.
+	static bool Obey(string line)
+	{
+		string[] words = line.Split(' ', 2);
+		string rest = words.Length > 1 ? words[1] : "";
+		switch (words[0])
+		{
+			case "frames":
+				int n = int.Parse(rest);
+				for (int i = 0; i < n && !Engine.QuitRequested; i++) Engine.Frame();
+				return true;
+			case "click":
+				GuiScreen.Click(rest);
+				break;
+			case "type":
+				string[] t = rest.Split(' ', 2);
+				GuiScreen.Type(t[0], t.Length > 1 ? t[1] : "");
+				break;
+			case "key":
+				Engine.KeyDown(Key(rest));
+				break;
+			case "hold":
+				Engine.Hold(Key(rest));
+				break;
+			case "release":
+				Engine.Release(Key(rest));
+				break;
+			case "call":
+				string[] c = rest.Split(' ', 3);
+				GameObject target = GameObject.Find(c[0]);
+				if (target == null) Console.WriteLine("no object " + c[0]);
+				else if (c.Length > 2) target.SendMessage(c[1], c[2]);
+				else target.SendMessage(c[1]);
+				break;
+			case "screen":
+				Console.WriteLine(GuiScreen.Text);
+				lastScreen = GuiScreen.Text;
+				return true;
+			case "quit":
+				return false;
+			default:
+				Console.WriteLine("unknown command " + words[0]);
+				return true;
+		}
+		Engine.Frame();
+		Engine.Frame();
+		return true;
+	}
+
+	static KeyCode Key(string name)
+	{
+		return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+	}
+
+	// Prints the screen text when it changed since it was last printed.
+	static void ShowScreen()
+	{
+		if (GuiScreen.Text == lastScreen) return;
+		lastScreen = GuiScreen.Text;
+		Console.WriteLine("---- screen ----");
+		Console.WriteLine(lastScreen);
+		Console.WriteLine("----------------");
+	}
+}

@@ -1,0 +1,7 @@
+// Stand-in for UnityEngine's AudioClip (a name only; no sound here).
+namespace UnityEngine
+{
+    public class AudioClip : Object
+    {
+    }
+}

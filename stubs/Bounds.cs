@@ -1,0 +1,17 @@
+// Stand-in for UnityEngine's Bounds (an axis-aligned box).
+namespace UnityEngine
+{
+    public struct Bounds
+    {
+        public Vector3 center;
+        Vector3 extents;
+
+        public Bounds(Vector3 center, Vector3 size)
+        {
+            this.center = center;
+            extents = size * 0.5f;
+        }
+
+        public Vector3 size { get { return extents * 2f; } }
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for UnityEngine's Sprite (plain data).
+namespace UnityEngine
+{
+    public class Sprite : Object
+    {
+        public Texture2D texture { get; set; }
+    }
+}

@@ -1,0 +1,33 @@
+// Runs the start program as a user does: its own process, a data folder and an input script.
+using System;
+using System.Diagnostics;
+using System.IO;
+
+public static class StartProgram
+{
+	// A fresh data folder for one test.
+	public static string NewDataFolder()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		return dir;
+	}
+
+	// Runs the program on the script; returns all it printed.
+	public static string Run(string data, string script, string scene = null)
+	{
+		string file = Path.Combine(data, "script-" + Guid.NewGuid().ToString("N") + ".txt");
+		File.WriteAllText(file, script);
+		string dll = typeof(Program).Assembly.Location;
+		var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+		foreach (string a in new[] { dll, "--data", data, "--script", file }) info.ArgumentList.Add(a);
+		if (scene != null) { info.ArgumentList.Add("--scene"); info.ArgumentList.Add(scene); }
+		using (Process p = Process.Start(info))
+		{
+			var err = p.StandardError.ReadToEndAsync();
+			string output = p.StandardOutput.ReadToEnd();
+			if (!p.WaitForExit(120000)) p.Kill(true);
+			return output + err.Result;
+		}
+	}
+}

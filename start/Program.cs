@@ -29,7 +29,7 @@ public static class Program
 		Engine.DataFolder = Path.GetFullPath(data);
 		Scenes.Register();
 		Engine.LoadScene(scene);
-		Engine.Frame();
+		Step();
 		ShowScreen();
 		TextReader input = script != null ? new StreamReader(script) : Console.In;
 		string line;
@@ -54,7 +54,7 @@ public static class Program
 		{
 			case "frames":
 				int n = int.Parse(rest);
-				for (int i = 0; i < n && !Engine.QuitRequested; i++) Engine.Frame();
+				for (int i = 0; i < n && !Engine.QuitRequested; i++) Step();
 				return true;
 			case "click":
 				GuiScreen.Click(rest);
@@ -89,9 +89,18 @@ public static class Program
 				Console.WriteLine("unknown command " + words[0]);
 				return true;
 		}
-		Engine.Frame();
-		Engine.Frame();
+		Step();
+		Step();
+		foreach (string miss in GuiScreen.Unmatched) Console.WriteLine(miss);
 		return true;
+	}
+
+	// One frame; web downloads end in real time, so a frame first waits for them (at most 15 s),
+	// which makes a run's result the same each time.
+	static void Step()
+	{
+		for (int waited = 0; Engine.DownloadsRunning > 0 && waited < 1500; waited++) System.Threading.Thread.Sleep(10);
+		Engine.Frame();
 	}
 
 	static KeyCode Key(string name)

@@ -69,14 +69,16 @@ namespace UnityEngine
 			List<Rigidbody> moving = new List<Rigidbody>();
 			foreach (Rigidbody rb in Object.FindObjectsOfType<Rigidbody>())
 				if (!rb.isKinematic) moving.Add(rb);
-			int steps = Substeps(Shapes(), dt);
+			List<Shape> shapes = Shapes(out int bodied);
+			int steps = Substeps(shapes, dt);
 			Dictionary<Pair, Contact> contacts = new Dictionary<Pair, Contact>();
 			Dictionary<Pair, Contact> overlaps = new Dictionary<Pair, Contact>();
 			for (int step = 0; step < steps; step++)
 			{
 				foreach (Rigidbody rb in moving) Integrate(rb, dt / steps);
-				List<Shape> shapes = Shapes();
-				for (int i = 0; i < shapes.Count; i++)
+				for (int i = 0; i < bodied; i++)
+					if (Moving(shapes[i].body) != null) shapes[i] = Remake(shapes[i]);
+				for (int i = 0; i < bodied; i++)
 					for (int j = i + 1; j < shapes.Count; j++)
 						Check(shapes[i], shapes[j], shapes, contacts, overlaps);
 			}
@@ -116,19 +118,29 @@ namespace UnityEngine
 			return w;
 		}
 
-		// Shapes of the enabled colliders of active objects, each with its body.
-		static List<Shape> Shapes()
+		// Shapes of the enabled colliders of active objects, each with its body; those with a body first.
+		static List<Shape> Shapes(out int bodied)
 		{
-			List<Shape> list = new List<Shape>();
+			List<Shape> list = new List<Shape>(), still = new List<Shape>();
 			foreach (Collider c in Object.FindObjectsOfType<Collider>())
 			{
 				if (!c.enabled) continue;
 				Shape s = c.MakeShape();
 				if (s == null) continue;
 				s.body = BodyOf(c);
-				list.Add(s);
+				(s.body != null ? list : still).Add(s);
 			}
+			bodied = list.Count;
+			list.AddRange(still);
 			return list;
+		}
+
+		// The shape again where the body has moved it.
+		static Shape Remake(Shape s)
+		{
+			Shape moved = s.collider.MakeShape();
+			moved.body = s.body;
+			return moved;
 		}
 
 		// The Rigidbody on the collider's object or its nearest parent.

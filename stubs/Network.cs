@@ -17,6 +17,7 @@ namespace UnityEngine
         sealed class Connection
         {
             readonly TcpClient client;
+            readonly Socket socket;
             readonly NetworkStream stream;
             internal readonly int localPort, remotePort;
             // The peer at the other end (a client: the server, the default player).
@@ -28,6 +29,7 @@ namespace UnityEngine
             internal Connection(TcpClient client)
             {
                 this.client = client;
+                socket = client.Client;
                 client.NoDelay = true;
                 stream = client.GetStream();
                 localPort = ((IPEndPoint)client.Client.LocalEndPoint).Port;
@@ -76,7 +78,7 @@ namespace UnityEngine
                 closed = true;
                 try
                 {
-                    client.Client.Shutdown(SocketShutdown.Send);
+                    socket.Shutdown(SocketShutdown.Send);
                 }
                 catch (Exception e) when (e is SocketException || e is ObjectDisposedException)
                 {

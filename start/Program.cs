@@ -96,12 +96,21 @@ public static class Program
 	}
 
 	// One frame; web downloads end in real time, so a frame first waits for them (at most 15 s),
-	// which makes a run's result the same each time.
+	// which makes a run's result the same each time. While this process is a server or a client,
+	// frames keep to real time (60 a second), so the peers' clocks go at the same pace.
 	static void Step()
 	{
 		for (int waited = 0; Engine.DownloadsRunning > 0 && waited < 1500; waited++) System.Threading.Thread.Sleep(10);
+		if (Network.peerType != NetworkPeerType.Disconnected)
+		{
+			int ahead = (int)(lastFrame.ElapsedMilliseconds - 1000 / 60);
+			if (ahead < 0) System.Threading.Thread.Sleep(-ahead);
+		}
+		lastFrame.Restart();
 		Engine.Frame();
 	}
+
+	static readonly System.Diagnostics.Stopwatch lastFrame = System.Diagnostics.Stopwatch.StartNew();
 
 	static KeyCode Key(string name)
 	{

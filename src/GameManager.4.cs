@@ -100,8 +100,8 @@ public partial class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Builds a shirt color set from a single color. Only middleColor gets RGB values here; for the
-	/// low and high colors only the alpha is set.
+	/// Builds a shirt color set from a single color: middle is the normalized color, low and high
+	/// a darker and a lighter shade of it.
 	/// </summary>
 	public virtual CShirtColorSet ColorToCShirtColorSet(Color c)
 	{
@@ -137,13 +137,12 @@ public partial class GameManager : MonoBehaviour
 
 		s.middleColor = c;
 
-		// The two factors multiply to (max-0.1647)(max+0.1686)/max². Example: max 0.5 gives 0.6706
-		// and then 1.3373, so (0.5, 0.25, 0) ends at about (0.448, 0.224, 0). When max sits at the
-		// lower bound the first factor is 0, so the middle color becomes black.
+		// Low is 42/255 darker and high 43/255 lighter at the brightest channel. Example: max 0.5
+		// gives factors 0.6706 and 1.3373, so (0.5, 0.25, 0) has low (0.335, 0.168, 0).
 		f = (max - 0.16470589f) / max;
-		s.middleColor *= f;
+		s.lowColor = s.middleColor * f;
 		f = (max + 0.16862746f) / max;
-		s.middleColor *= f;
+		s.highColor = s.middleColor * f;
 
 		s.lowColor.a = 1;
 		// Unity's Color division and multiplication also scale alpha, so every alpha is reset to

@@ -465,7 +465,7 @@ public partial class MenuGame : MonoBehaviour
 				bool warmupDown = gameManager.isWarmup;
 				GUIStyle bigBtnStyle = new GUIStyle(GUI.skin.button) { fontSize = 15, fontStyle = FontStyle.Bold, alignment = TextAnchor.MiddleCenter };
 				if (GUILayout.Button(warmupDown ? GetSafeTranslationString(151, "Rozpocznij Mecz") : GetSafeTranslationString(152, "Przerwij Mecz"), bigBtnStyle, GUILayout.Width(200f), GUILayout.Height(52f)))
-					SendStartGame(pickedBall, pickedStadium, warmupDown ? GameStatus.Warmup : GameStatus.None, warmupDown ? 3 : 1);
+					SendStartGame(pickedBall, pickedStadium, warmupDown ? GameStatus.Countdown : GameStatus.Warmup, warmupDown ? 3 : 1);
 			}
 			GUILayout.FlexibleSpace();
 		GUILayout.EndHorizontal();

@@ -309,6 +309,7 @@ public partial class MenuServerList : MonoBehaviour {
     isPlayerNamesOn = PlayerPrefs.GetInt("modNicknamesOn", 1) == 1;
     volume = PlayerPrefs.GetFloat("modVolume", 1f);
     isSoundOn = PlayerPrefs.GetInt("modSoundOn", 1) == 1;
+    StaticVariables.clientKickPrediction = PlayerPrefs.GetInt("clientKickPrediction", 1) == 1;
     // betterGameplay is always true after loading, whatever was stored.
     betterGameplay = true;
   }

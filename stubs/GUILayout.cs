@@ -46,7 +46,7 @@ namespace UnityEngine
         public static string TextField(string text, int maxLength, GUIStyle style, params GUILayoutOption[] options) { return GuiScreen.TextField("TextField", text, maxLength); }
         public static string TextArea(string text, GUIStyle style, params GUILayoutOption[] options) { return GuiScreen.TextField("TextArea", text, -1); }
 
-        public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return GuiScreen.Slider(value); }
+        public static float HorizontalSlider(float value, float leftValue, float rightValue, params GUILayoutOption[] options) { return GuiScreen.Slider(value, leftValue, rightValue); }
 
         public static int SelectionGrid(int selected, GUIContent[] contents, int xCount, params GUILayoutOption[] options) { return GuiScreen.SelectionGrid(selected, contents); }
     }

@@ -15,6 +15,7 @@ namespace UnityEngine
             public string text;
             public bool done;
             public bool sawDisabled;
+            public int skip;
         }
 
         static List<Action> queued = new List<Action>();
@@ -38,16 +39,26 @@ namespace UnityEngine
         // Actions waiting for the next frame.
         public static int Pending { get { return queued.Count; } }
 
-        // The next frame, the first enabled Button/Toggle/SelectionGrid cell with this caption is clicked.
+        // The next frame, the first enabled Button/Toggle/SelectionGrid cell with this caption is clicked;
+        // a caption ending in #N picks the Nth control with that caption.
         public static void Click(string caption)
         {
-            queued.Add(new Action { click = true, target = Plain(caption) });
+            queued.Add(Nth(new Action { click = true, target = Plain(caption) }));
         }
 
-        // The next frame, the text field named nameOrValue (or holding that value) returns text.
+        // The next frame, the text field named nameOrValue (or holding that value) returns text, or the
+        // slider showing that value takes it; "" stands for an empty value, * for any, #N as for Click.
         public static void Type(string nameOrValue, string text)
         {
-            queued.Add(new Action { target = nameOrValue, text = text });
+            queued.Add(Nth(new Action { target = nameOrValue, text = text }));
+        }
+
+        static Action Nth(Action a)
+        {
+            Match m = Regex.Match(a.target, "^(.*)#([0-9]+)$");
+            if (m.Success) { a.target = m.Groups[1].Value; a.skip = int.Parse(m.Groups[2].Value) - 1; }
+            if (a.target == "\"\"") a.target = "";
+            return a;
         }
 
         public static void BeginFrame()
@@ -118,7 +129,7 @@ namespace UnityEngine
         {
             foreach (Action a in active)
             {
-                if (a.done || !a.click || a.target != caption) continue;
+                if (a.done || !a.click || a.target != caption || a.skip-- > 0) continue;
                 if (!GUI.enabled)
                 {
                     a.sawDisabled = true;
@@ -184,7 +195,7 @@ namespace UnityEngine
                 if (a.done || a.click) continue;
                 bool byName = name != null && name == a.target;
                 bool nameKnown = lastFieldNames.Contains(a.target);
-                if (byName || (!nameKnown && (value == a.target || value.Trim() == a.target.Trim())))
+                if ((byName || (!nameKnown && (a.target == "*" || value == a.target || value.Trim() == a.target.Trim()))) && a.skip-- <= 0)
                 {
                     a.done = true;
                     value = a.text ?? "";
@@ -203,10 +214,21 @@ namespace UnityEngine
             return value;
         }
 
-        internal static float Slider(float value)
+        internal static float Slider(float value, float left, float right)
         {
             GUI.TakeNextControlName();
-            Write("Slider", value.ToString("0.###", CultureInfo.InvariantCulture));
+            string shown = value.ToString("0.###", CultureInfo.InvariantCulture);
+            foreach (Action a in active)
+            {
+                if (a.done || a.click || (a.target != "*" && a.target != shown) || a.skip-- > 0) continue;
+                if (!float.TryParse(a.text, NumberStyles.Float, CultureInfo.InvariantCulture, out float typed)) continue;
+                a.done = true;
+                value = Mathf.Clamp(typed, Mathf.Min(left, right), Mathf.Max(left, right));
+                GUI.changed = true;
+                shown = value.ToString("0.###", CultureInfo.InvariantCulture);
+                break;
+            }
+            Write("Slider", shown);
             return value;
         }
 

@@ -32,7 +32,7 @@ public static class StaticVariables
     // ---- Site and master server (plain: the code names no address) ----
     public static string domain = "https://www.gamesite.example";
     public static string domain3D = "https://www.gamesite.example";
-    public static string gameTypeName = "HeadGoal";
+    public static string gameTypeName = "BallGame";
     public static int networkPort = 25000;
 
     // ---- Versions: rooms compare versionString (five characters) in their comment ----

@@ -501,7 +501,7 @@ public partial class StatsManager : MonoBehaviour
             string text = "Raport: " + NowLocal().ToString("dd.MM.yyyy HH:mm", CultureInfo.InvariantCulture) + Environment.NewLine
                 + BuildStatsTableDiscordText(career).Replace("```text", string.Empty).Replace("```", string.Empty).Replace("**", string.Empty);
             File.WriteAllText(Path.Combine(GetStatsDirectory(), name), text, new UTF8Encoding(true));
-            ShowStatsToast("✓ Zapisano: HeadGoal2_Stats/" + name, 3.5f);
+            ShowStatsToast("✓ Zapisano: " + Path.GetFileName(GetStatsDirectory()) + "/" + name, 3.5f);
         }
         catch
         {
@@ -540,7 +540,7 @@ public partial class StatsManager : MonoBehaviour
             }
             string name = (career ? "Raport_Kariery_" : "Raport_Sesji_") + NowLocal().ToString("yyyy-MM-dd_HH-mm-ss", CultureInfo.InvariantCulture) + ".csv";
             File.WriteAllText(Path.Combine(GetStatsDirectory(), name), sb.ToString(), new UTF8Encoding(true));
-            ShowStatsToast("✓ Zapisano: HeadGoal2_Stats/" + name, 3.5f);
+            ShowStatsToast("✓ Zapisano: " + Path.GetFileName(GetStatsDirectory()) + "/" + name, 3.5f);
         }
         catch
         {

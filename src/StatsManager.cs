@@ -813,6 +813,7 @@ public partial class StatsManager : MonoBehaviour {
 			// come last, after both loads have filled the career list and localProfile.
 			LoadCareerStats();
 			LoadPersonalData();
+			LoadLocalStatsFiles(GetStatsDirectory());
 			FilterCareerToLocalPlayer();
 			SyncProfileIntoCareerList();
 			// Taken after the loads, so it counts whatever records they added to matchHistory; the

@@ -18,7 +18,7 @@ public static partial class Scenes
 
 	static void BuildGamePlay()
 	{
-		GamePlayKeptManagers();
+		KeptManagers();
 		Engine.ExecutionOrder[typeof(FirstScript)] = -100;
 		Engine.ExecutionOrder[typeof(LastScript)] = 100;
 
@@ -58,31 +58,6 @@ public static partial class Scenes
 		cam.GetComponent<CameraScript>().isSpectator = true;
 		cam.transform.position = new Vector3(0, StaticVariables.cameraHight, 0);
 		cam.transform.rotation = Quaternion.Euler(90, -90, 0);
-	}
-
-	// The kept managers the lobby makes, for a start straight in GamePlay.
-	static void GamePlayKeptManagers()
-	{
-		if (UnityEngine.Object.FindObjectOfType(typeof(ReplayManager)) == null) Make("ReplayManager", typeof(ReplayManager));
-		if (UnityEngine.Object.FindObjectOfType(typeof(AudioManager)) == null) Make("AudioManager", typeof(AudioManager));
-		if (UnityEngine.Object.FindObjectOfType(typeof(GameSystem.TranslationSystem)) == null) Make("TranslationSystem", typeof(GameSystem.TranslationSystem));
-		if (UnityEngine.Object.FindObjectOfType(typeof(TranslationManager)) == null) Make("TranslationManager", typeof(TranslationManager));
-		if (UnityEngine.Object.FindObjectOfType(typeof(UniFileBrowser)) == null) Make("UniFileBrowser", typeof(UniFileBrowser));
-		if (UnityEngine.Object.FindObjectOfType(typeof(ShopManager)) != null) return;
-		ShopManager shop = (ShopManager)Make("ShopManager", typeof(ShopManager)).GetComponent(typeof(ShopManager));
-		// A shirt number shows on two text meshes; an item is a sprite.
-		shop.shirtNumberPrefab = new GameObject("ShirtNumber");
-		for (int i = 0; i < 2; i++) new GameObject("Text" + i).AddComponent<TextMesh>().transform.parent = shop.shirtNumberPrefab.transform;
-		Engine.MakePrefab(shop.shirtNumberPrefab);
-		shop.itemTemplatePrefab = new GameObject("ItemTemplate");
-		shop.itemTemplatePrefab.AddComponent<SpriteRenderer>();
-		Engine.MakePrefab(shop.itemTemplatePrefab);
-		shop.shirtNumbersParent = new GameObject("ShirtNumbers");
-		shop.itemTemplatesParent = new GameObject("ItemTemplates");
-		UnityEngine.Object.DontDestroyOnLoad(shop.shirtNumbersParent);
-		UnityEngine.Object.DontDestroyOnLoad(shop.itemTemplatesParent);
-		shop.items = new CItem[8];
-		for (int i = 0; i < shop.items.Length; i++) shop.items[i] = new CItem { icon = new Sprite() };
 	}
 
 	// A hero: body, model with two materials, kick circle, the layer-12 collider and the second

@@ -7,7 +7,7 @@ public static partial class Scenes
 {
 	static void BuildPreview()
 	{
-		PreviewShop();
+		KeptManagers();
 		Make("StatsManager", typeof(StatsManager));
 		Make("ReplayManager", typeof(ReplayManager));
 		GameObject menu = Make("Menu", typeof(MenuGame));
@@ -30,26 +30,6 @@ public static partial class Scenes
 			pm.goalPostsLeft[i] = Rendered("GoalPostsLeft" + i, 1);
 			pm.goalPostsRight[i] = Rendered("GoalPostsRight" + i, 1);
 		}
-	}
-
-	// The shop the players' slots are sized from (kept, as the lobby makes it), with its prefabs.
-	static void PreviewShop()
-	{
-		GameObject shopObject = Make("ShopManager", typeof(ShopManager));
-		ShopManager shop = shopObject.GetComponent<ShopManager>();
-		shop.shirtNumbersParent = new GameObject("ShirtNumbers");
-		shop.shirtNumbersParent.transform.parent = shopObject.transform;
-		shop.itemTemplatesParent = new GameObject("ItemTemplates");
-		shop.itemTemplatesParent.transform.parent = shopObject.transform;
-		shop.shirtNumberPrefab = new GameObject("ShirtNumber");
-		new GameObject("Number").AddComponent<TextMesh>().transform.parent = shop.shirtNumberPrefab.transform;
-		Engine.MakePrefab(shop.shirtNumberPrefab);
-		shop.itemTemplatePrefab = new GameObject("ItemTemplate");
-		shop.itemTemplatePrefab.AddComponent<SpriteRenderer>();
-		Engine.MakePrefab(shop.itemTemplatePrefab);
-		// As many items as the lobby's shop (the saved item defaults to 9, the last).
-		shop.items = new CItem[10];
-		for (int i = 0; i < shop.items.Length; i++) shop.items[i] = new CItem { icon = new Sprite() };
 	}
 
 	// An object with a renderer holding the given number of blank materials.

@@ -3,9 +3,10 @@ namespace UnityEngine
 {
 	public static class Application
 	{
+		// As in a built game, <install>/<Name>_Data: its parent (the stats and CustomShirts folders) is the run's data folder.
 		public static string dataPath
 		{
-			get { return Engine.DataFolder; }
+			get { return System.IO.Path.Combine(Engine.DataFolder, "Game_Data"); }
 		}
 
 		public static string persistentDataPath

@@ -15,10 +15,10 @@ public class StatsRulesTests : IDisposable
 
     public StatsRulesTests()
     {
-        // The stats folder is "HeadGoal2_Stats" next to the data folder.
+        // The stats folder is in the data folder.
         root = Path.Combine(Path.GetTempPath(), "statsrules_" + Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(Path.Combine(root, "data"));
-        UnityEngine.Engine.DataFolder = Path.Combine(root, "data");
+        Directory.CreateDirectory(root);
+        UnityEngine.Engine.DataFolder = root;
     }
 
     public void Dispose()
@@ -27,7 +27,9 @@ public class StatsRulesTests : IDisposable
         try { Directory.Delete(root, true); } catch { }
     }
 
-    string CareerFile { get { return Path.Combine(root, "HeadGoal2_Stats", "CareerStats.dat"); } }
+    public static string StatsFolder { get { return (string)typeof(StatsManager).GetMethod("GetStatsDirectory", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null); } }
+
+    string CareerFile { get { return Path.Combine(StatsFolder, "CareerStats.dat"); } }
 
     static StatsManager NewStats()
     {

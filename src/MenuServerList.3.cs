@@ -206,6 +206,7 @@ public partial class MenuServerList : MonoBehaviour
         // The ?? "" keeps roomName non-null if ColorsToHTML returns null.
         roomName = PlayerPrefs.GetString("roomName", StaticVariables.ColorsToHTML(defName, true) ?? "");
         roomMaxPlayers = PlayerPrefs.GetInt("roomMaxPlayers", StaticVariables.defMaxPlayers);
+        StaticVariables.defFilePath = PlayerPrefs.GetString("defFilePath", StaticVariables.defFilePath);
         // GetString returns "" when the key is missing, so the uppercased code is at least an
         // empty string.
         StaticVariables.countryCode = PlayerPrefs.GetString("countryCode").ToUpper();

@@ -25,6 +25,7 @@ public static partial class Scenes
 		GameObject menu = Make("MenuGame", typeof(MenuGame));
 		GameManager gm = (GameManager)Make("GameManager", typeof(GameManager)).GetComponent(typeof(GameManager));
 		gm.menuObject = menu;
+		AddReplayObjects(gm);
 		gm.heroInputServerPrefab = HeroPrefab("HeroInputServer", true, false);
 		gm.heroInputClientPrefab = HeroPrefab("HeroInputClient", true, false);
 		gm.heroModelServerPrefab = HeroPrefab("HeroModelServer", false, false);
@@ -32,6 +33,7 @@ public static partial class Scenes
 		gm.heroSpecPrefab = SpecPrefab();
 		gm.heroServerSpecPrefab = Make("HeroServerSpec", typeof(NetworkView));
 		Engine.MakePrefab(gm.heroServerSpecPrefab);
+		SpectatorViews(gm);
 		gm.stadiumPrefabs = new GameObject[StaticVariables.stadiums.Length];
 		gm.stadiumScreens = new Texture[StaticVariables.stadiums.Length];
 		for (int i = 0; i < gm.stadiumPrefabs.Length; i++)
@@ -146,7 +148,7 @@ public static partial class Scenes
 		Box("WallBlue", container, new Vector3(0, 3, -L - 2.5f), new Vector3(40, 8, 1), false);
 		if (volleyball)
 		{
-			Box("Net", container, new Vector3(Ground - 1.25f, 3, 0), new Vector3(2.5f, 8, 0.2f), false);
+			Box("Net", container, new Vector3(Ground - 0.75f, 3, 0), new Vector3(1.5f, 8, 0.2f), false);
 			s.goalRed = Goal("GoalRed", stadium, new Vector3(Ground - 0.3f, 1.5f, L / 2 + 0.1f), new Vector3(0.6f, 3, L - 0.2f));
 			s.goalBlue = Goal("GoalBlue", stadium, new Vector3(Ground - 0.3f, 1.5f, -L / 2 - 0.1f), new Vector3(0.6f, 3, L - 0.2f));
 		}

@@ -1,7 +1,7 @@
 // The start program: does the engine's part. It registers a builder for each scene, loads the
 // first scene, runs frames and obeys an input script (a file, or stdin), one command a line:
 //   frames N | click CAPTION | type NAME-OR-VALUE TEXT | key KEYCODE | hold KEYCODE | release KEYCODE
-//   call OBJECT METHOD [ARG] | screen | quit
+//   mouse X Y | call OBJECT METHOD [ARG] | screen | quit
 // Options: --data DIR  --scene NAME  --script FILE
 using System;
 using System.IO;
@@ -71,6 +71,11 @@ public static class Program
 				break;
 			case "release":
 				Engine.Release(Key(rest));
+				break;
+			case "mouse":
+				string[] m = rest.Split(' ');
+				Engine.MouseMove(float.Parse(m[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(m[1], System.Globalization.CultureInfo.InvariantCulture));
+				Engine.MouseClick(0);
 				break;
 			case "call":
 				string[] c = rest.Split(' ', 3);

@@ -50,6 +50,13 @@ namespace UnityEngine
                 e.character = Character(k, e.shift);
                 break;
             }
+            // Else KeyUp when a key went up this frame.
+            foreach (KeyCode k in Input.keysUpThisFrame)
+            {
+                if (e.type != EventType.Repaint) break;
+                e.type = EventType.KeyUp;
+                e.keyCode = k;
+            }
             current = e;
             return e.type == EventType.KeyDown;
         }

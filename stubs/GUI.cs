@@ -84,7 +84,7 @@ namespace UnityEngine
         public static bool Button(Rect position, GUIContent content) { return GuiScreen.Button(GuiScreen.Caption(content)); }
         public static bool Button(Rect position, GUIContent content, GUIStyle style) { return GuiScreen.Button(GuiScreen.Caption(content)); }
 
-        public static bool Toggle(Rect position, bool value, string text, GUIStyle style) { return GuiScreen.Toggle(value, GuiScreen.Plain(text)); }
+        public static bool Toggle(Rect position, bool value, string text, GUIStyle style) { return GuiScreen.Toggle(value, GuiScreen.Plain(text), position); }
 
         public static string TextField(Rect position, string text) { return GuiScreen.TextField("TextField", text, -1); }
 

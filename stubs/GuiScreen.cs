@@ -69,6 +69,9 @@ namespace UnityEngine
             indent = 0;
             fieldNames = new HashSet<string>();
             keyFrame = Event.BeginFrame();
+            // A clicked rect toggle was also a left press on its rect (rows that select on MouseDown).
+            if (pressAt != null) Event.current = new Event { type = EventType.MouseDown, button = 0, clickCount = 1, mousePosition = pressAt.Value };
+            pressAt = null;
             GUI.BeginFrame();
         }
 
@@ -160,6 +163,15 @@ namespace UnityEngine
             }
             Write((value ? "Toggle x" : "Toggle -") + (GUI.enabled ? "" : " disabled"), caption);
             return value;
+        }
+
+        static Vector2? pressAt;
+
+        internal static bool Toggle(bool value, string caption, Rect position)
+        {
+            bool toggled = Toggle(value, caption);
+            if (toggled != value) pressAt = position.center;
+            return toggled;
         }
 
         internal static int SelectionGrid(int selected, GUIContent[] contents)

@@ -20,8 +20,10 @@ namespace UnityEngine
         public static string ipAddress { get; set; }
         public static int port { get; set; }
 
+        // Only a server can register (an offline match's calls are ignored).
         public static void RegisterHost(string gameTypeName, string gameName, string comment)
         {
+            if (!Network.isServer) return;
             registeredType = gameTypeName;
             registeredName = gameName;
             registeredComment = comment;

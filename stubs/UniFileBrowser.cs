@@ -36,7 +36,8 @@ public class UniFileBrowser : MonoBehaviour
 
     public void SetDefaultPath()
     {
-        filePath = Application.dataPath;
+        // The run's data folder, which exists (Application.dataPath need not).
+        filePath = Engine.DataFolder;
     }
 
     public void SetWindowTitle(string title)

@@ -32,4 +32,72 @@ public class MatchTests
 		Assert.Contains("-- HELP --", run);
 		Assert.DoesNotContain("[Exception]", run);
 	}
+	// P pauses and resumes (countdown); a 1-minute limit on a draw goes to overtime, and a goal in
+	// overtime ends the match with the winner and the man of the match.
+	[Fact]
+	public void PauseAndTheTimeLimitWithOvertimeEndTheMatch()
+	{
+		string run = StartProgram.Run(StartProgram.NewDataFolder(), string.Join("\n",
+			"click OK", "key Escape", "click arrowRight#2", "click Rozpocznij Mecz", "key Escape", "frames 250",
+			"key P", "frames 60", "key P", "frames 250", "hold LeftArrow", "frames 100", "release LeftArrow", "frames 3650",
+			"hold LeftArrow", "hold LeftControl", "frames 150", "release LeftArrow", "release LeftControl", "frames 300",
+			"hold LeftArrow", "hold LeftControl", "frames 300", "screen", "quit"), "GamePlay");
+		Assert.Contains("PAUZA", run);
+		Assert.Contains("DOGRYWKA", run);
+		Assert.Contains("RED WON", run);
+		Assert.Contains("ZAWODNIK MECZU", run);
+		Assert.DoesNotContain("[Exception]", run);
+	}
+
+	// Mods (a second ball, Bomb mode), admin reset and pause in play, then stopping the match and
+	// picking a stadium and a ball: the match restarts in warm-up on them.
+	[Fact]
+	public void ModsAdminPauseAndPickersRestartInWarmUp()
+	{
+		string run = StartProgram.Run(StartProgram.NewDataFolder(), string.Join("\n",
+			"click OK", "key Escape", "click Modyfikacje rozgrywki", "click +#2", "click Bomba", "click ✕  ZAMKNIJ",
+			"click Rozpocznij Mecz", "frames 200", "click Reset", "click Pauza", "frames 5", "click Przerwij Mecz",
+			"click ...", "click \"\"#10", "click Zastosuj", "click ...#2", "click \"\"#3", "click Zastosuj", "frames 5", "screen", "quit"), "GamePlay");
+		Assert.Contains("Tykająca Bomba", run);
+		Assert.Contains("PAUZA", run);
+		string after = run.Substring(run.LastIndexOf("> click Zastosuj"));
+		Assert.Contains("[Label] Stadion:\n[Label] Volleyball", after);
+		Assert.Contains("[Label] Piłka:\n[Label] Ball 03", after);
+		Assert.Contains("WARMUP", after);
+		Assert.DoesNotContain("[Exception]", run);
+	}
+
+	// Options, a shirt preset and the shop's shirt number are kept for the next start; the saved
+	// shirt code is applied at start and the number item stays locked.
+	[Fact]
+	public void OptionsShirtPresetsAndShopChoicesAreKept()
+	{
+		string data = StartProgram.NewDataFolder();
+		StartProgram.Run(data, string.Join("\n",
+			"click OK", "key Escape", "click Opcje", "type \"\" ab12x", "click Włączone#4", "click ✓ ZAPISZ",
+			"click Opcje", "click Zapisane koszulki", "type \"\" Home", "type AB12 CD34", "click ZAPISZ", "click WRÓĆ DO OPCJI",
+			"click 🛒 SHOP — podgląd skórek i numerów", "click arrowRight#3", "quit"), "GamePlay");
+		string run = StartProgram.Run(data, string.Join("\n",
+			"key Escape", "click Opcje", "frames 2", "screen", "click Zapisane koszulki", "click WYBIERZ",
+			"click Opcje", "click 🛒 SHOP — podgląd skórek i numerów", "frames 2", "screen", "quit"), "GamePlay");
+		Assert.Contains("TEAM SHIRTS CODE: AB12", run);
+		Assert.Contains("[TextField] AB12", run);
+		Assert.Contains("[Label] SFX\n  [Button] Wyłączone", run);
+		Assert.Contains("TEAM SHIRTS CODE: CD34", run);
+		Assert.Contains("[Label] 11\n", run);
+		Assert.Contains("ButtonUnlock", run);
+		Assert.DoesNotContain("[Exception]", run);
+	}
+	// Team chat with /t, /sens sets the mouse sensitivity, /unbanall is refused offline.
+	[Fact]
+	public void TeamChatSensAndUnbanallCommands()
+	{
+		string run = StartProgram.Run(StartProgram.NewDataFolder(), string.Join("\n",
+			"click OK", "key Return", "type message /t hello team", "key Return", "key Return", "type message /sens 2",
+			"key Return", "key Return", "type message /unbanall", "key Return", "frames 5", "screen", "quit"), "GamePlay");
+		Assert.Contains("[Label] hello team", run);
+		Assert.Contains("New sensitivity: 2", run);
+		Assert.Contains("It works only on the server!", run);
+		Assert.DoesNotContain("[Exception]", run);
+	}
 }

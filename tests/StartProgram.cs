@@ -2,6 +2,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading.Tasks;
 
 public static class StartProgram
 {
@@ -16,18 +17,30 @@ public static class StartProgram
 	// Runs the program on the script; returns all it printed.
 	public static string Run(string data, string script, string scene = null)
 	{
+		return Start(data, script, scene).Result;
+	}
+
+	// Starts the program on the script without waiting; the task gives all it printed. A tmp folder
+	// (TMPDIR) keeps the master server's host list to the processes started with it.
+	public static Task<string> Start(string data, string script, string scene = null, string tmp = null)
+	{
 		string file = Path.Combine(data, "script-" + Guid.NewGuid().ToString("N") + ".txt");
 		File.WriteAllText(file, script);
 		string dll = typeof(Program).Assembly.Location;
 		var info = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
 		foreach (string a in new[] { dll, "--data", data, "--script", file }) info.ArgumentList.Add(a);
 		if (scene != null) { info.ArgumentList.Add("--scene"); info.ArgumentList.Add(scene); }
-		using (Process p = Process.Start(info))
+		if (tmp != null) info.Environment["TMPDIR"] = tmp;
+		Process p = Process.Start(info);
+		var err = p.StandardError.ReadToEndAsync();
+		var output = p.StandardOutput.ReadToEndAsync();
+		return Task.Run(() =>
 		{
-			var err = p.StandardError.ReadToEndAsync();
-			string output = p.StandardOutput.ReadToEnd();
-			if (!p.WaitForExit(120000)) p.Kill(true);
-			return output + err.Result;
-		}
+			using (p)
+			{
+				if (!p.WaitForExit(120000)) p.Kill(true);
+				return output.Result + err.Result;
+			}
+		});
 	}
 }

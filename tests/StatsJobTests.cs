@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -27,6 +28,40 @@ public class StatsJobTests
 		Assert.Contains("StatsBestPlayers", run);
 		Assert.Contains("StatsGoals: 2", run);
 		Assert.Contains("Skopiowano statystyki meczu (Discord)", run);
+	}
+
+	// Hosting alone after a match: each tab of the room panel and the history window answers its
+	// click; "Szyfr" writes the plain export.
+	[Fact]
+	public void PanelViewsAndHistoryWindowAnswerClicks()
+	{
+		string data = StartProgram.NewDataFolder();
+		string run = StartProgram.Run(data, string.Join("\n",
+			"click OK", "key Escape", "click arrowRight", "click arrowRight", "click Rozpocznij Mecz", "key Escape",
+			"frames 240", "hold LeftArrow", "hold LeftControl", "frames 180", "release LeftArrow", "release LeftControl",
+			"frames 300", "hold LeftArrow", "hold LeftControl", "frames 240", "release LeftArrow", "release LeftControl", "frames 60",
+			"key Escape", "click Statystyki", "click Pokój", "click 1v1 / Porównanie", "click Balans", "click KARIERA", "click Szyfr",
+			"click RANKING I OSIĄGNIĘCIA", "click Osiągnięcia", "click Turnieje", "click Randomy", "click STAT: POKÓJ",
+			"click HISTORIA", "click Statystyki dnia", "quit"), "GamePlay");
+		Assert.DoesNotContain("[Exception]", run);
+		Assert.DoesNotContain("no control", run);
+		foreach (string view in new[] { "SESJA POKOJU", "Potrzeba minimum 2 graczy", "AUTO-BALANCE DRUŻYN", "KARIERA (All-Time)", "RANKING ELO 1v1",
+			"OSIĄGNIĘCIA   Odblokowane: 0/106", "Brak rozegranych turniejów.", "HISTORIA RANDOMÓW", "HISTORIA POKOJU", "Brak meczów tego dnia" })
+			Assert.Contains(view, run);
+		Assert.True(File.Exists(Path.Combine(Directory.GetDirectories(data)[0], "CareerStats_odszyfrowane.tsv")));
+	}
+
+	// Hosting a room from the lobby, the host's own "!" lines run as commands: !k, !ha, !top, !toph.
+	[Fact]
+	public void HostChatCommandsAnswerInTheChat()
+	{
+		var lines = new List<string> { "click + MAINMENUROOMLISTBUTTONCREATEROOM", "click BUTTONCREATE ▶", "frames 60", "click OK" };
+		foreach (string c in new[] { "!k", "!ha", "!top", "!toph" }) lines.AddRange(new[] { "key Return", "type message " + c, "key Return", "frames 10" });
+		lines.Add("quit");
+		string run = StartProgram.Run(StartProgram.NewDataFolder(), string.Join("\n", lines));
+		Assert.DoesNotContain("[Exception]", run);
+		foreach (string reply in new[] { "!k - ta lista komend", "=== HEADADMIN ===", "=== TOP 10 SESJI POKOJU ===", "=== TOP 10 SESJA + HISTORIA ===" })
+			Assert.Contains(reply, run);
 	}
 
 	// TourneyStats.dat has no reader but LoadLocalStatsFiles, which Awake now runs after the career
@@ -72,5 +107,110 @@ public class StatsJobTests
 	static T Field<T>(StatsManager sm, string name)
 	{
 		return (T)typeof(StatsManager).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(sm);
+	}
+
+	// The host receives joined players' lines (slots 1-3) in the GamePlay scene built here.
+	static StatsManager Room(out GameManager gm)
+	{
+		Engine.DataFolder = StartProgram.NewDataFolder();
+		if (!registered) Scenes.Register();
+		registered = true;
+		Engine.LoadScene("GamePlay");
+		for (int i = 0; i < 3; i++) Engine.Frame();
+		gm = GameManager.instance;
+		string[] nicks = { "Host", "Ala", "Ola", "Ela" };
+		for (int i = 0; i < nicks.Length; i++)
+		{
+			gm.players[i].exist = true;
+			gm.players[i].nick = nicks[i];
+			gm.players[i].team = Team.Spec;
+		}
+		return StatsManager.instance;
+	}
+	static bool registered;
+
+	static void Say(StatsManager sm, int slot, string line)
+	{
+		Assert.True(sm.HandleChatCommand(slot, line, false), line);
+	}
+
+	static string Chat()
+	{
+		return System.Text.RegularExpressions.Regex.Replace((string)typeof(MenuGame).GetField("chatTextArea", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(GameManager.instance.menuObject.GetComponent<MenuGame>()), "<[^>]*>", "");
+	}
+
+	static void Frames(int n)
+	{
+		for (int i = 0; i < n; i++) Engine.Frame();
+	}
+
+	// A kick vote carried by a second yes; a player's second command within 0.5 s is dropped;
+	// with the commands switched off a "!" line is ordinary chat.
+	[Fact]
+	public void VotekickThrottleAndTheCommandsSwitch()
+	{
+		GameManager gm;
+		StatsManager sm = Room(out gm);
+		Say(sm, 1, "!votekick Ola");
+		Say(sm, 3, "!tak");
+		Assert.False(sm.HandleChatCommand(0, "!tak", false));
+		Assert.Contains("Przegłosowano wyrzucenie: Ola!", Chat());
+		Say(sm, 0, "!cup 1v");
+		Say(sm, 1, "!join");
+		Frames(60);
+		Say(sm, 2, "!join");
+		Say(sm, 2, "!leave");
+		Assert.Equal(new[] { "ola" }, Signups(sm));
+		SetField(sm, "chatCommandsEnabled", false);
+		Assert.False(sm.HandleChatCommand(1, "!k", false));
+	}
+
+	// Typer and a two-team cup through chat: signups, bracket, the final staged on the pitch, a
+	// spectator's bet; the result settles the bet (exact score 5, doubled in the final) and crowns the winner.
+	[Fact]
+	public void BetAndTwoTeamTournamentThroughChat()
+	{
+		GameManager gm;
+		StatsManager sm = Room(out gm);
+		Say(sm, 0, "!cup 1v");
+		Say(sm, 1, "!join");
+		Say(sm, 2, "!join");
+		Say(sm, 0, "!cup start");
+		Frames(300);
+		Assert.Equal(new[] { Team.Red, Team.Blue }, new[] { gm.players[1].team, gm.players[2].team }.OrderBy(t => t));
+		Say(sm, 3, "!bet 2-0");
+		string red = gm.players[gm.players[1].team == Team.Red ? 1 : 2].nick;
+		object map = Activator.CreateInstance(typeof(Dictionary<,>).MakeGenericType(typeof(string), typeof(StatsManager).GetNestedType("MatchPlayerAgg", BindingFlags.NonPublic)));
+		Call(sm, "OnMatchFinishedTyperAndTourney", 2, 0, "", "", map);
+		Assert.Equal(3, Field<int>(sm, "tourneyState"));
+		Assert.Contains("MISTRZEM TURNIEJU ZOSTAJE: " + red, Chat());
+		object row = Field<System.Collections.IList>(sm, "typerLeaderboard")[0];
+		Assert.Equal(10, (int)row.GetType().GetField("points").GetValue(row));
+	}
+
+	// RANDOMY: the host's "!rnd 1v" draws two present players onto Red and Blue; "!rnd stop" ends it.
+	[Fact]
+	public void RandomTeamsRollSeatAndEnd()
+	{
+		GameManager gm;
+		StatsManager sm = Room(out gm);
+		Say(sm, 0, "!rnd 1v");
+		Frames(300);
+		Assert.Equal(2, gm.players.Take(4).Count(p => p.team != Team.Spec));
+		Assert.Contains("[RANDOMY 1v1] RED: ", Chat());
+		Say(sm, 0, "!rnd stop");
+		Assert.Contains("Tryb RANDOMY zakończony.", Chat());
+		Assert.False(Field<bool>(sm, "randomModeActive"));
+	}
+
+	static string[] Signups(StatsManager sm)
+	{
+		var list = Field<System.Collections.IList>(sm, "tourneySignups");
+		return list.Cast<object>().Select(o => (string)o.GetType().GetField("key").GetValue(o)).ToArray();
+	}
+
+	static void SetField(StatsManager sm, string name, object value)
+	{
+		typeof(StatsManager).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(sm, value);
 	}
 }

@@ -1,0 +1,98 @@
+// Hosting and joining as users do: two start-program processes, each with its own data folder,
+// sharing a master server list (their own TMPDIR); frames keep to real time while networked.
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using Xunit;
+
+public class NetworkTests
+{
+	// The texts printed by the script's `screen` commands, in order; the run must be free of
+	// exceptions and every command must have found its control.
+	static List<string> Screens(string output)
+	{
+		Assert.DoesNotContain("[Exception]", output);
+		Assert.DoesNotContain("[Error]", output);
+		Assert.DoesNotContain("no control", output);
+		Assert.DoesNotContain("no text field", output);
+		string[] parts = output.Replace("\r", "").Split("> screen\n");
+		var screens = new List<string>();
+		for (int i = 1; i < parts.Length; i++) screens.Add(parts[i].Split("\n> ")[0]);
+		return screens;
+	}
+
+	// Runs the host's script, then, once its room is registered, the joiner's; returns both outputs.
+	static (string host, string joiner) HostAndJoin(string[] host, string[] joiner)
+	{
+		string tmp = StartProgram.NewDataFolder();
+		Task<string> hosting = StartProgram.Start(StartProgram.NewDataFolder(), string.Join("\n", host) + "\n", null, tmp);
+		string list = Path.Combine(tmp, "legacy-masterserver");
+		for (int i = 0; i < 300 && !(Directory.Exists(list) && Directory.GetFiles(list, "*.host").Length > 0); i++) Thread.Sleep(100);
+		string joined = StartProgram.Start(StartProgram.NewDataFolder(), string.Join("\n", joiner) + "\n", null, tmp).Result;
+		return (hosting.Result, joined);
+	}
+
+	static readonly string[] createRoom =
+	{
+		"type * Gospodarz", "click + MAINMENUROOMLISTBUTTONCREATEROOM", "type * Sala testowa", "type \"\" tajne",
+		"click ►", "click BUTTONCREATE ▶", "frames 60", "click OK",
+	};
+
+	static readonly string[] joinRoom = { "frames 120", "click \"\"", "click \"\"", "type passwordField tajne", "click BUTTONOK ▶" };
+
+	// Host a room; join it (wrong password, then right); chat both ways; the joiner leaves, rejoins,
+	// is kicked, rejoins and is banned. The players' lists, chats and messages on both sides.
+	[Fact]
+	public void HostJoinChatLeaveKickAndBan()
+	{
+		var host = new List<string>(createRoom)
+		{
+			"frames 300", "key Escape", "screen", "key Escape", "key Return", "type message witaj gosciu", "key Return",
+			"frames 300", "key Escape", "click ⚙", "click Wyrzuć (Kick)",
+			"frames 300", "click ⚙", "click Zbanuj (Ban)", "frames 60", "screen",
+		};
+		var joiner = new List<string> { "type * Gosc", "frames 120", "screen", "click \"\"", "click \"\"", "type passwordField zle", "click BUTTONOK ▶", "frames 60", "screen", "click OK" };
+		joiner.AddRange(joinRoom[3..]);
+		joiner.AddRange(new[] { "frames 60", "click OK", "key Return", "type message czesc hoscie", "key Return", "frames 300", "key Escape", "screen", "click Wyjdź", "click Wyjdź", "frames 60", "screen" });
+		joiner.AddRange(joinRoom);
+		joiner.AddRange(new[] { "frames 600", "screen", "click ✕  OK  -  WRÓĆ DO MENU" });
+		joiner.AddRange(joinRoom);
+		joiner.AddRange(new[] { "frames 600", "screen" });
+		(string hostOutput, string joinerOutput) = HostAndJoin(host.ToArray(), joiner.ToArray());
+		List<string> h = Screens(hostOutput), j = Screens(joinerOutput);
+		// The room on the list: name, players of the size, lock; the wrong password's error.
+		Assert.Contains("[Label] Sala testowa\n[Label] 1/10\n[Label] 🔒", j[0]);
+		Assert.Contains("MainMenuJoinRoomInvalidPassword", j[1]);
+		// In the match: the host on Red (slot 0), the joiner a spectator, in both lists; settings,
+		// time and both chat lines on both sides.
+		foreach (string s in new[] { h[0], j[2] })
+			Assert.Contains("[Label] CZERWONI\n[Label] 1 gracz\n[Label] Gospodarz", s);
+		Assert.Contains("[Label] OBSERWATORZY\n[Label] 1 gracz\n[Label] Gosc", h[0]);
+		Assert.Contains("[Label] OBSERWATORZY\n[Label] 1 gracz\n[Label] Gosc", j[2]);
+		Assert.Contains("Gosc<color=#FFFFFF>: </color>czesc hoscie", h[0]);
+		Assert.Contains("Gosc<color=#FFFFFF>: </color>czesc hoscie\n", j[2]);
+		Assert.Contains("Gospodarz<color=#FFFFFF>: </color>witaj gosciu", j[2]);
+		Assert.Contains("[Label] Stadion:\n[Label] Classic", j[2]);
+		Assert.Contains("[Label] Czas gry: 00:0", j[2]);
+		// Leaving is back in the lobby; kick and ban messages; the host's chat and freed slot.
+		Assert.Contains("[Label] MAINMENUROOMLISTHEADERROOMNAME", j[3]);
+		Assert.Contains("You were kicked.", j[4]);
+		Assert.Contains("You have been banned.", j[5]);
+		Assert.Contains("Gosc<color=#FFFFFF> LabelHasDisconnected</color>", h[1]);
+		Assert.Contains("Gosc<color=#FFFFFF> LabelWasKicked</color>", h[1]);
+		Assert.Contains("[Label] OBSERWATORZY\n[Label] 0 graczy", h[1]);
+	}
+
+	// The host leaves: back in the lobby, its room is gone, and the joiner sees the room closed.
+	[Fact]
+	public void HostLeavingClosesTheRoom()
+	{
+		string[] host = { "click + MAINMENUROOMLISTBUTTONCREATEROOM", "click BUTTONCREATE ▶", "frames 60", "click OK",
+			"frames 240", "key Escape", "click Wyjdź", "click Wyjdź", "frames 60", "screen" };
+		string[] joiner = { "frames 120", "click \"\"", "click \"\"", "frames 60", "click OK", "frames 600", "screen" };
+		(string hostOutput, string joinerOutput) = HostAndJoin(host, joiner);
+		Assert.Contains("[Label] MAINMENUROOMLISTHEADERROOMNAME", Screens(hostOutput)[0]);
+		Assert.Contains("The room has been closed.", Screens(joinerOutput)[0]);
+	}
+}

@@ -148,7 +148,7 @@ public static partial class Scenes
 		Box("WallBlue", container, new Vector3(0, 3, -L - 2.5f), new Vector3(40, 8, 1), false);
 		if (volleyball)
 		{
-			Box("Net", container, new Vector3(Ground - 0.75f, 3, 0), new Vector3(1.5f, 8, 0.2f), false);
+			Box("Net", container, new Vector3(Ground - 1.25f, 3, 0), new Vector3(2.5f, 8, 0.2f), false);
 			s.goalRed = Goal("GoalRed", stadium, new Vector3(Ground - 0.3f, 1.5f, L / 2 + 0.1f), new Vector3(0.6f, 3, L - 0.2f));
 			s.goalBlue = Goal("GoalBlue", stadium, new Vector3(Ground - 0.3f, 1.5f, -L / 2 - 0.1f), new Vector3(0.6f, 3, L - 0.2f));
 		}

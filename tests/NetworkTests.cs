@@ -6,6 +6,8 @@ using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
 
+// Both host rooms on the game's port: one class at a time.
+[Collection("Hosting")]
 public class NetworkTests
 {
 	// The texts printed by the script's `screen` commands, in order; the run must be free of

@@ -4,6 +4,8 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
+// Both host rooms on the game's port: one class at a time.
+[Collection("Hosting")]
 public class ReplayTests
 {
 	// Hosting alone: auto-record starts with the match; cancelling the save prompt, then the file

@@ -21,17 +21,6 @@ public class MatchTests
 		Assert.DoesNotContain("[Exception]", run);
 	}
 
-	// The match chat: Enter opens it, a line goes to the chat and /help lists the commands.
-	[Fact]
-	public void ChatLinesAndSlashHelpShowInTheMatch()
-	{
-		string run = StartProgram.Run(StartProgram.NewDataFolder(), string.Join("\n",
-			"click OK", "key Return", "type message hello all", "key Return", "frames 10",
-			"key Return", "type message /help", "key Return", "frames 10", "screen", "quit"), "GamePlay");
-		Assert.Contains("hello all", run);
-		Assert.Contains("-- HELP --", run);
-		Assert.DoesNotContain("[Exception]", run);
-	}
 	// P pauses and resumes (countdown); a 1-minute limit on a draw goes to overtime, and a goal in
 	// overtime ends the match with the winner and the man of the match.
 	[Fact]
@@ -88,13 +77,18 @@ public class MatchTests
 		Assert.Contains("ButtonUnlock", run);
 		Assert.DoesNotContain("[Exception]", run);
 	}
-	// Team chat with /t, /sens sets the mouse sensitivity, /unbanall is refused offline.
+
+	// The match chat: Enter opens it and a line goes to the chat; /help lists the commands, /t
+	// sends team chat, /sens sets the mouse sensitivity, /unbanall is refused offline.
 	[Fact]
-	public void TeamChatSensAndUnbanallCommands()
+	public void ChatLinesAndSlashCommands()
 	{
 		string run = StartProgram.Run(StartProgram.NewDataFolder(), string.Join("\n",
-			"click OK", "key Return", "type message /t hello team", "key Return", "key Return", "type message /sens 2",
+			"click OK", "key Return", "type message hello all", "key Return", "key Return", "type message /help",
+			"key Return", "key Return", "type message /t hello team", "key Return", "key Return", "type message /sens 2",
 			"key Return", "key Return", "type message /unbanall", "key Return", "frames 5", "screen", "quit"), "GamePlay");
+		Assert.Contains("hello all", run);
+		Assert.Contains("-- HELP --", run);
 		Assert.Contains("[Label] hello team", run);
 		Assert.Contains("New sensitivity: 2", run);
 		Assert.Contains("It works only on the server!", run);

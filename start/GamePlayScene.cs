@@ -18,7 +18,7 @@ public static partial class Scenes
 
 	static void BuildGamePlay()
 	{
-		KeptManagers();
+		KeptManagers(); Make("ZzProbe", typeof(ZzProbe));
 		Engine.ExecutionOrder[typeof(FirstScript)] = -100;
 		Engine.ExecutionOrder[typeof(LastScript)] = 100;
 
@@ -148,7 +148,8 @@ public static partial class Scenes
 		Box("WallBlue", container, new Vector3(0, 3, -L - 2.5f), new Vector3(40, 8, 1), false);
 		if (volleyball)
 		{
-			Box("Net", container, new Vector3(Ground - 1.25f, 3, 0), new Vector3(2.5f, 8, 0.2f), false);
+			// A low net: the serve drops the ball onto its top, within a hero's kick reach.
+			Box("Net", container, new Vector3(Ground - 0.5f, 3, 0), new Vector3(1, 8, 0.2f), false);
 			s.goalRed = Goal("GoalRed", stadium, new Vector3(Ground - 0.3f, 1.5f, L / 2 + 0.1f), new Vector3(0.6f, 3, L - 0.2f));
 			s.goalBlue = Goal("GoalBlue", stadium, new Vector3(Ground - 0.3f, 1.5f, -L / 2 - 0.1f), new Vector3(0.6f, 3, L - 0.2f));
 		}
@@ -196,5 +197,17 @@ public static partial class Scenes
 		go.transform.parent = parent.transform;
 		go.transform.localPosition = localPosition;
 		return go;
+	}
+}
+public class ZzProbe : MonoBehaviour
+{
+	int n;
+	void Update()
+	{
+		if (++n % 20 != 0 || GameManager.instance == null || GameManager.instance.ballObject == null) return;
+		Vector3 b = GameManager.instance.ballObject.transform.position;
+		string h = "";
+		foreach (HeroController hc in UnityEngine.Object.FindObjectsOfType<HeroController>()) h += " hero " + hc.transform.position;
+		Console.WriteLine("PROBE ball " + b + h + " st " + GameManager.instance.gameStatus + " " + GameManager.instance.scoreRed + ":" + GameManager.instance.scoreBlue + " t " + GameManager.instance.volleyballTouchRedCounter + "/" + GameManager.instance.volleyballTouchBlueCounter);
 	}
 }

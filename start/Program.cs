@@ -1,7 +1,7 @@
 // The start program: does the engine's part. It registers a builder for each scene, loads the
 // first scene, runs frames and obeys an input script (a file, or stdin), one command a line:
 //   frames N | click CAPTION | type NAME-OR-VALUE TEXT | key KEYCODE | hold KEYCODE | release KEYCODE
-//   mouse X Y | call OBJECT METHOD [ARG] | screen | quit
+//   mouse X Y | drag X1 Y1 X2 Y2 | call OBJECT METHOD [ARG] | screen | quit
 // Options: --data DIR  --scene NAME  --script FILE
 using System;
 using System.IO;
@@ -76,6 +76,16 @@ public static class Program
 				string[] m = rest.Split(' ');
 				Engine.MouseMove(float.Parse(m[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(m[1], System.Globalization.CultureInfo.InvariantCulture));
 				Engine.MouseClick(0);
+				break;
+			case "drag":
+				// Pressed at the first point one frame, moved to the second the next, released there.
+				float[] d = Array.ConvertAll(rest.Split(' '), w => float.Parse(w, System.Globalization.CultureInfo.InvariantCulture));
+				Engine.MouseMove(d[0], d[1]);
+				Engine.MouseHold(0);
+				Step();
+				Engine.MouseMove(d[2], d[3]);
+				Step();
+				Engine.MouseRelease(0);
 				break;
 			case "call":
 				string[] c = rest.Split(' ', 3);

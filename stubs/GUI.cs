@@ -56,6 +56,7 @@ namespace UnityEngine
             changed = false;
             matrix = Matrix4x4.identity;
             nextControlName = null;
+            tooltip = "";
         }
 
         internal static string TakeNextControlName()
@@ -71,7 +72,7 @@ namespace UnityEngine
 
         public static void Label(Rect position, string text) { GuiScreen.Label("Label", GuiScreen.Plain(text)); }
         public static void Label(Rect position, string text, GUIStyle style) { GuiScreen.Label("Label", GuiScreen.Plain(text)); }
-        public static void Label(Rect position, GUIContent content, GUIStyle style) { GuiScreen.Label("Label", content == null ? "" : GuiScreen.Plain(content.text)); }
+        public static void Label(Rect position, GUIContent content, GUIStyle style) { GuiScreen.Hover(position, content); GuiScreen.Label("Label", content == null ? "" : GuiScreen.Plain(content.text)); }
 
         public static void Box(Rect position, string text) { GuiScreen.Label("Box", GuiScreen.Plain(text)); }
         public static void Box(Rect position, string text, GUIStyle style) { GuiScreen.Label("Box", GuiScreen.Plain(text)); }
@@ -94,18 +95,23 @@ namespace UnityEngine
         public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode) { }
         public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode, bool alphaBlend) { }
 
-        public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, bool alwaysShowHorizontal, bool alwaysShowVertical) { return scrollPosition; }
-        public static void EndScrollView() { }
+        public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect, bool alwaysShowHorizontal, bool alwaysShowVertical)
+        {
+            GuiScreen.BeginArea(new Rect(position.x - scrollPosition.x, position.y - scrollPosition.y, viewRect.width, viewRect.height));
+            return scrollPosition;
+        }
+
+        public static void EndScrollView() { GuiScreen.EndArea(); }
 
         public static Rect Window(int id, Rect clientRect, WindowFunction func, string text)
         {
-            GuiScreen.Window(id, func, text);
+            GuiScreen.Window(id, func, text, clientRect);
             return clientRect;
         }
 
         public static Rect ModalWindow(int id, Rect clientRect, WindowFunction func, string text)
         {
-            GuiScreen.Window(id, func, text);
+            GuiScreen.Window(id, func, text, clientRect);
             return clientRect;
         }
 

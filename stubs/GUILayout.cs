@@ -19,11 +19,11 @@ namespace UnityEngine
         public static void BeginVertical(params GUILayoutOption[] options) { }
         public static void BeginVertical(GUIStyle style, params GUILayoutOption[] options) { }
         public static void EndVertical() { }
-        public static void BeginArea(Rect screenRect) { }
-        public static void EndArea() { }
-        public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { return scrollPosition; }
-        public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, params GUILayoutOption[] options) { return scrollPosition; }
-        public static void EndScrollView() { }
+        public static void BeginArea(Rect screenRect) { GuiScreen.BeginArea(screenRect); }
+        public static void EndArea() { GuiScreen.EndArea(); }
+        public static Vector2 BeginScrollView(Vector2 scrollPosition, params GUILayoutOption[] options) { GuiScreen.BeginScrollView(scrollPosition); return scrollPosition; }
+        public static Vector2 BeginScrollView(Vector2 scrollPosition, bool alwaysShowHorizontal, bool alwaysShowVertical, params GUILayoutOption[] options) { GuiScreen.BeginScrollView(scrollPosition); return scrollPosition; }
+        public static void EndScrollView() { GuiScreen.EndArea(); }
 
         public static void Label(string text, params GUILayoutOption[] options) { GuiScreen.Label("Label", GuiScreen.Plain(text)); }
         public static void Label(string text, GUIStyle style, params GUILayoutOption[] options) { GuiScreen.Label("Label", GuiScreen.Plain(text)); }
@@ -33,7 +33,7 @@ namespace UnityEngine
         public static void Label(Texture image, GUIStyle style, params GUILayoutOption[] options) { }
 
         public static void Box(string text, GUIStyle style, params GUILayoutOption[] options) { GuiScreen.Label("Box", GuiScreen.Plain(text)); }
-        public static void Box(GUIContent content, params GUILayoutOption[] options) { GuiScreen.Label("Box", content == null ? "" : GuiScreen.Plain(content.text)); }
+        public static void Box(GUIContent content, params GUILayoutOption[] options) { GuiScreen.Hover(null, content); GuiScreen.Label("Box", content == null ? "" : GuiScreen.Plain(content.text)); }
 
         public static bool Button(string text, params GUILayoutOption[] options) { return GuiScreen.Button(GuiScreen.Plain(text)); }
         public static bool Button(string text, GUIStyle style, params GUILayoutOption[] options) { return GuiScreen.Button(GuiScreen.Plain(text)); }

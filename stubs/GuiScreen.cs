@@ -72,6 +72,7 @@ namespace UnityEngine
             // A clicked rect toggle was also a left press on its rect (rows that select on MouseDown).
             if (pressAt != null) Event.current = new Event { type = EventType.MouseDown, button = 0, clickCount = 1, mousePosition = pressAt.Value };
             pressAt = null;
+            areas.Clear();
             GUI.BeginFrame();
         }
 
@@ -167,6 +168,31 @@ namespace UnityEngine
 
         static Vector2? pressAt;
 
+        // Open areas, scroll views and windows, in screen coordinates (y from the top); their
+        // positions are the origins of the rects drawn inside.
+        static readonly Stack<Rect> areas = new Stack<Rect>();
+
+        static Vector2 Origin { get { return areas.Count > 0 ? areas.Peek().position : Vector2.zero; } }
+
+        internal static void BeginArea(Rect r) { areas.Push(new Rect(Origin.x + r.x, Origin.y + r.y, r.width, r.height)); }
+
+        // A GUILayout scroll view fills its area; its content moves up and left by the scroll.
+        internal static void BeginScrollView(Vector2 scroll)
+        {
+            Rect a = areas.Count > 0 ? areas.Peek() : new Rect(0f, 0f, Screen.width, Screen.height);
+            areas.Push(new Rect(a.x - scroll.x, a.y - scroll.y, a.width, a.height));
+        }
+
+        internal static void EndArea() { if (areas.Count > 0) areas.Pop(); }
+
+        // A control under the mouse gives GUI.tooltip its tooltip; null rect: the open area's.
+        internal static void Hover(Rect? r, GUIContent content)
+        {
+            if (content == null || string.IsNullOrEmpty(content.tooltip)) return;
+            Rect a = r.HasValue ? new Rect(Origin.x + r.Value.x, Origin.y + r.Value.y, r.Value.width, r.Value.height) : areas.Count > 0 ? areas.Peek() : new Rect(0f, 0f, Screen.width, Screen.height);
+            if (a.Contains(Event.current.mousePosition)) GUI.tooltip = content.tooltip;
+        }
+
         internal static bool Toggle(bool value, string caption, Rect position)
         {
             bool toggled = Toggle(value, caption);
@@ -244,16 +270,18 @@ namespace UnityEngine
             return value;
         }
 
-        internal static void Window(int id, GUI.WindowFunction func, string title)
+        internal static void Window(int id, GUI.WindowFunction func, string title, Rect rect)
         {
             Write("Window", Plain(title));
             indent++;
+            BeginArea(rect);
             try
             {
                 if (func != null) func(id);
             }
             finally
             {
+                EndArea();
                 indent--;
             }
         }

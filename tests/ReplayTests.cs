@@ -30,7 +30,8 @@ public class ReplayTests
 
 	// From the lobby: a hosted match recorded with a chat line and a goal is left while recording,
 	// saved from the lobby's prompt, opened with the replay button and played back at speed 5 to its
-	// end (chat, goal, score), the goal field seeks back before the goal, and leaving
+	// end (chat, goal, score), the goal field seeks back before the goal, a click near the start
+	// of the bar seeks there, and leaving
 	// returns to the lobby, where a file that is not a replay gives the code's error.
 	[Fact]
 	public void OpeningASavedReplayPlaysTheMatchBack()
@@ -45,7 +46,7 @@ public class ReplayTests
 			"click BUTTONSAVE", "type UniFileBrowserPath " + file, "click ButtonSave",
 			"click ► BUTTONOPENREPLAY", "type UniFileBrowserPath " + file, "click ButtonOpen", "frames 30",
 			"key Alpha5", "frames 200", "screen", "type ReplayGoalNumberInput 1", "click GOAL", "screen",
-			"click Wyjdź", "click Wyjdź", "frames 10",
+			"mouse 400 17", "screen", "click Wyjdź", "click Wyjdź", "frames 10",
 			"click ► BUTTONOPENREPLAY", "type UniFileBrowserPath " + bad, "click ButtonOpen", "frames 10", "quit"));
 		Assert.Contains("[Label] SaveReplayConfirmationDoYouWant", run);
 		Assert.StartsWith("hgr", File.ReadAllText(file).Substring(0, 3));
@@ -56,7 +57,8 @@ public class ReplayTests
 		Assert.Contains(": </color>hello replay", end);
 		Assert.Contains("[Label] 1\n[Label] -\n[Label] 0", end);
 		string seek = end.Substring(end.IndexOf("> click GOAL"));
-		Assert.DoesNotContain(clock.Value, seek.Substring(0, seek.IndexOf("> click Wyjdź")));
+		Assert.DoesNotContain(clock.Value, seek.Substring(0, seek.IndexOf("> mouse")));
+		Assert.Contains("[Label] 00:00 / " + clock.Groups[2].Value, seek.Substring(seek.IndexOf("> mouse")));
 		Assert.Contains("[Label] It is not a replay or the file is broken.", end);
 		Assert.DoesNotContain("[Exception]", run.Substring(0, run.IndexOf("> key Alpha5")));
 	}

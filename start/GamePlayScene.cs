@@ -3,7 +3,8 @@
 //
 // Sizes (plain, chosen to fit the code's constants): the pitch is seen from above (y); x is its
 // height with gravity along +x, z its length. Ground face at x = 6.5 (heroes are placed at x 1.4..5.9
-// and fall onto it), ceiling face at x = -9 (volleyball serves from x = -8), floor face at y = 0
+// and fall onto it), ceiling face at x = -9 (volleyball serves from x = -8 onto the top of the net,
+// 0.8 high so a hero at it reaches the ball: 1.03 < 1.17), floor face at y = 0
 // (heroHeight 1 = capsule radius 0.4, height 2; ballHeight 0.5 = ball radius 0.5). Goals are
 // triggers 3 high and 2 deep behind the goal lines at z = +L (red) and -L (blue), L = 12, or 20 on
 // the Big stadiums; the red team spawns at goalRed.z - 1.5 and attacks toward -z. The hero model
@@ -18,7 +19,7 @@ public static partial class Scenes
 
 	static void BuildGamePlay()
 	{
-		KeptManagers(); Make("ZzProbe", typeof(ZzProbe));
+		KeptManagers();
 		Engine.ExecutionOrder[typeof(FirstScript)] = -100;
 		Engine.ExecutionOrder[typeof(LastScript)] = 100;
 
@@ -149,9 +150,12 @@ public static partial class Scenes
 		if (volleyball)
 		{
 			// A low net: the serve drops the ball onto its top, within a hero's kick reach.
-			Box("Net", container, new Vector3(Ground - 0.5f, 3, 0), new Vector3(1, 8, 0.2f), false);
+			Box("Net", container, new Vector3(Ground - 0.4f, 3, 0), new Vector3(0.8f, 8, 0.2f), false);
 			s.goalRed = Goal("GoalRed", stadium, new Vector3(Ground - 0.3f, 1.5f, L / 2 + 0.1f), new Vector3(0.6f, 3, L - 0.2f));
 			s.goalBlue = Goal("GoalBlue", stadium, new Vector3(Ground - 0.3f, 1.5f, -L / 2 - 0.1f), new Vector3(0.6f, 3, L - 0.2f));
+			// Each half's floor marker, lit while its goal's volleyBallCounter is set.
+			foreach (GameObject goal in new[] { s.goalRed, s.goalBlue })
+				Child(Rendered(goal.name + "FloorHot", 1), goal, Vector3.zero).AddComponent<FloorHot>().goal = goal;
 		}
 		else
 		{
@@ -197,17 +201,5 @@ public static partial class Scenes
 		go.transform.parent = parent.transform;
 		go.transform.localPosition = localPosition;
 		return go;
-	}
-}
-public class ZzProbe : MonoBehaviour
-{
-	int n;
-	void Update()
-	{
-		if (++n % 20 != 0 || GameManager.instance == null || GameManager.instance.ballObject == null) return;
-		Vector3 b = GameManager.instance.ballObject.transform.position;
-		string h = "";
-		foreach (HeroController hc in UnityEngine.Object.FindObjectsOfType<HeroController>()) h += " hero " + hc.transform.position;
-		Console.WriteLine("PROBE ball " + b + h + " st " + GameManager.instance.gameStatus + " " + GameManager.instance.scoreRed + ":" + GameManager.instance.scoreBlue + " t " + GameManager.instance.volleyballTouchRedCounter + "/" + GameManager.instance.volleyballTouchBlueCounter);
 	}
 }

@@ -56,6 +56,18 @@ public class MatchTests
 		Assert.DoesNotContain("[Exception]", run);
 	}
 
+	// Volleyball: the serve drops the ball onto the net; running at it kicks it (touch counted) into
+	// the blue half, and its landing there scores for Red.
+	[Fact]
+	public void TheVolleyballLandingOnTheBlueSideScoresForRed()
+	{
+		string run = StartProgram.Run(StartProgram.NewDataFolder(), string.Join("\n",
+			"click OK", "key Escape", "click ...", "click \"\"#10", "click Zastosuj", "click Rozpocznij Mecz", "key Escape",
+			"frames 250", "hold LeftArrow", "frames 200", "screen", "quit"), "GamePlay");
+		Assert.Contains("RED GOAL!", run);
+		Assert.DoesNotContain("[Exception]", run);
+	}
+
 	// Options, a shirt preset and the shop's shirt number are kept for the next start; the saved
 	// shirt code is applied at start and the number item stays locked.
 	[Fact]

@@ -86,15 +86,24 @@ public class NetworkTests
 		Assert.Contains("[Label] OBSERWATORZY\n[Label] 0 graczy", h[1]);
 	}
 
-	// The host leaves: back in the lobby, its room is gone, and the joiner sees the room closed.
+	// The host drags the joiner's row (first spectator) onto the Blue list and starts the match; the
+	// joiner runs right: its distance on the host's R overlay. The host leaves: back in
+	// the lobby, its room is gone, and the joiner sees the room closed.
 	[Fact]
-	public void HostLeavingClosesTheRoom()
+	public void TeamChangeInputAndHostLeaving()
 	{
 		string[] host = { "click + MAINMENUROOMLISTBUTTONCREATEROOM", "click BUTTONCREATE ▶", "frames 60", "click OK",
-			"frames 240", "key Escape", "click Wyjdź", "click Wyjdź", "frames 60", "screen" };
-		string[] joiner = { "frames 120", "click \"\"", "click \"\"", "frames 60", "click OK", "frames 600", "screen" };
+			"frames 300", "key Escape", "drag 631 610 1048 420", "screen", "click Rozpocznij Mecz", "key Escape",
+			"frames 600", "hold R", "frames 2", "screen", "release R", "frames 300", "key Escape", "click Wyjdź", "click Wyjdź", "frames 60", "screen" };
+		string[] joiner = { "frames 120", "click \"\"", "click \"\"", "frames 60", "click OK", "hold RightArrow", "frames 700",
+			"release RightArrow", "frames 600", "screen" };
 		(string hostOutput, string joinerOutput) = HostAndJoin(host, joiner);
-		Assert.Contains("[Label] MAINMENUROOMLISTHEADERROOMNAME", Screens(hostOutput)[0]);
-		Assert.Contains("The room has been closed.", Screens(joinerOutput)[0]);
+		List<string> h = Screens(hostOutput), j = Screens(joinerOutput);
+		Assert.Contains("[Label] OBSERWATORZY\n[Label] 0 graczy\n[Label] - brak graczy -\n[Label] NIEBIESCY\n[Label] 1 gracz", h[0]);
+		// Red's distance (the host stands) then Blue's.
+		string ran = @"StatsDistance\n(.*\n)*\[Label\] 0\.00 km\n\[Label\] (0\.0[1-9]|0\.[1-9][0-9]|[1-9]\.[0-9]{2}) km\n";
+		Assert.Matches(ran, h[1]);
+		Assert.Contains("[Label] MAINMENUROOMLISTHEADERROOMNAME", h[2]);
+		Assert.Contains("The room has been closed.", j[0]);
 	}
 }

@@ -5,19 +5,6 @@ using Xunit;
 
 public class LobbyTests
 {
-	// The texts printed by the script's `screen` commands, in order; every command must have found
-	// its control and the run must be free of exceptions.
-	static List<string> Screens(string output)
-	{
-		Assert.DoesNotContain("[Exception]", output);
-		Assert.DoesNotContain("no control", output);
-		Assert.DoesNotContain("no text field", output);
-		string[] parts = output.Replace("\r", "").Split("> screen\n");
-		var screens = new List<string>();
-		for (int i = 1; i < parts.Length; i++) screens.Add(parts[i].Split("\n> ")[0]);
-		return screens;
-	}
-
 	static string Run(string data, params string[] lines)
 	{
 		return StartProgram.Run(data, string.Join("\n", lines) + "\n");
@@ -36,7 +23,7 @@ public class LobbyTests
 			"click ⌨  KOMENDY", "screen", "click ZAMKNIJ",
 			"click ► BUTTONOPENREPLAY", "screen", "click ButtonCancel",
 			"click ✕ BUTTONEXIT", "screen");
-		List<string> s = Screens(output);
+		List<string> s = StartProgram.Screens(output);
 		Assert.Contains("[Label] MAINMENUROOMLISTHEADERROOMNAME\n[Label] MAINMENUROOMLISTHEADERPLAYERS", s[0]);
 		Assert.Contains("SERWERÓW", s[0]);
 		Assert.Contains("[Label] • Przywrócenie formatu kopiowania statystyk do fabrycznych", s[1]);
@@ -63,10 +50,10 @@ public class LobbyTests
 			// The room form: name, password, size up in steps of 2 to the limit 12.
 			"click + MAINMENUROOMLISTBUTTONCREATEROOM", "type * Moja sala", "type \"\" tajne",
 			"click ►", "click ►", "click ►", "screen", "click BUTTONCANCEL");
-		Assert.Contains("[TextField] Moja sala\n[Label] MAINMENUCREATEROOMPASSWORD\n[TextField] tajne", Screens(first)[0]);
-		Assert.Contains("[Label] 12\n[Button] ►", Screens(first)[0]);
+		Assert.Contains("[TextField] Moja sala\n[Label] MAINMENUCREATEROOMPASSWORD\n[TextField] tajne", StartProgram.Screens(first)[0]);
+		Assert.Contains("[Label] 12\n[Button] ►", StartProgram.Screens(first)[0]);
 
-		List<string> s = Screens(Run(data,
+		List<string> s = StartProgram.Screens(Run(data,
 			"click ⚙  OPCJE", "screen", "click ✕ ANULUJ", "click + MAINMENUROOMLISTBUTTONCREATEROOM", "screen"));
 		Assert.Contains("[TextField] Kowal^1ski\n[Label] podgląd: Kowalski", s[0]);
 		Assert.Contains("[TextField] PL", s[0]);
@@ -87,7 +74,7 @@ public class LobbyTests
 	public void NickPresetsAndFontSetTheNick()
 	{
 		// The empty flag field comes first, so the window's empty field is the second.
-		List<string> s = Screens(Run(StartProgram.NewDataFolder(),
+		List<string> s = StartProgram.Screens(Run(StartProgram.NewDataFolder(),
 			"type * Kowalski", "click + zapisz obecny nick",
 			"click ★ MOJE NICKI  ▼", "type \"\"#2 Nowak", "click DODAJ", "click Nowak", "screen",
 			"click ✦ CZCIONKA", "type \"\"#2 abc1", "screen", "click ✓ UŻYJ TERAZ",

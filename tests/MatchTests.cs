@@ -9,10 +9,7 @@ public class MatchTests
 	[Fact]
 	public void KickingTheBallIntoTheBlueGoalWinsAtTheScoreLimit()
 	{
-		string run = StartProgram.Run(StartProgram.NewDataFolder(), string.Join("\n",
-			"click OK", "key Escape", "click arrowRight", "click arrowRight", "click Rozpocznij Mecz", "key Escape",
-			"frames 190", "frames 50", "hold LeftArrow", "hold LeftControl", "frames 180", "release LeftArrow", "release LeftControl",
-			"frames 300", "screen", "hold LeftArrow", "hold LeftControl", "frames 240", "screen", "quit"), "GamePlay");
+		string run = StartProgram.Run(StartProgram.NewDataFolder(), string.Join("\n", StartProgram.WinTwoNil) + "\nscreen\nquit", "GamePlay");
 		Assert.Contains("WARMUP", run);
 		Assert.Contains("ROZPOCZYNANIE ZA", run);
 		Assert.Contains("JAZDA!", run);

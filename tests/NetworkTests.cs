@@ -10,20 +10,6 @@ using Xunit;
 [Collection("Hosting")]
 public class NetworkTests
 {
-	// The texts printed by the script's `screen` commands, in order; the run must be free of
-	// exceptions and every command must have found its control.
-	static List<string> Screens(string output)
-	{
-		Assert.DoesNotContain("[Exception]", output);
-		Assert.DoesNotContain("[Error]", output);
-		Assert.DoesNotContain("no control", output);
-		Assert.DoesNotContain("no text field", output);
-		string[] parts = output.Replace("\r", "").Split("> screen\n");
-		var screens = new List<string>();
-		for (int i = 1; i < parts.Length; i++) screens.Add(parts[i].Split("\n> ")[0]);
-		return screens;
-	}
-
 	// Runs the host's script, then, once its room is registered, the joiner's; returns both outputs.
 	static (string host, string joiner) HostAndJoin(string[] host, string[] joiner)
 	{
@@ -62,7 +48,7 @@ public class NetworkTests
 		joiner.AddRange(joinRoom);
 		joiner.AddRange(new[] { "frames 600", "screen" });
 		(string hostOutput, string joinerOutput) = HostAndJoin(host.ToArray(), joiner.ToArray());
-		List<string> h = Screens(hostOutput), j = Screens(joinerOutput);
+		List<string> h = StartProgram.Screens(hostOutput), j = StartProgram.Screens(joinerOutput);
 		// The room on the list: name, players of the size, lock; the wrong password's error.
 		Assert.Contains("[Label] Sala testowa\n[Label] 1/10\n[Label] 🔒", j[0]);
 		Assert.Contains("MainMenuJoinRoomInvalidPassword", j[1]);
@@ -98,7 +84,7 @@ public class NetworkTests
 		string[] joiner = { "frames 120", "click \"\"", "click \"\"", "frames 60", "click OK", "hold RightArrow", "frames 700",
 			"release RightArrow", "frames 600", "screen" };
 		(string hostOutput, string joinerOutput) = HostAndJoin(host, joiner);
-		List<string> h = Screens(hostOutput), j = Screens(joinerOutput);
+		List<string> h = StartProgram.Screens(hostOutput), j = StartProgram.Screens(joinerOutput);
 		Assert.Contains("[Label] OBSERWATORZY\n[Label] 0 graczy\n[Label] - brak graczy -\n[Label] NIEBIESCY\n[Label] 1 gracz", h[0]);
 		// Red's distance (the host stands) then Blue's.
 		string ran = @"StatsDistance\n(.*\n)*\[Label\] 0\.00 km\n\[Label\] (0\.0[1-9]|0\.[1-9][0-9]|[1-9]\.[0-9]{2}) km\n";

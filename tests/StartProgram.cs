@@ -1,11 +1,36 @@
 // Runs the start program as a user does: its own process, a data folder and an input script.
 using System;
 using System.Diagnostics;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
+using Xunit;
 
 public static class StartProgram
 {
+	// Hosting alone in GamePlay: the goal limit set to 2, the match started, then running left with
+	// the kick held until Red has scored twice (the countdown's GO shows after the first 190 frames).
+	public static readonly string[] WinTwoNil =
+	{
+		"click OK", "key Escape", "click arrowRight", "click arrowRight", "click Rozpocznij Mecz", "key Escape",
+		"frames 190", "frames 50", "hold LeftArrow", "hold LeftControl", "frames 180", "release LeftArrow", "release LeftControl",
+		"frames 300", "hold LeftArrow", "hold LeftControl", "frames 240", "release LeftArrow", "release LeftControl", "frames 60",
+	};
+
+	// The texts printed by the script's `screen` commands, in order; the run must be free of
+	// exceptions and errors, and every command must have found its control.
+	public static List<string> Screens(string output)
+	{
+		Assert.DoesNotContain("[Exception]", output);
+		Assert.DoesNotContain("[Error]", output);
+		Assert.DoesNotContain("no control", output);
+		Assert.DoesNotContain("no text field", output);
+		string[] parts = output.Replace("\r", "").Split("> screen\n");
+		var screens = new List<string>();
+		for (int i = 1; i < parts.Length; i++) screens.Add(parts[i].Split("\n> ")[0]);
+		return screens;
+	}
+
 	// A fresh data folder for one test.
 	public static string NewDataFolder()
 	{

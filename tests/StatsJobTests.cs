@@ -16,10 +16,7 @@ public class StatsJobTests
 	[Fact]
 	public void OverlaysShowTheMatchAndCopyGoesToTheClipboard()
 	{
-		string run = StartProgram.Run(StartProgram.NewDataFolder(), string.Join("\n",
-			"click OK", "key Escape", "click arrowRight", "click arrowRight", "click Rozpocznij Mecz", "key Escape",
-			"frames 240", "hold LeftArrow", "hold LeftControl", "frames 180", "release LeftArrow", "release LeftControl",
-			"frames 300", "hold LeftArrow", "hold LeftControl", "frames 240", "release LeftArrow", "release LeftControl", "frames 60",
+		string run = StartProgram.Run(StartProgram.NewDataFolder(), string.Join("\n", StartProgram.WinTwoNil) + "\n" + string.Join("\n",
 			"hold R", "frames 3", "screen", "release R", "hold F", "frames 3", "screen", "release F",
 			"hold C", "frames 3", "screen", "release C", "frames 3",
 			"key Escape", "click Statystyki", "click StatsCopyStats", "screen", "quit"), "GamePlay");
@@ -36,10 +33,7 @@ public class StatsJobTests
 	public void PanelViewsAndHistoryWindowAnswerClicks()
 	{
 		string data = StartProgram.NewDataFolder();
-		string run = StartProgram.Run(data, string.Join("\n",
-			"click OK", "key Escape", "click arrowRight", "click arrowRight", "click Rozpocznij Mecz", "key Escape",
-			"frames 240", "hold LeftArrow", "hold LeftControl", "frames 180", "release LeftArrow", "release LeftControl",
-			"frames 300", "hold LeftArrow", "hold LeftControl", "frames 240", "release LeftArrow", "release LeftControl", "frames 60",
+		string run = StartProgram.Run(data, string.Join("\n", StartProgram.WinTwoNil) + "\n" + string.Join("\n",
 			"key Escape", "click Statystyki", "click Pokój", "click 1v1 / Porównanie", "click Balans", "click KARIERA", "click Szyfr",
 			"click RANKING I OSIĄGNIĘCIA", "click Osiągnięcia", "click Turnieje", "click Randomy", "click STAT: POKÓJ",
 			"click HISTORIA", "click Statystyki dnia", "quit"), "GamePlay");

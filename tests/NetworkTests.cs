@@ -11,10 +11,10 @@ using Xunit;
 public class NetworkTests
 {
 	// Runs the host's script, then, once its room is registered, the joiner's; returns both outputs.
-	static (string host, string joiner) HostAndJoin(string[] host, string[] joiner)
+	static (string host, string joiner) HostAndJoin(string[] host, string[] joiner, string hostData = null)
 	{
 		string tmp = StartProgram.NewDataFolder();
-		Task<string> hosting = StartProgram.Start(StartProgram.NewDataFolder(), string.Join("\n", host) + "\n", null, tmp);
+		Task<string> hosting = StartProgram.Start(hostData ?? StartProgram.NewDataFolder(), string.Join("\n", host) + "\n", null, tmp);
 		string list = Path.Combine(tmp, "legacy-masterserver");
 		for (int i = 0; i < 300 && !(Directory.Exists(list) && Directory.GetFiles(list, "*.host").Length > 0); i++) Thread.Sleep(100);
 		string joined = StartProgram.Start(StartProgram.NewDataFolder(), string.Join("\n", joiner) + "\n", null, tmp).Result;
@@ -91,5 +91,28 @@ public class NetworkTests
 		Assert.Matches(ran, h[1]);
 		Assert.Contains("[Label] MAINMENUROOMLISTHEADERROOMNAME", h[2]);
 		Assert.Contains("The room has been closed.", j[0]);
+	}
+
+	// The host moves the joiner to Blue and wins 2:0 by kicking the ball into the blue goal. The
+	// joiner sees the ball's speed from the server's state, the goals and the winner; the host's
+	// career holds the match, and a second start with the same data folder shows it again.
+	[Fact]
+	public void AMatchPlayedToTheEndIsSavedAndShownAgain()
+	{
+		string data = StartProgram.NewDataFolder();
+		string[] career = { "key Escape", "click Statystyki", "click Pokój", "click KARIERA", "screen" };
+		var host = new List<string>(createRoom) { "frames 600", "key Escape", "drag 631 610 1048 420" };
+		host.AddRange(StartProgram.WinTwoNil[2..]);
+		host.AddRange(career);
+		var joiner = new List<string>(joinRoom) { "frames 60", "click OK" };
+		for (int i = 0; i < 80; i++) joiner.Add("frames 20");
+		(string hostOutput, string joinerOutput) = HostAndJoin(host.ToArray(), joiner.ToArray(), data);
+		string played = StartProgram.Screens(hostOutput)[0];
+		string again = StartProgram.Screens(StartProgram.Run(data, string.Join("\n", career) + "\n", "GamePlay"))[0];
+		foreach (string s in new[] { played, again })
+			Assert.Matches(@"KARIERA \(All-Time\)   Mecze: 1(.*\n)*.*Gospodarz\n\[Label\] 1\n\[Label\] 1-0-0\n", s);
+		Assert.Matches(@"\[Label\] [1-9][0-9]* km/h\n", joinerOutput);
+		Assert.Contains("[Label] RED GOAL!", joinerOutput);
+		Assert.Contains("[Label] RED WON", joinerOutput);
 	}
 }

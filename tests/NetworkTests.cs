@@ -95,7 +95,8 @@ public class NetworkTests
 
 	// The host moves the joiner to Blue and wins 2:0 by kicking the ball into the blue goal. The
 	// joiner sees the ball's speed from the server's state, the goals and the winner; the host's
-	// career holds the match, and a second start with the same data folder shows it again.
+	// session exports to TXT and CSV, its career holds the match, and a second start with the same
+	// data folder shows it again, until the career is reset there.
 	[Fact]
 	public void AMatchPlayedToTheEndIsSavedAndShownAgain()
 	{
@@ -103,14 +104,19 @@ public class NetworkTests
 		string[] career = { "key Escape", "click Statystyki", "click Pokój", "click KARIERA", "screen" };
 		var host = new List<string>(createRoom) { "frames 600", "key Escape", "drag 631 610 1048 420" };
 		host.AddRange(StartProgram.WinTwoNil[2..]);
-		host.AddRange(career);
+		host.AddRange(career[..3]);
+		host.AddRange(new[] { "click TXT", "click CSV", "click KARIERA", "screen" });
 		var joiner = new List<string>(joinRoom) { "frames 60", "click OK" };
 		for (int i = 0; i < 80; i++) joiner.Add("frames 20");
 		(string hostOutput, string joinerOutput) = HostAndJoin(host.ToArray(), joiner.ToArray(), data);
 		string played = StartProgram.Screens(hostOutput)[0];
-		string again = StartProgram.Screens(StartProgram.Run(data, string.Join("\n", career) + "\n", "GamePlay"))[0];
-		foreach (string s in new[] { played, again })
+		List<string> again = StartProgram.Screens(StartProgram.Run(data, string.Join("\n", career) + "\nclick Wyczyść Karierę\nclick Potwierdź reset!\nscreen\n", "GamePlay"));
+		foreach (string s in new[] { played, again[0] })
 			Assert.Matches(@"KARIERA \(All-Time\)   Mecze: 1(.*\n)*.*Gospodarz\n\[Label\] 1\n\[Label\] 1-0-0\n", s);
+		Assert.Contains("KARIERA (All-Time)   Mecze: 0", again[1]);
+		string stats = Directory.GetDirectories(data)[0];
+		Assert.Contains("Gospodarz", File.ReadAllText(Directory.GetFiles(stats, "Raport_Sesji_*.txt")[0]));
+		Assert.Matches("\n2;Player[0-9]+;;1;0;0;1;", File.ReadAllText(Directory.GetFiles(stats, "Raport_Sesji_*.csv")[0]));
 		Assert.Matches(@"\[Label\] [1-9][0-9]* km/h\n", joinerOutput);
 		Assert.Contains("[Label] RED GOAL!", joinerOutput);
 		Assert.Contains("[Label] RED WON", joinerOutput);

@@ -94,7 +94,8 @@ public class NetworkTests
 	}
 
 	// The host moves the joiner to Blue and wins 2:0 by kicking the ball into the blue goal. The
-	// joiner sees the ball's speed from the server's state, the goals and the winner; the host's
+	// joiner sees the ball's speed from the server's state and, holding R, the host's match stats
+	// (score, end, best player) from the sync RPCs; the host's
 	// session exports to TXT and CSV, its career holds the match, and a second start with the same
 	// data folder shows it again, until the career is reset there.
 	[Fact]
@@ -107,7 +108,7 @@ public class NetworkTests
 		host.AddRange(career[..3]);
 		host.AddRange(new[] { "click TXT", "click CSV", "click KARIERA", "screen" });
 		var joiner = new List<string>(joinRoom) { "frames 60", "click OK" };
-		for (int i = 0; i < 80; i++) joiner.Add("frames 20");
+		for (int i = 0; i < 80; i++) joiner.Add(i == 50 ? "hold R" : "frames 20");
 		(string hostOutput, string joinerOutput) = HostAndJoin(host.ToArray(), joiner.ToArray(), data);
 		string played = StartProgram.Screens(hostOutput)[0];
 		List<string> again = StartProgram.Screens(StartProgram.Run(data, string.Join("\n", career) + "\nclick Wyczyść Karierę\nclick Potwierdź reset!\nscreen\n", "GamePlay"));
@@ -118,7 +119,7 @@ public class NetworkTests
 		Assert.Contains("Gospodarz", File.ReadAllText(Directory.GetFiles(stats, "Raport_Sesji_*.txt")[0]));
 		Assert.Matches("\n2;Player[0-9]+;;1;0;0;1;", File.ReadAllText(Directory.GetFiles(stats, "Raport_Sesji_*.csv")[0]));
 		Assert.Matches(@"\[Label\] [1-9][0-9]* km/h\n", joinerOutput);
-		Assert.Contains("[Label] RED GOAL!", joinerOutput);
-		Assert.Contains("[Label] RED WON", joinerOutput);
+		Assert.Contains("[Label] 2\n[Label] :\n[Label] 0\n[Label] StatsGameEnded", joinerOutput);
+		Assert.Matches(@"StatsGameEnded(.*\n)*\[Label\] 1\. Gospodarz\n", joinerOutput);
 	}
 }

@@ -72,16 +72,17 @@ public class NetworkTests
 		Assert.Contains("[Label] OBSERWATORZY\n[Label] 0 graczy", h[1]);
 	}
 
-	// The host drags the joiner's row (first spectator) onto the Blue list and starts the match; the
-	// joiner runs right: its distance on the host's R overlay. The host leaves: back in
+	// The host opens cup signups (the joiner's F7 window shows them), drags the joiner's row (first
+	// spectator) onto the Blue list and starts the match; the joiner runs right: its distance on the
+	// host's R overlay. The host leaves: back in
 	// the lobby, its room is gone, and the joiner sees the room closed.
 	[Fact]
 	public void TeamChangeInputAndHostLeaving()
 	{
 		string[] host = { "click + MAINMENUROOMLISTBUTTONCREATEROOM", "click BUTTONCREATE ▶", "frames 60", "click OK",
-			"frames 300", "key Escape", "drag 631 610 1048 420", "screen", "click Rozpocznij Mecz", "key Escape",
+			"key Return", "type message !cup 1v", "key Return", "frames 300", "key Escape", "drag 631 610 1048 420", "screen", "click Rozpocznij Mecz", "key Escape",
 			"frames 600", "hold R", "frames 2", "screen", "release R", "frames 300", "key Escape", "click Wyjdź", "click Wyjdź", "frames 60", "screen" };
-		string[] joiner = { "frames 120", "click \"\"", "click \"\"", "frames 60", "click OK", "hold RightArrow", "frames 700",
+		string[] joiner = { "frames 120", "click \"\"", "click \"\"", "frames 60", "click OK", "key F7", "screen", "key F7", "hold RightArrow", "frames 700",
 			"release RightArrow", "frames 600", "screen" };
 		(string hostOutput, string joinerOutput) = HostAndJoin(host, joiner);
 		List<string> h = StartProgram.Screens(hostOutput), j = StartProgram.Screens(joinerOutput);
@@ -90,7 +91,8 @@ public class NetworkTests
 		string ran = @"StatsDistance\n(.*\n)*\[Label\] 0\.00 km\n\[Label\] (0\.0[1-9]|0\.[1-9][0-9]|[1-9]\.[0-9]{2}) km\n";
 		Assert.Matches(ran, h[1]);
 		Assert.Contains("[Label] MAINMENUROOMLISTHEADERROOMNAME", h[2]);
-		Assert.Contains("The room has been closed.", j[0]);
+		Assert.Contains("[Button] Turniej 1v1 [Zapisy]", j[0]);
+		Assert.Contains("The room has been closed.", j[1]);
 	}
 
 	// The host moves the joiner to Blue and wins 2:0 by kicking the ball into the blue goal. The

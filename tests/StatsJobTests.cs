@@ -182,6 +182,36 @@ public class StatsJobTests
 		Assert.Equal(10, (int)row.GetType().GetField("points").GetValue(row));
 	}
 
+	// A four-team cup: a drawn semi-final counts nothing, the next result decides it; the losers play for third
+	// place, then the winners meet in the final; the history keeps the podium. Red wins each match.
+	[Fact]
+	public void FourTeamCupPlaysSemiFinalsFinalAndThirdPlace()
+	{
+		GameManager gm;
+		StatsManager sm = Room(out gm);
+		Say(sm, 0, "!cup 1v");
+		for (int i = 0; i < 4; i++) { Say(sm, i, "!join"); Frames(60); }
+		Say(sm, 0, "!cup start");
+		object map = Activator.CreateInstance(typeof(Dictionary<,>).MakeGenericType(typeof(string), typeof(StatsManager).GetNestedType("MatchPlayerAgg", BindingFlags.NonPublic)));
+		var winners = new List<string>();
+		var losers = new List<string>();
+		for (int played = 0; played < 4; played++)
+		{
+			Frames(300);
+			winners.Add(gm.players.Take(4).Single(p => p.team == Team.Red).nick);
+			losers.Add(gm.players.Take(4).Single(p => p.team == Team.Blue).nick);
+			if (played == 0) Call(sm, "OnMatchFinishedTyperAndTourney", 1, 1, "", "", map);
+			Call(sm, "OnMatchFinishedTyperAndTourney", 2, 0, "", "", map);
+		}
+		Assert.Contains("Remis (1:1)! Wymagana dogrywka", Chat());
+		Assert.Equal(new[] { losers[0], losers[1] }.OrderBy(n => n), new[] { winners[2], losers[2] }.OrderBy(n => n));
+		Assert.Equal(new[] { winners[0], winners[1] }.OrderBy(n => n), new[] { winners[3], losers[3] }.OrderBy(n => n));
+		Assert.Contains("3. miejsce: " + winners[2], Chat());
+		Assert.Contains("MISTRZEM TURNIEJU ZOSTAJE: " + winners[3], Chat());
+		var entry = Field<List<StatsManager.TourneyHistoryEntry>>(sm, "tourneyHistory").Last();
+		Assert.Equal(new[] { winners[3], losers[3], winners[2] }, new[] { 4, 3, 2 }.Select(r => entry.placements.Single(p => p.result == r).nick));
+	}
+
 	// RANDOMY: the host's "!rnd 1v" draws two present players onto Red and Blue; "!rnd stop" ends it.
 	[Fact]
 	public void RandomTeamsRollSeatAndEnd()

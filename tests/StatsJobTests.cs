@@ -212,6 +212,31 @@ public class StatsJobTests
 		Assert.Equal(new[] { winners[3], losers[3], winners[2] }, new[] { 4, 3, 2 }.Select(r => entry.placements.Single(p => p.result == r).nick));
 	}
 
+	// "!ready" from every team player starts the match; "!ff" needs the whole team, then the other
+	// side wins by a goal (no goal limit is set).
+	[Fact]
+	public void ReadyStartsTheMatchAndAWholeTeamsForfeitEndsIt()
+	{
+		GameManager gm;
+		StatsManager sm = Room(out gm);
+		Team[] teams = { Team.Red, Team.Blue, Team.Blue };
+		for (int i = 1; i <= 3; i++) Call(sm, "MovePlayerToTeamServer", i, teams[i - 1]);
+		Frames(10);
+		Say(sm, 1, "!ready");
+		Assert.Contains("Ala gotowy (1/3) — reszta wpisuje !ready", Chat());
+		Say(sm, 2, "!ready");
+		Say(sm, 3, "!ready");
+		Assert.Contains("Wszyscy gotowi! Startujemy mecz!", Chat());
+		Frames(400);
+		Assert.Equal(GameStatus.Play, gm.gameStatus);
+		Say(sm, 2, "!ff");
+		Assert.Contains("BLUE chce poddać mecz (1/2)", Chat());
+		Assert.Equal(0, gm.scoreRed);
+		Say(sm, 3, "!ff");
+		Assert.Contains("Drużyna BLUE poddała mecz! Zwycięstwo: RED (1:0).", Chat());
+		Assert.True(gm.isAfterGame);
+	}
+
 	// RANDOMY: the host's "!rnd 1v" draws two present players onto Red and Blue; "!rnd stop" ends it.
 	[Fact]
 	public void RandomTeamsRollSeatAndEnd()

@@ -57,7 +57,7 @@ public static class Program
 				for (int i = 0; i < n && !Engine.QuitRequested; i++) Step();
 				return true;
 			case "click":
-				GuiScreen.Click(rest);
+				GuiScreen.Click(rest.Replace("\\n", "\n"));
 				break;
 			case "type":
 				string[] t = rest.Split(' ', 2);

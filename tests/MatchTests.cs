@@ -1,4 +1,5 @@
 // The match in GamePlay, played as a user does through the start program.
+using System.Collections.Generic;
 using Xunit;
 
 public class MatchTests
@@ -51,6 +52,30 @@ public class MatchTests
 		Assert.Contains("[Label] Piłka:\n[Label] Ball 03", after);
 		Assert.Contains("WARMUP", after);
 		Assert.DoesNotContain("[Exception]", run);
+	}
+
+	// Hosting a room alone: "Zamień drużyny" moves the host from Red to Blue; the menu's windows:
+	// help (FAQ), jokes, the World Cup draw, the match-settings randomizer (limits), anti-lag (a
+	// slider) and the name banner style (kept in PlayerPrefs).
+	[Fact]
+	public void SwapTeamsAndTheMenuWindows()
+	{
+		string data = StartProgram.NewDataFolder();
+		List<string> s = StartProgram.Screens(StartProgram.Run(data, string.Join("\n",
+			"click + MAINMENUROOMLISTBUTTONCREATEROOM", "click BUTTONCREATE ▶", "frames 60", "click OK", "key Escape",
+			"click Zamień\\ndrużyny", "screen", "click Pomoc", "click FAQ", "screen", "click ✕ ZAMKNIJ",
+			"click HG Jokes", "click 🤣 Losuj następny żart!", "screen", "click ✕", "click World Cup", "click Europa", "click LOSUJ z Europa", "click ✕",
+			"click Losowanie Meczu", "click 🎲 Losuj Czas Trwania", "click 🎯 Losuj Max Goli", "click ✕", "click AntiLag", "type 5 3", "screen",
+			"click ✕ ZAMKNIJ", "click Wzór banerów nicków", "click WYBIERZ#3", "screen", "quit")));
+		Assert.Contains("[Label] CZERWONI\n[Label] 0 graczy", s[0]);
+		Assert.Contains("[Label] NIEBIESCY\n[Label] 1 gracz", s[0]);
+		Assert.Contains("■ NAJCZĘŚCIEJ ZADAWANE PYTANIA", s[1]);
+		Assert.DoesNotContain("Kliknij poniżej, aby wylosować żart!", s[2]);
+		Assert.Matches(@"Wylosowałeś \(Europa\): ""[^""]+""", s[3]);
+		Assert.Matches(@"Limit goli:\n\[Label\] [0-9]+\n(.*\n){2}\[Label\] Limit czasu:\n\[Label\] [0-9]+\n", s[3]);
+		Assert.Contains("Interpolation Reset Distance: 3.00", s[3]);
+		Assert.Contains("[Label] 04  Belki świetlne\n  [Button] WYBRANY", s[4]);
+		Assert.Contains("playerNameBannerStyle\t3", System.IO.File.ReadAllText(System.IO.Path.Combine(data, "PlayerPrefs.txt")));
 	}
 
 	// Volleyball: the serve drops the ball onto the net; running at it kicks it (touch counted) into

@@ -97,7 +97,8 @@ public class NetworkTests
 
 	// The host moves the joiner to Blue and wins 2:0 by kicking the ball into the blue goal. The
 	// joiner sees the ball's speed from the server's state and, holding R, the host's match stats
-	// (score, end, best player) from the sync RPCs; the host's
+	// (score, end, best player) from the sync RPCs; "Przegrani schodzą" sends the joiner to the
+	// spectators; the host's
 	// session exports to TXT and CSV, its career holds the match, and a second start with the same
 	// data folder shows it again, until the career is reset there.
 	[Fact]
@@ -106,7 +107,8 @@ public class NetworkTests
 		string data = StartProgram.NewDataFolder();
 		string[] career = { "key Escape", "click Statystyki", "click Pokój", "click KARIERA", "screen" };
 		var host = new List<string>(createRoom) { "frames 600", "key Escape", "drag 631 610 1048 420" };
-		host.AddRange(StartProgram.WinTwoNil[2..]);
+		host.AddRange(StartProgram.WinTwoNil[2..^3]);
+		host.AddRange(new[] { "key Escape", "click Przegrani\\nschodzą", "key Escape", "release LeftArrow", "release LeftControl", "frames 30" });
 		host.AddRange(career[..3]);
 		host.AddRange(new[] { "click TXT", "click CSV", "click KARIERA", "screen" });
 		var joiner = new List<string>(joinRoom) { "frames 60", "click OK" };
@@ -117,6 +119,7 @@ public class NetworkTests
 		foreach (string s in new[] { played, again[0] })
 			Assert.Matches(@"KARIERA \(All-Time\)   Mecze: 1(.*\n)*.*Gospodarz\n\[Label\] 1\n\[Label\] 1-0-0\n", s);
 		Assert.Contains("KARIERA (All-Time)   Mecze: 0", again[1]);
+		Assert.Contains("Przeniesiono 1 graczy z przegranej drużyny niebieskiej do obserwatorów.", hostOutput);
 		string stats = Directory.GetDirectories(data)[0];
 		Assert.Contains("Gospodarz", File.ReadAllText(Directory.GetFiles(stats, "Raport_Sesji_*.txt")[0]));
 		Assert.Matches("\n2;Player[0-9]+;;1;0;0;1;", File.ReadAllText(Directory.GetFiles(stats, "Raport_Sesji_*.csv")[0]));

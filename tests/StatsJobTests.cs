@@ -237,6 +237,37 @@ public class StatsJobTests
 		Assert.True(gm.isAfterGame);
 	}
 
+	// Volleyball, hosting alone on Red: touches of one team count half a second apart; a fourth in
+	// a row gives the point to the other team.
+	[Fact]
+	public void AFourthTouchInARowOnTheVolleyballCourtScoresForTheOtherTeam()
+	{
+		Engine.DataFolder = StartProgram.NewDataFolder();
+		if (!registered) Scenes.Register();
+		registered = true;
+		Engine.LoadScene("GamePlay");
+		Frames(3);
+		GameManager gm = GameManager.instance;
+		foreach (string caption in new[] { "OK", "Escape", "...", "\"\"#10", "Zastosuj", "Rozpocznij Mecz", "Escape" })
+		{
+			if (caption == "Escape") Engine.KeyDown(KeyCode.Escape);
+			else GuiScreen.Click(caption);
+			Frames(2);
+		}
+		Frames(250);
+		for (int touch = 0; touch < 3; touch++)
+		{
+			StatsManager.instance.AddBallTouchPlayerIndex(0);
+			StatsManager.instance.AddBallTouchPlayerIndex(0);
+			Frames(40);
+		}
+		Assert.Equal(3, gm.volleyballTouchRedCounter);
+		Assert.Equal(0, gm.scoreBlue);
+		StatsManager.instance.AddBallTouchPlayerIndex(0);
+		Frames(10);
+		Assert.Equal(1, gm.scoreBlue);
+	}
+
 	// RANDOMY: the host's "!rnd 1v" draws two present players onto Red and Blue; "!rnd stop" ends it.
 	[Fact]
 	public void RandomTeamsRollSeatAndEnd()

@@ -12,15 +12,10 @@ public class PreviewTests
     const string Png = "iVBORw0KGgoAAAANSUhEUgAAAAMAAAACCAYAAACddGYaAAAAEUlEQVR42mP4z8DwH4YZkDkAm34L9Q9fJiIAAAAASUVORK5CYII=";
     // The shirt shades Start gives every model (from white).
     const string WhiteLow = "RGBA(0.667, 0.667, 0.667, 1.000)";
-    static bool registered;
 
     static PreviewManager LoadPreview()
     {
-        Engine.DataFolder = StartProgram.NewDataFolder();
-        if (!registered) Scenes.Register();
-        registered = true;
-        Engine.LoadScene("Preview");
-        Frames(3);
+        StartProgram.LoadScene("Preview");
         return GameObject.Find("PreviewManager").GetComponent<PreviewManager>();
     }
 

@@ -31,6 +31,18 @@ public static class StartProgram
 		return screens;
 	}
 
+	// In this process: a fresh data folder, then the scene loaded by the start program's builders
+	// and its first three frames.
+	public static void LoadScene(string name)
+	{
+		UnityEngine.Engine.DataFolder = NewDataFolder();
+		if (!registered) Scenes.Register();
+		registered = true;
+		UnityEngine.Engine.LoadScene(name);
+		for (int i = 0; i < 3; i++) UnityEngine.Engine.Frame();
+	}
+	static bool registered;
+
 	// A fresh data folder for one test.
 	public static string NewDataFolder()
 	{

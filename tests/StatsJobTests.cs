@@ -106,11 +106,7 @@ public class StatsJobTests
 	// The host receives joined players' lines (slots 1-3) in the GamePlay scene built here.
 	static StatsManager Room(out GameManager gm)
 	{
-		Engine.DataFolder = StartProgram.NewDataFolder();
-		if (!registered) Scenes.Register();
-		registered = true;
-		Engine.LoadScene("GamePlay");
-		for (int i = 0; i < 3; i++) Engine.Frame();
+		StartProgram.LoadScene("GamePlay");
 		gm = GameManager.instance;
 		string[] nicks = { "Host", "Ala", "Ola", "Ela" };
 		for (int i = 0; i < nicks.Length; i++)
@@ -121,7 +117,6 @@ public class StatsJobTests
 		}
 		return StatsManager.instance;
 	}
-	static bool registered;
 
 	static void Say(StatsManager sm, int slot, string line)
 	{
@@ -242,11 +237,7 @@ public class StatsJobTests
 	[Fact]
 	public void AFourthTouchInARowOnTheVolleyballCourtScoresForTheOtherTeam()
 	{
-		Engine.DataFolder = StartProgram.NewDataFolder();
-		if (!registered) Scenes.Register();
-		registered = true;
-		Engine.LoadScene("GamePlay");
-		Frames(3);
+		StartProgram.LoadScene("GamePlay");
 		GameManager gm = GameManager.instance;
 		foreach (string caption in new[] { "OK", "Escape", "...", "\"\"#10", "Zastosuj", "Rozpocznij Mecz", "Escape" })
 		{

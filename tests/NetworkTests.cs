@@ -29,20 +29,21 @@ public class NetworkTests
 
 	static readonly string[] joinRoom = { "frames 120", "click \"\"", "click \"\"", "type passwordField tajne", "click BUTTONOK ▶" };
 
-	// Host a room; join it (wrong password, then right); chat both ways; the joiner leaves, rejoins,
-	// is kicked, rejoins and is banned. The players' lists, chats and messages on both sides.
+	// Host a room; join it (wrong password, then right); chat both ways; the host gives the joiner
+	// admin rights, whose Random reaches the server; the joiner leaves, rejoins, is kicked, rejoins
+	// and is banned. The players' lists, chats and messages on both sides.
 	[Fact]
 	public void HostJoinChatLeaveKickAndBan()
 	{
 		var host = new List<string>(createRoom)
 		{
-			"frames 300", "key Escape", "screen", "key Escape", "key Return", "type message witaj gosciu", "key Return",
+			"frames 300", "key Escape", "screen", "click ⚙", "click Nadaj uprawnienia Admina", "key Escape", "key Return", "type message witaj gosciu", "key Return",
 			"frames 300", "key Escape", "click ⚙", "click Wyrzuć (Kick)",
 			"frames 300", "click ⚙", "click Zbanuj (Ban)", "frames 60", "screen",
 		};
 		var joiner = new List<string> { "type * Gosc", "frames 120", "screen", "click \"\"", "click \"\"", "type passwordField zle", "click BUTTONOK ▶", "frames 60", "screen", "click OK" };
 		joiner.AddRange(joinRoom[3..]);
-		joiner.AddRange(new[] { "frames 60", "click OK", "key Return", "type message czesc hoscie", "key Return", "frames 300", "key Escape", "screen", "click Wyjdź", "click Wyjdź", "frames 60", "screen" });
+		joiner.AddRange(new[] { "frames 60", "click OK", "key Return", "type message czesc hoscie", "key Return", "frames 300", "key Escape", "screen", "click Random", "frames 30", "click Wyjdź", "click Wyjdź", "frames 60", "screen" });
 		joiner.AddRange(joinRoom);
 		joiner.AddRange(new[] { "frames 600", "screen", "click ✕  OK  -  WRÓĆ DO MENU" });
 		joiner.AddRange(joinRoom);
@@ -63,6 +64,9 @@ public class NetworkTests
 		Assert.Contains("Gospodarz<color=#FFFFFF>: </color>witaj gosciu", j[2]);
 		Assert.Contains("[Label] Stadion:\n[Label] Classic", j[2]);
 		Assert.Contains("[Label] Czas gry: 00:0", j[2]);
+		// The host made the joiner an admin; the joiner's Random put it on a team through the server.
+		Assert.Contains("Gosc<color=#FFFF00> is now an admin</color>", j[2]);
+		Assert.Contains("Gosc<color=#FFFFFF> LabelWasMovedTo </color>", h[1]);
 		// Leaving is back in the lobby; kick and ban messages; the host's chat and freed slot.
 		Assert.Contains("[Label] MAINMENUROOMLISTHEADERROOMNAME", j[3]);
 		Assert.Contains("You were kicked.", j[4]);

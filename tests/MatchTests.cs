@@ -1,5 +1,6 @@
 // The match in GamePlay, played as a user does through the start program.
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using Xunit;
 
 public class MatchTests
@@ -54,26 +55,31 @@ public class MatchTests
 		Assert.DoesNotContain("[Exception]", run);
 	}
 
-	// Hosting a room alone: "Zamień drużyny" moves the host from Red to Blue; the menu's windows:
-	// help (FAQ), jokes, the World Cup draw, the match-settings randomizer (limits), anti-lag (a
-	// slider) and the name banner style (kept in PlayerPrefs).
+	// Hosting a room alone: "Zamień drużyny" moves the host from Red to Blue, auto-admin goes on;
+	// the menu's windows: help (FAQ), the World Cup draw, the match-settings randomizer
+	// (limits), anti-lag (a slider), the stadium and ball randomizer and the name banner style
+	// (kept in PlayerPrefs).
 	[Fact]
 	public void SwapTeamsAndTheMenuWindows()
 	{
 		string data = StartProgram.NewDataFolder();
 		List<string> s = StartProgram.Screens(StartProgram.Run(data, string.Join("\n",
 			"click + MAINMENUROOMLISTBUTTONCREATEROOM", "click BUTTONCREATE ▶", "frames 60", "click OK", "key Escape",
-			"click Zamień\\ndrużyny", "screen", "click Pomoc", "click FAQ", "screen", "click ✕ ZAMKNIJ",
-			"click HG Jokes", "click 🤣 Losuj następny żart!", "screen", "click ✕", "click World Cup", "click Europa", "click LOSUJ z Europa", "click ✕",
+			"click Zamień\\ndrużyny", "click Auto-Admin   OFF", "screen", "click Pomoc", "click FAQ", "screen", "click ✕ ZAMKNIJ",
+			"click World Cup", "click Europa", "click LOSUJ z Europa", "click ✕",
 			"click Losowanie Meczu", "click 🎲 Losuj Czas Trwania", "click 🎯 Losuj Max Goli", "click ✕", "click AntiLag", "type 5 3", "screen",
-			"click ✕ ZAMKNIJ", "click Wzór banerów nicków", "click WYBIERZ#3", "screen", "quit")));
+			"click ✕ ZAMKNIJ", "click Losuj", "click 🎯 Losuj boisko", "click ⚽ Losuj piłkę", "screen", "click ✕",
+			"click Wzór banerów nicków", "click WYBIERZ#3", "screen", "quit")));
 		Assert.Contains("[Label] CZERWONI\n[Label] 0 graczy", s[0]);
 		Assert.Contains("[Label] NIEBIESCY\n[Label] 1 gracz", s[0]);
+		Assert.Contains("Auto-Admin: </color><color=#00FF00>ON", s[0]);
 		Assert.Contains("■ NAJCZĘŚCIEJ ZADAWANE PYTANIA", s[1]);
-		Assert.DoesNotContain("Kliknij poniżej, aby wylosować żart!", s[2]);
-		Assert.Matches(@"Wylosowałeś \(Europa\): ""[^""]+""", s[3]);
-		Assert.Matches(@"Limit goli:\n\[Label\] [0-9]+\n(.*\n){2}\[Label\] Limit czasu:\n\[Label\] [0-9]+\n", s[3]);
-		Assert.Contains("Interpolation Reset Distance: 3.00", s[3]);
+		Assert.Matches(@"Wylosowałeś \(Europa\): ""[^""]+""", s[2]);
+		Assert.Matches(@"Limit goli:\n\[Label\] [0-9]+\n(.*\n){2}\[Label\] Limit czasu:\n\[Label\] [0-9]+\n", s[2]);
+		Assert.Contains("Interpolation Reset Distance: 3.00", s[2]);
+		Match drawn = Regex.Match(s[3], "Boisko: (.+)  Piłka: (.+)\n");
+		Assert.Contains("[Label] Stadion:\n[Label] " + drawn.Groups[1].Value + "\n", s[3]);
+		Assert.Contains("[Label] Piłka:\n[Label] " + drawn.Groups[2].Value + "\n", s[3]);
 		Assert.Contains("[Label] 04  Belki świetlne\n  [Button] WYBRANY", s[4]);
 		Assert.Contains("playerNameBannerStyle\t3", System.IO.File.ReadAllText(System.IO.Path.Combine(data, "PlayerPrefs.txt")));
 	}

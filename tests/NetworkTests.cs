@@ -102,9 +102,9 @@ public class NetworkTests
 	// The host moves the joiner to Blue and wins 2:0 by kicking the ball into the blue goal. The
 	// joiner sees the ball's speed from the server's state and, holding R, the host's match stats
 	// (score, end, best player) from the sync RPCs; "Przegrani schodzą" sends the joiner to the
-	// spectators; the host's
-	// session exports to TXT and CSV, its career holds the match, and a second start with the same
-	// data folder shows it again, until the career is reset there.
+	// spectators; the host's session exports to TXT and CSV, compares the two players and shows the
+	// host's card (its rival); its career holds the match, and a second start with the same data
+	// folder shows it again, until the career is reset there.
 	[Fact]
 	public void AMatchPlayedToTheEndIsSavedAndShownAgain()
 	{
@@ -114,15 +114,18 @@ public class NetworkTests
 		host.AddRange(StartProgram.WinTwoNil[2..^3]);
 		host.AddRange(new[] { "key Escape", "click Przegrani\\nschodzą", "key Escape", "release LeftArrow", "release LeftControl", "frames 30" });
 		host.AddRange(career[..3]);
-		host.AddRange(new[] { "click TXT", "click CSV", "click KARIERA", "screen" });
+		host.AddRange(new[] { "click TXT", "click CSV", "click 1v1 / Porównanie", "screen", "click Tabela sesji", "click ● Gospodarz", "screen", "click KARIERA", "screen" });
 		var joiner = new List<string>(joinRoom) { "frames 60", "click OK" };
 		for (int i = 0; i < 80; i++) joiner.Add(i == 50 ? "hold R" : "frames 20");
 		(string hostOutput, string joinerOutput) = HostAndJoin(host.ToArray(), joiner.ToArray(), data);
-		string played = StartProgram.Screens(hostOutput)[0];
+		List<string> h = StartProgram.Screens(hostOutput);
+		string played = h[2];
 		List<string> again = StartProgram.Screens(StartProgram.Run(data, string.Join("\n", career) + "\nclick Wyczyść Karierę\nclick Potwierdź reset!\nscreen\n", "GamePlay"));
 		foreach (string s in new[] { played, again[0] })
 			Assert.Matches(@"KARIERA \(All-Time\)   Mecze: 1(.*\n)*.*Gospodarz\n\[Label\] 1\n\[Label\] 1-0-0\n", s);
 		Assert.Contains("KARIERA (All-Time)   Mecze: 0", again[1]);
+		Assert.Matches("Wynik kategorii:  Gospodarz  [0-9]+ : 0  Player[0-9]+\n", h[0]);
+		Assert.Matches("Ulubiony rywal: Player[0-9]+ — 1W w 1M\n", h[1]);
 		Assert.Contains("Przeniesiono 1 graczy z przegranej drużyny niebieskiej do obserwatorów.", hostOutput);
 		string stats = Directory.GetDirectories(data)[0];
 		Assert.Contains("Gospodarz", File.ReadAllText(Directory.GetFiles(stats, "Raport_Sesji_*.txt")[0]));

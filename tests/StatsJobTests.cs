@@ -232,6 +232,33 @@ public class StatsJobTests
 		Assert.True(gm.isAfterGame);
 	}
 
+	// "!pod" in warm-up passes the ball toward the host on the pitch; in play "!p" is refused outside
+	// a cup or random teams; "!afkcheck" moves team players idle for 30 s to the spectators.
+	[Fact]
+	public void PassPauseVoteAndAfkCheck()
+	{
+		GameManager gm;
+		StatsManager sm = Room(out gm);
+		Team[] teams = { Team.Red, Team.Red, Team.Blue };
+		for (int i = 0; i < 3; i++) Call(sm, "MovePlayerToTeamServer", i, teams[i]);
+		Frames(10);
+		Say(sm, 2, "!pod");
+		Vector3 toHost = gm.players[0].@object.transform.position - gm.ballObject.transform.position;
+		Assert.True(Vector3.Dot(gm.ballObject.GetComponent<Rigidbody>().velocity, toHost) > 0);
+		Frames(100);
+		for (int i = 0; i < 3; i++) Say(sm, i, "!ready");
+		Frames(400);
+		gm.isAtCenter = false; // as the first touch after the kick-off leaves it
+		Say(sm, 0, "!p");
+		Assert.Contains("Głosowanie o pauzę działa tylko w meczu turnieju albo randomów.", Chat());
+		Say(sm, 1, "!afkcheck");
+		Assert.Contains("Wszyscy grający są aktywni!", Chat());
+		Frames(31 * 60);
+		Say(sm, 2, "!afkcheck");
+		Assert.Contains("Przeniesiono na Spec za bezczynność: ", Chat());
+		Assert.Equal(Team.Spec, gm.players[2].team);
+	}
+
 	// Volleyball, hosting alone on Red: touches of one team count half a second apart; a fourth in
 	// a row gives the point to the other team.
 	[Fact]

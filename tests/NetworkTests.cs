@@ -2,6 +2,7 @@
 // sharing a master server list (their own TMPDIR); frames keep to real time while networked.
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
@@ -103,8 +104,9 @@ public class NetworkTests
 	// joiner sees the ball's speed from the server's state and, holding R, the host's match stats
 	// (score, end, best player) from the sync RPCs; "Przegrani schodzą" sends the joiner to the
 	// spectators; the host's session exports to TXT and CSV, compares the two players and shows the
-	// host's card (its rival); its career holds the match, and a second start with the same data
-	// folder shows it again, until the career is reset there.
+	// host's card (its rival); its career and history hold the match, and later starts with the
+	// same data folder show them again (the match's table from the history), until the career is
+	// reset.
 	[Fact]
 	public void AMatchPlayedToTheEndIsSavedAndShownAgain()
 	{
@@ -114,12 +116,15 @@ public class NetworkTests
 		host.AddRange(StartProgram.WinTwoNil[2..^3]);
 		host.AddRange(new[] { "key Escape", "click Przegrani\\nschodzą", "key Escape", "release LeftArrow", "release LeftControl", "frames 30" });
 		host.AddRange(career[..3]);
-		host.AddRange(new[] { "click TXT", "click CSV", "click 1v1 / Porównanie", "screen", "click Tabela sesji", "click ● Gospodarz", "screen", "click KARIERA", "screen" });
+		host.AddRange(new[] { "click TXT", "click CSV", "click 1v1 / Porównanie", "screen", "click Tabela sesji", "click ● Gospodarz", "screen", "click KARIERA", "screen", "click HISTORIA", "screen" });
 		var joiner = new List<string>(joinRoom) { "frames 60", "click OK" };
 		for (int i = 0; i < 80; i++) joiner.Add(i == 50 ? "hold R" : "frames 20");
 		(string hostOutput, string joinerOutput) = HostAndJoin(host.ToArray(), joiner.ToArray(), data);
 		List<string> h = StartProgram.Screens(hostOutput);
 		string played = h[2];
+		string listed = Regex.Match(h[3], @"\[Button\] ([0-9]{2}:[0-9]{2})   2 : 0  ★ 2G").Groups[1].Value + "   2 : 0";
+		string history = StartProgram.Screens(StartProgram.Run(data, string.Join("\n", career[..3]) + "\nclick HISTORIA\nclick " + listed + "\nscreen\n", "GamePlay"))[0];
+		Assert.Contains("JAK WYGLĄDAŁ POKÓJ  Sala testowa  |  wygrali Czerwoni  | MVP: Gospodarz", history);
 		List<string> again = StartProgram.Screens(StartProgram.Run(data, string.Join("\n", career) + "\nclick Wyczyść Karierę\nclick Potwierdź reset!\nscreen\n", "GamePlay"));
 		foreach (string s in new[] { played, again[0] })
 			Assert.Matches(@"KARIERA \(All-Time\)   Mecze: 1(.*\n)*.*Gospodarz\n\[Label\] 1\n\[Label\] 1-0-0\n", s);

@@ -128,6 +128,18 @@ public class StatsJobTests
 		return System.Text.RegularExpressions.Regex.Replace((string)typeof(MenuGame).GetField("chatTextArea", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(GameManager.instance.menuObject.GetComponent<MenuGame>()), "<[^>]*>", "");
 	}
 
+	// Clicks each caption (or presses Escape), two frames apiece, as the start program's script does.
+	static void Press(params string[] captions)
+	{
+		foreach (string caption in captions)
+		{
+			if (caption == "Escape") Engine.KeyDown(KeyCode.Escape);
+			else GuiScreen.Click(caption);
+			Frames(2);
+			Assert.Empty(GuiScreen.Unmatched);
+		}
+	}
+
 	static void Frames(int n)
 	{
 		for (int i = 0; i < n; i++) Engine.Frame();
@@ -259,6 +271,19 @@ public class StatsJobTests
 		Assert.Equal(Team.Spec, gm.players[2].team);
 	}
 
+	// The room panel's balance view with the spectators counted: "Wyślij na czat" proposes two teams
+	// of two in the chat, "Zastosuj balans!" seats them.
+	[Fact]
+	public void BalanceProposesAndAppliesEvenTeams()
+	{
+		GameManager gm;
+		StatsManager sm = Room(out gm);
+		Press("OK", "Escape", "Statystyki", "Pokój", "Balans", "Ze spektatorami: NIE", "Wyślij na czat", "Zastosuj balans!");
+		Assert.Contains("[PROPOZYCJA BALANSU] Siła: RED 12.0 vs BLUE 12.0 (różnica 0.00)", Chat());
+		Assert.Equal(2, gm.players.Take(4).Count(p => p.team == Team.Red));
+		Assert.Equal(2, gm.players.Take(4).Count(p => p.team == Team.Blue));
+	}
+
 	// Volleyball, hosting alone on Red: touches of one team count half a second apart; a fourth in
 	// a row gives the point to the other team.
 	[Fact]
@@ -266,12 +291,7 @@ public class StatsJobTests
 	{
 		StartProgram.LoadScene("GamePlay");
 		GameManager gm = GameManager.instance;
-		foreach (string caption in new[] { "OK", "Escape", "...", "\"\"#10", "Zastosuj", "Rozpocznij Mecz", "Escape" })
-		{
-			if (caption == "Escape") Engine.KeyDown(KeyCode.Escape);
-			else GuiScreen.Click(caption);
-			Frames(2);
-		}
+		Press("OK", "Escape", "...", "\"\"#10", "Zastosuj", "Rozpocznij Mecz", "Escape");
 		Frames(250);
 		for (int touch = 0; touch < 3; touch++)
 		{

@@ -9,6 +9,7 @@ namespace UnityEngine
 	public static class PlayerPrefs
 	{
 		static Dictionary<string, object> values;
+		static string loadedFrom;
 		static bool changed;
 
 		static string FilePath
@@ -16,13 +17,14 @@ namespace UnityEngine
 			get { return Path.Combine(Engine.DataFolder, "PlayerPrefs.txt"); }
 		}
 
-		// Loaded on first use; one line a key: type, key and value, tab-separated and escaped.
+		// Loaded on first use (again when the data folder changes); one line a key: type, key and value, tab-separated and escaped.
 		static Dictionary<string, object> Values
 		{
 			get
 			{
-				if (values != null) return values;
+				if (values != null && loadedFrom == FilePath) return values;
 				values = new Dictionary<string, object>();
+				loadedFrom = FilePath;
 				if (!File.Exists(FilePath)) return values;
 				foreach (string line in File.ReadAllLines(FilePath, Encoding.UTF8))
 				{

@@ -106,7 +106,7 @@ public class NetworkTests
 	// spectators; the host's session exports to TXT and CSV, compares the two players and shows the
 	// host's card (its rival); its career and history hold the match, and later starts with the
 	// same data folder show them again (the match's table from the history), until the career is
-	// reset.
+	// reset. The host's program ends without leaving: the joiner sees the connection lost.
 	[Fact]
 	public void AMatchPlayedToTheEndIsSavedAndShownAgain()
 	{
@@ -119,6 +119,7 @@ public class NetworkTests
 		host.AddRange(new[] { "click TXT", "click CSV", "click 1v1 / Porównanie", "screen", "click Tabela sesji", "click ● Gospodarz", "screen", "click KARIERA", "screen", "click HISTORIA", "screen" });
 		var joiner = new List<string>(joinRoom) { "frames 60", "click OK" };
 		for (int i = 0; i < 80; i++) joiner.Add(i == 50 ? "hold R" : "frames 20");
+		joiner.AddRange(new[] { "release R", "frames 900", "screen" });
 		(string hostOutput, string joinerOutput) = HostAndJoin(host.ToArray(), joiner.ToArray(), data);
 		List<string> h = StartProgram.Screens(hostOutput);
 		string played = h[2];
@@ -138,5 +139,6 @@ public class NetworkTests
 		Assert.Matches(@"\[Label\] [1-9][0-9]* km/h\n", joinerOutput);
 		Assert.Contains("[Label] 2\n[Label] :\n[Label] 0\n[Label] StatsGameEnded", joinerOutput);
 		Assert.Matches(@"StatsGameEnded(.*\n)*\[Label\] 1\. Gospodarz\n", joinerOutput);
+		Assert.Contains("Connection has been lost.", StartProgram.Screens(joinerOutput)[0]);
 	}
 }

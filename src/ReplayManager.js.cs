@@ -985,6 +985,7 @@ public class ReplayManager : MonoBehaviour
 			string shirtCode = ReadStringFromBytes(replayFuncsBytes, replayFuncsBytesIndex);
 			replayFuncsBytesIndex = (uint)((long)replayFuncsBytesIndex + (2 + shirtCode.Length * 2));
 			shirtCode = StaticVariables.CipherCode(shirtCode);
+			if (isRedTeam) lastRedShirtCode = shirtCode; else lastBlueShirtCode = shirtCode;
 			StartCoroutine(GameManager.instance.LoadTeamShirtsFromWebAndSetThem(isRedTeam, shirtCode, 0));
 		}
 		else if (funcID == 12)

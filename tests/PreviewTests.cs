@@ -4,6 +4,7 @@
 using System.Threading;
 using UnityEngine;
 using Xunit;
+using static StartProgram;
 
 [Collection("Engine")]
 public class PreviewTests
@@ -17,11 +18,6 @@ public class PreviewTests
     {
         StartProgram.LoadScene("Preview");
         return GameObject.Find("PreviewManager").GetComponent<PreviewManager>();
-    }
-
-    static void Frames(int n)
-    {
-        for (int i = 0; i < n; i++) Engine.Frame();
     }
 
     static Material Mat(GameObject o, int slot)

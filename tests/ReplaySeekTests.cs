@@ -2,6 +2,7 @@
 using System.IO;
 using UnityEngine;
 using Xunit;
+using static StartProgram;
 
 [Collection("Engine")]
 public class ReplaySeekTests
@@ -34,21 +35,5 @@ public class ReplaySeekTests
 		Assert.Equal("AB12", GameManager.instance.teamRedShirtCode);
 		Press("Wyjdź", "Wyjdź");
 		Assert.False(ReplayManager.instance.isPlaying);
-	}
-
-	static void Press(params string[] captions)
-	{
-		foreach (string caption in captions)
-		{
-			if (caption == "Escape") Engine.KeyDown(KeyCode.Escape);
-			else GuiScreen.Click(caption);
-			Frames(2);
-			Assert.Empty(GuiScreen.Unmatched);
-		}
-	}
-
-	static void Frames(int n)
-	{
-		for (int i = 0; i < n; i++) Engine.Frame();
 	}
 }

@@ -39,9 +39,28 @@ public static class StartProgram
 		if (!registered) Scenes.Register();
 		registered = true;
 		UnityEngine.Engine.LoadScene(name);
-		for (int i = 0; i < 3; i++) UnityEngine.Engine.Frame();
+		Frames(3);
 	}
 	static bool registered;
+
+	// In this process: runs n frames.
+	public static void Frames(int n)
+	{
+		for (int i = 0; i < n; i++) UnityEngine.Engine.Frame();
+	}
+
+	// In this process: clicks each caption (or presses Escape), two frames apiece, as the start
+	// program's script does; each must find its control.
+	public static void Press(params string[] captions)
+	{
+		foreach (string caption in captions)
+		{
+			if (caption == "Escape") UnityEngine.Engine.KeyDown(UnityEngine.KeyCode.Escape);
+			else UnityEngine.GuiScreen.Click(caption);
+			Frames(2);
+			Assert.Empty(UnityEngine.GuiScreen.Unmatched);
+		}
+	}
 
 	// A fresh data folder for one test.
 	public static string NewDataFolder()

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static StartProgram;
 
 [Collection("Engine")]
 public class StatsJobTests
@@ -126,23 +127,6 @@ public class StatsJobTests
 	static string Chat()
 	{
 		return System.Text.RegularExpressions.Regex.Replace((string)typeof(MenuGame).GetField("chatTextArea", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(GameManager.instance.menuObject.GetComponent<MenuGame>()), "<[^>]*>", "");
-	}
-
-	// Clicks each caption (or presses Escape), two frames apiece, as the start program's script does.
-	static void Press(params string[] captions)
-	{
-		foreach (string caption in captions)
-		{
-			if (caption == "Escape") Engine.KeyDown(KeyCode.Escape);
-			else GuiScreen.Click(caption);
-			Frames(2);
-			Assert.Empty(GuiScreen.Unmatched);
-		}
-	}
-
-	static void Frames(int n)
-	{
-		for (int i = 0; i < n; i++) Engine.Frame();
 	}
 
 	// A kick vote carried by a second yes; a player's second command within 0.5 s is dropped;

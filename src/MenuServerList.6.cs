@@ -306,9 +306,9 @@ public partial class MenuServerList : MonoBehaviour {
     // resets to 90.
     if (windowScale != 90 && windowScale != 75 && windowScale != 60 && windowScale != 50) windowScale = 90;
     isFullscreen = PlayerPrefs.GetInt("isFullscreen", 0) == 1;
-    isPlayerNamesOn = PlayerPrefs.GetInt("modNicknamesOn", 1) == 1;
-    volume = PlayerPrefs.GetFloat("modVolume", 1f);
-    isSoundOn = PlayerPrefs.GetInt("modSoundOn", 1) == 1;
+    isPlayerNamesOn = PlayerPrefs.GetInt("playerNames", 1) == 1;
+    volume = PlayerPrefs.GetFloat("volume", 1f);
+    isSoundOn = PlayerPrefs.GetInt("soundEnabled", 1) == 1;
     StaticVariables.clientKickPrediction = PlayerPrefs.GetInt("clientKickPrediction", 1) == 1;
     // betterGameplay is always true after loading, whatever was stored.
     betterGameplay = true;
@@ -362,9 +362,9 @@ public partial class MenuServerList : MonoBehaviour {
     PlayerPrefs.SetString("modTeamShirts", shirtCode);
     PlayerPrefs.SetInt("windowScale", windowScale);
     PlayerPrefs.SetInt("isFullscreen", (isFullscreen ? 1 : 0));
-    PlayerPrefs.SetInt("modNicknamesOn", (isPlayerNamesOn ? 1 : 0));
-    PlayerPrefs.SetFloat("modVolume", volume);
-    PlayerPrefs.SetInt("modSoundOn", (isSoundOn ? 1 : 0));
+    PlayerPrefs.SetInt("playerNames", (isPlayerNamesOn ? 1 : 0));
+    PlayerPrefs.SetFloat("volume", volume);
+    PlayerPrefs.SetInt("soundEnabled", (isSoundOn ? 1 : 0));
     PlayerPrefs.SetInt("clientKickPrediction", (StaticVariables.clientKickPrediction ? 1 : 0));
     PlayerPrefs.Save();
     // The Apply calls run after the values are stored, so every field is already in prefs before

@@ -202,7 +202,7 @@ public partial class MenuGame : MonoBehaviour {
 
     private void InitializeOnce() {
         gameSpeed = 1f;
-        volume = 1f;
+        volume = PlayerPrefs.GetFloat("volume", 1f);
         stadiumNameInput = "";
         stadiumChangeMessage = "";
         currentStadiumName = "Classic";

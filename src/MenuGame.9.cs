@@ -581,13 +581,12 @@ public partial class MenuGame : MonoBehaviour {
         // --- Audio ---
         GUILayout.BeginVertical(pgStylePanel);
         DrawSubHeader("Dźwięk i Muzyka");
-        // Both audio toggles forward the new state to AudioManager when an instance exists; the
-        // ambient flag is a static field on AudioManager.
+        // Both audio toggles forward the new state to AudioManager when an instance exists.
         DrawToggleRow("SFX", ref isSoundOn, pgToggleOn, pgToggleOff, () => {
             if (AudioManager.instance != null) AudioManager.instance.SetSoundState(isSoundOn);
         });
-        DrawToggleRow("Ambient", ref AudioManager.ambientEnabled, pgToggleOn, pgToggleOff, () => {
-            if (AudioManager.instance != null) AudioManager.instance.SetAmbientState(AudioManager.ambientEnabled);
+        DrawToggleRow("Ambient", ref isAmbientOn, pgToggleOn, pgToggleOff, () => {
+            if (AudioManager.instance != null) AudioManager.instance.SetAmbientState(isAmbientOn);
         });
 
         GUILayout.Space(5);

@@ -70,16 +70,18 @@ public class LobbyTests
 		Assert.Contains("[Label] 12", s[1]);
 	}
 
-	// Names and sound switched off in the lobby's options are off in the match's options too.
+	// Names and sound switched off and the volume set in the lobby's options hold in the match's
+	// options too.
 	[Fact]
 	public void LobbyOptionsReachTheMatch()
 	{
 		string screen = StartProgram.Screens(Run(StartProgram.NewDataFolder(),
-			"click ⚙  OPCJE", "click WŁ.#2", "click WŁ.#3", "click ✓ ZAPISZ",
+			"click ⚙  OPCJE", "click WŁ.#2", "click WŁ.#3", "type 1#2 0.25", "click ✓ ZAPISZ",
 			"click + MAINMENUROOMLISTBUTTONCREATEROOM", "click BUTTONCREATE ▶", "frames 60", "click OK",
 			"key Escape", "click Opcje", "screen"))[0];
 		Assert.Contains("[Label] Pokaż nicki graczy\n  [Button] Wyłączone", screen);
 		Assert.Contains("[Label] SFX\n  [Button] Wyłączone", screen);
+		Assert.Contains("[Slider] 0.25\n  [Label] 25%", screen);
 	}
 
 	[Fact]

@@ -102,16 +102,18 @@ public class MatchTests
 	public void OptionsShirtPresetsAndShopChoicesAreKept()
 	{
 		string data = StartProgram.NewDataFolder();
-		StartProgram.Run(data, string.Join("\n",
-			"click OK", "key Escape", "click Opcje", "type \"\" ab12x", "click Włączone#4", "click ✓ ZAPISZ",
-			"click Opcje", "click Zapisane koszulki", "type \"\" Home", "type AB12 CD34", "click ZAPISZ", "click WRÓĆ DO OPCJI",
+		string first = StartProgram.Run(data, string.Join("\n",
+			"click OK", "key Escape", "click Opcje", "type \"\" ab12x", "click Włączone#4", "click Włączone#4", "type 1#2 0.5", "click ✓ ZAPISZ",
+			"click Opcje", "screen", "click Zapisane koszulki", "type \"\" Home", "type AB12 CD34", "click ZAPISZ", "click WRÓĆ DO OPCJI",
 			"click 🛒 SHOP — podgląd skórek i numerów", "click arrowRight#3", "quit"), "GamePlay");
 		string run = StartProgram.Run(data, string.Join("\n",
 			"key Escape", "click Opcje", "frames 2", "screen", "click Zapisane koszulki", "click WYBIERZ",
 			"click Opcje", "click 🛒 SHOP — podgląd skórek i numerów", "frames 2", "screen", "quit"), "GamePlay");
 		Assert.Contains("TEAM SHIRTS CODE: AB12", run);
 		Assert.Contains("[TextField] AB12", run);
-		Assert.Contains("[Label] SFX\n  [Button] Wyłączone", run);
+		Assert.Contains("[Label] SFX\n  [Button] Wyłączone\n  [Label] Ambient\n  [Button] Wyłączone", StartProgram.Screens(first)[0]);
+		Assert.Contains("[Label] SFX\n  [Button] Wyłączone\n  [Label] Ambient\n  [Button] Wyłączone", run);
+		Assert.Contains("[Slider] 0.5\n  [Label] 50%", run);
 		Assert.Contains("TEAM SHIRTS CODE: CD34", run);
 		Assert.Contains("[Label] 11\n", run);
 		Assert.Contains("ButtonUnlock", run);

@@ -703,6 +703,8 @@ public partial class MenuGame : MonoBehaviour
 	}
 	void HandleFocus()
 	{
+		// A request set as setMessageFieldFocus (1 select all, 2 caret to the end) is taken over here.
+		if (setMessageFieldFocus != 0) { _messageFocusState = (MessageFocusState)setMessageFieldFocus; setMessageFieldFocus = 0; }
 		// No pending request means nothing to do, and chat focus is left alone.
 		if (_messageFocusState == MessageFocusState.None)
 		{

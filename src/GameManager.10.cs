@@ -18,7 +18,7 @@ public partial class GameManager : MonoBehaviour
     /// StartCoroutine call. The guard drops a second trigger during an after-goal or after-game
     /// pause, so one goal is never counted twice.
     /// </summary>
-    private IEnumerator OnGoalScored(Team team)
+    public virtual IEnumerator OnGoalScored(Team team)
     {
         if (!isAfterGoal && !isAfterGame && gameStatus == GameStatus.Play)
         {

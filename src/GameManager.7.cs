@@ -145,10 +145,10 @@ public partial class GameManager : MonoBehaviour
             // The point goes to the team opposite the last toucher.
             if (lastTouchRed) {
                 AddCommandToChatAtServer("^4Bomba wybuchła! Ostatni dotknął Czerwony - Punkt dla Niebieskich!");
-                StartCoroutine(AddScore(Team.Blue));
+                StartCoroutine(OnGoalScored(Team.Blue));
             } else {
                 AddCommandToChatAtServer("^1Bomba wybuchła! Ostatni dotknął Niebieski - Punkt dla Czerwonych!");
-                StartCoroutine(AddScore(Team.Red));
+                StartCoroutine(OnGoalScored(Team.Red));
             }
             if (ballObject != null) {
                 // A ballHeight of zero or below falls back to a spawn height of 2.

@@ -72,12 +72,12 @@ public partial class GameManager : MonoBehaviour
 				return;
 			if (GameManager.instance.goalRed != null && (((other.gameObject == GameManager.instance.goalRed) || (other.transform.IsChildOf (GameManager.instance.goalRed.transform)))))
 			{
-				GameManager.instance.StartCoroutine(GameManager.instance.AddScore(Team.Blue));
+				GameManager.instance.StartCoroutine(GameManager.instance.OnGoalScored(Team.Blue));
 				return;
 			}
 			if (GameManager.instance.goalBlue != null && (((other.gameObject == GameManager.instance.goalBlue) || (other.transform.IsChildOf (GameManager.instance.goalBlue.transform)))))
 			{
-				GameManager.instance.StartCoroutine(GameManager.instance.AddScore(Team.Red));
+				GameManager.instance.StartCoroutine(GameManager.instance.OnGoalScored(Team.Red));
 				return;
 			}
 		}

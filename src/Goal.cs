@@ -56,12 +56,12 @@ public class Goal : MonoBehaviour
 						// neither awards nothing.
 						if (gameObject == GameManager.instance.goalRed)
 						{
-							StartCoroutine(GameManager.instance.AddScore(Team.Blue));
+							StartCoroutine(GameManager.instance.OnGoalScored(Team.Blue));
 							return;
 						}
 						if ((bool)(gameObject == GameManager.instance.goalBlue))
 						{
-							StartCoroutine(GameManager.instance.AddScore(Team.Red));
+							StartCoroutine(GameManager.instance.OnGoalScored(Team.Red));
 						}
 					}
 				}

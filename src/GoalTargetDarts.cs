@@ -1,6 +1,6 @@
 /*
  * On the host, when the match ball (not an extra ball) enters this target, stores the target's
- * dartsScore on GameManager and then starts AddScore for the team opposite the target's colour;
+ * dartsScore on GameManager and then starts OnGoalScored for the team opposite the target's colour;
  * Start clears isGoalMini.
  */
 using System;
@@ -36,12 +36,12 @@ public class GoalTargetDarts : MonoBehaviour
 				{
 					if (!Network.isClient)
 					{
-						StartCoroutine(GameManager.instance.AddScore(Team.Blue));
+						StartCoroutine(GameManager.instance.OnGoalScored(Team.Blue));
 					}
 				}
 				else if (!Network.isClient)
 				{
-					StartCoroutine(GameManager.instance.AddScore(Team.Red));
+					StartCoroutine(GameManager.instance.OnGoalScored(Team.Red));
 				}
 			}
 		}

@@ -716,13 +716,13 @@ public partial class StatsManager : MonoBehaviour
 					{
 						GameManager.instance.volleyballTouchRedCounter = 0;
 						GameManager.instance.volleyballTouchBlueCounter = 0;
-						StartCoroutine(GameManager.instance.AddScore(Team.Blue));
+						StartCoroutine(GameManager.instance.OnGoalScored(Team.Blue));
 					}
 					else if (GameManager.instance.volleyballTouchBlueCounter > 3)
 					{
 						GameManager.instance.volleyballTouchRedCounter = 0;
 						GameManager.instance.volleyballTouchBlueCounter = 0;
-						StartCoroutine(GameManager.instance.AddScore(Team.Red));
+						StartCoroutine(GameManager.instance.OnGoalScored(Team.Red));
 					}
 				}
 			}

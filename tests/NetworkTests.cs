@@ -101,7 +101,7 @@ public class NetworkTests
 	}
 
 	// The host moves the joiner to Blue and wins 2:0 by kicking the ball into the blue goal. The
-	// joiner sees the ball's speed from the server's state and, holding R, the host's match stats
+	// joiner sees the ball's speed from the server's state, the goal announced in the chat and, holding R, the host's match stats
 	// (score, end, best player) from the sync RPCs; "Przegrani schodzą" sends the joiner to the
 	// spectators; the host's session exports to TXT and CSV, compares the two players and shows the
 	// host's card (its rival); its career and history hold the match, and later starts with the
@@ -137,6 +137,7 @@ public class NetworkTests
 		Assert.Contains("Gospodarz", File.ReadAllText(Directory.GetFiles(stats, "Raport_Sesji_*.txt")[0]));
 		Assert.Matches("\n2;Player[0-9]+;;1;0;0;1;", File.ReadAllText(Directory.GetFiles(stats, "Raport_Sesji_*.csv")[0]));
 		Assert.Matches(@"\[Label\] [1-9][0-9]* km/h\n", joinerOutput);
+		Assert.Contains("[Label] CZERWONY GOL! (Gospodarz) - ", joinerOutput);
 		Assert.Contains("[Label] 2\n[Label] :\n[Label] 0\n[Label] StatsGameEnded", joinerOutput);
 		Assert.Matches(@"StatsGameEnded(.*\n)*\[Label\] 1\. Gospodarz\n", joinerOutput);
 		Assert.Contains("Connection has been lost.", StartProgram.Screens(joinerOutput)[0]);

@@ -495,6 +495,7 @@ replayFunc.@params.Add(ct);
 }
 	public virtual void  ClearChat()
 	{
+	((MenuGame)menuObject.GetComponent("MenuGame")).ClearChat();
 	}
 	/// <summary>
 	/// Returns true when the nearest ball, the main one or any extra ball, is within the kick

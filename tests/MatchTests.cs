@@ -121,19 +121,24 @@ public class MatchTests
 	}
 
 	// The match chat: Enter opens it and a line goes to the chat; /help lists the commands, /t
-	// sends team chat, /sens sets the mouse sensitivity, /unbanall is refused offline.
+	// sends team chat, /sens sets the mouse sensitivity, /unbanall is refused offline, /clear empties
+	// the menu's chat.
 	[Fact]
 	public void ChatLinesAndSlashCommands()
 	{
 		string run = StartProgram.Run(StartProgram.NewDataFolder(), string.Join("\n",
 			"click OK", "key Return", "type message hello all", "key Return", "key Return", "type message /help",
 			"key Return", "key Return", "type message /t hello team", "key Return", "key Return", "type message /sens 2",
-			"key Return", "key Return", "type message /unbanall", "key Return", "frames 5", "screen", "quit"), "GamePlay");
+			"key Return", "key Return", "type message /unbanall", "key Return", "frames 5", "screen",
+			"key Return", "type message /clear", "key Return", "key Escape", "screen", "quit"), "GamePlay");
 		Assert.Contains("hello all", run);
 		Assert.Contains("-- HELP --", run);
 		Assert.Contains("[Label] hello team", run);
 		Assert.Contains("New sensitivity: 2", run);
 		Assert.Contains("It works only on the server!", run);
+		string cleared = StartProgram.Screens(run)[1];
+		Assert.Contains("[TextArea chatHistory]", cleared);
+		Assert.DoesNotContain("hello all", cleared);
 		Assert.DoesNotContain("[Exception]", run);
 	}
 }

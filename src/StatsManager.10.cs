@@ -164,7 +164,7 @@ using RPCMode = UnityEngine.RPCMode;
 
             // Any word not on this whitelist returns false before throttling, so an unknown
             // "!word" shows as plain chat and does not start a cooldown.
-            if (cmd != "votekick" && cmd != "ready" && cmd != "r" && cmd != "afkcheck" && cmd != "ff" && cmd != "bet" && cmd != "bets" && cmd != "turniej" && cmd != "cup" && cmd != "headadmin" && cmd != "ha" && cmd != "top" && cmd != "toph" && cmd != "join" && cmd != "dolacz" && cmd != "leave" && cmd != "opusc" && cmd != "k" && cmd != "random" && cmd != "rnd" && cmd != "pod" && cmd != "podaj" && cmd != "p") return false;
+            if (cmd != "votekick" && cmd != "ready" && cmd != "r" && cmd != "afkcheck" && cmd != "ff" && cmd != "bet" && cmd != "bets" && cmd != "typer" && cmd != "turniej" && cmd != "cup" && cmd != "headadmin" && cmd != "ha" && cmd != "top" && cmd != "toph" && cmd != "join" && cmd != "dolacz" && cmd != "leave" && cmd != "opusc" && cmd != "k" && cmd != "random" && cmd != "rnd" && cmd != "pod" && cmd != "podaj" && cmd != "p") return false;
 
             if (!senderIsHostOrAdmin)
             {
@@ -238,7 +238,7 @@ using RPCMode = UnityEngine.RPCMode;
             HandleBetCommand(senderIndex, sender, cmdArg);
             return true;
         }
-            if (cmd == "bets")
+            if (cmd == "bets" || cmd == "typer")
         {
             HandleTyperCommand(senderIndex, sender);
             return true;

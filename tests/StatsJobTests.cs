@@ -46,16 +46,17 @@ public class StatsJobTests
 		Assert.True(File.Exists(Path.Combine(Directory.GetDirectories(data)[0], "CareerStats_odszyfrowane.tsv")));
 	}
 
-	// Hosting a room from the lobby, the host's own "!" lines run as commands: !k, !ha, !top, !toph.
+	// Hosting a room from the lobby, the host's own "!" lines run as commands: !k, !ha, !top, !toph,
+	// !typer (the typer table, as the typer window advertises).
 	[Fact]
 	public void HostChatCommandsAnswerInTheChat()
 	{
 		var lines = new List<string> { "click + MAINMENUROOMLISTBUTTONCREATEROOM", "click BUTTONCREATE ▶", "frames 60", "click OK" };
-		foreach (string c in new[] { "!k", "!ha", "!top", "!toph" }) lines.AddRange(new[] { "key Return", "type message " + c, "key Return", "frames 10" });
+		foreach (string c in new[] { "!k", "!ha", "!top", "!toph", "!typer" }) lines.AddRange(new[] { "key Return", "type message " + c, "key Return", "frames 10" });
 		lines.Add("quit");
 		string run = StartProgram.Run(StartProgram.NewDataFolder(), string.Join("\n", lines));
 		Assert.DoesNotContain("[Exception]", run);
-		foreach (string reply in new[] { "!k - ta lista komend", "=== HEADADMIN ===", "=== TOP 10 SESJI POKOJU ===", "=== TOP 10 SESJA + HISTORIA ===" })
+		foreach (string reply in new[] { "!k - ta lista komend", "=== HEADADMIN ===", "=== TOP 10 SESJI POKOJU ===", "=== TOP 10 SESJA + HISTORIA ===", "Tabela jest pusta. Jako Obserwator przed meczem wpisz: " })
 			Assert.Contains(reply, run);
 	}
 

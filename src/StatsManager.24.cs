@@ -390,11 +390,12 @@ public partial class StatsManager : MonoBehaviour{
 
     /// <summary>
     /// Record serials use second 0 and have minute resolution, while the current serial includes
-    /// seconds. A null record gives 0, which sorts before any real record.
+    /// seconds; a record keeps its year as year - 2012. A null record gives 0, which sorts before
+    /// any real record.
     /// </summary>
     private static long AchRecSerial(MatchRecord r) {
         if (r == null) return 0L;
-        return AchSerial(r.year, r.month, r.day, r.hour, r.minute, 0);
+        return AchSerial(r.year + 2012, r.month, r.day, r.hour, r.minute, 0);
     }
 
     private static long AchNowSerial() {

@@ -136,6 +136,28 @@ public class StatsRulesTests : IDisposable
         return sm;
     }
 
+    // After "Wyczyść Osiągnięcia" the matches played later count again (records keep the year as
+    // year - 2012, as EndGame stores it); the earlier ones do not.
+    [Fact]
+    public void AchievementResetCountsOnlyLaterMatches()
+    {
+        StatsManager sm = NewStats();
+        Call(sm, "ResetAchievements");
+        var history = Field<List<StatsManager.MatchRecord>>(sm, "matchHistory");
+        history.Clear();
+        foreach (DateTime when in new[] { DateTime.Now.AddDays(-1), DateTime.Now.AddDays(1) })
+        {
+            StatsManager.MatchRecord r = new StatsManager.MatchRecord();
+            r.year = when.Year - 2012; r.month = when.Month; r.day = when.Day; r.hour = when.Hour; r.minute = when.Minute;
+            r.keys = new[] { "ala" }; r.teams = new[] { 0 }; r.goals = new[] { 1 }; r.redScore = 1;
+            history.Add(r);
+        }
+        object[] args = new object[14];
+        args[0] = "ala";
+        Call(sm, "AchBuildStats", args);
+        Assert.Equal(1, (int)args[1]);
+    }
+
     [Fact]
     public void CareerFileRoundTripsThroughSaveAndLoad()
     {

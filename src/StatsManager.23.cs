@@ -601,14 +601,14 @@ public partial class StatsManager : MonoBehaviour
         GUILayout.BeginHorizontal(rmHdrBoxStyle, GUILayout.Height(24f));
         GUILayout.Label("#", rmHdrBtnStyle, GUILayout.Width(24f), GUILayout.Height(22f));
         GUILayout.Label("Gracz", rmHdrBtnStyle, GUILayout.Width(170f), GUILayout.Height(22f));
-        DrawHistoryDaySortHeader("M", 0, 38f);
-        DrawHistoryDaySortHeader("W-R-P", 1, 66f);
-        DrawHistoryDaySortHeader("Liga", 2, 48f);
-        DrawHistoryDaySortHeader("MVP", 3, 44f);
-        DrawHistoryDaySortHeader("Gole", 4, 44f);
-        DrawHistoryDaySortHeader("Asyst", 5, 48f);
-        DrawHistoryDaySortHeader("Odbiory", 6, TourneyWalkoverGrace);
-        DrawHistoryDaySortHeader("Ocena", 7, TourneyWalkoverGrace);
+        DrawHistoryDaySortHeader("M", 2, 38f);
+        DrawHistoryDaySortHeader("W-R-P", 3, 66f);
+        DrawHistoryDaySortHeader("Liga", 18, 48f);
+        DrawHistoryDaySortHeader("MVP", 6, 44f);
+        DrawHistoryDaySortHeader("Gole", 7, 44f);
+        DrawHistoryDaySortHeader("Asyst", 8, 48f);
+        DrawHistoryDaySortHeader("Odbiory", 13, TourneyWalkoverGrace);
+        DrawHistoryDaySortHeader("Ocena", 19, TourneyWalkoverGrace);
         GUILayout.FlexibleSpace();
         GUILayout.EndHorizontal();
 

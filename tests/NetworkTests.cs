@@ -105,8 +105,8 @@ public class NetworkTests
 	// (score, end, best player) from the sync RPCs; "Przegrani schodzą" sends the joiner to the
 	// spectators; the host's session exports to TXT and CSV, compares the two players and shows the
 	// host's card (its rival); its career and history hold the match, and later starts with the
-	// same data folder show them again (the match's table from the history), until the career is
-	// reset. The host's program ends without leaving: the joiner sees the connection lost.
+	// same data folder show them again (the match's table and the day's table, sorted by goals, from
+	// the history), until the career is reset. The host's program ends without leaving: the joiner sees the connection lost.
 	[Fact]
 	public void AMatchPlayedToTheEndIsSavedAndShownAgain()
 	{
@@ -124,8 +124,11 @@ public class NetworkTests
 		List<string> h = StartProgram.Screens(hostOutput);
 		string played = h[2];
 		string listed = Regex.Match(h[3], @"\[Button\] ([0-9]{2}:[0-9]{2})   2 : 0  ★ 2G").Groups[1].Value + "   2 : 0";
-		string history = StartProgram.Screens(StartProgram.Run(data, string.Join("\n", career[..3]) + "\nclick HISTORIA\nclick " + listed + "\nscreen\n", "GamePlay"))[0];
-		Assert.Contains("JAK WYGLĄDAŁ POKÓJ  Sala testowa  |  wygrali Czerwoni  | MVP: Gospodarz", history);
+		List<string> history = StartProgram.Screens(StartProgram.Run(data, string.Join("\n", career[..3]) + "\nclick HISTORIA\nclick " + listed
+			+ "\nscreen\nclick Statystyki dnia\nclick Gole\nclick Gole▼\nscreen\n", "GamePlay"));
+		Assert.Contains("JAK WYGLĄDAŁ POKÓJ  Sala testowa  |  wygrali Czerwoni  | MVP: Gospodarz", history[0]);
+		// The day's table sorted by goals, ascending: the joiner (no goal) above the host.
+		Assert.Matches(@"\[Button\] Gole▲\n(.*\n)*\[Button\] Player[0-9]+\n(.*\n)*\[Button\] Gospodarz\n", history[1]);
 		List<string> again = StartProgram.Screens(StartProgram.Run(data, string.Join("\n", career) + "\nclick Wyczyść Karierę\nclick Potwierdź reset!\nscreen\n", "GamePlay"));
 		foreach (string s in new[] { played, again[0] })
 			Assert.Matches(@"KARIERA \(All-Time\)   Mecze: 1(.*\n)*.*Gospodarz\n\[Label\] 1\n\[Label\] 1-0-0\n", s);

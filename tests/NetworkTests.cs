@@ -101,12 +101,13 @@ public class NetworkTests
 	}
 
 	// The host moves the joiner to Blue and wins 2:0 by kicking the ball into the blue goal. The
-	// joiner sees the ball's speed from the server's state, the goal announced in the chat and, holding R, the host's match stats
-	// (score, end, best player) from the sync RPCs; "Przegrani schodzą" sends the joiner to the
-	// spectators; the host's session exports to TXT and CSV, compares the two players and shows the
-	// host's card (its rival); its career and history hold the match, and later starts with the
-	// same data folder show them again (the match's table and the day's table, sorted by goals, from
-	// the history), until the career is reset. The host's program ends without leaving: the joiner sees the connection lost.
+	// joiner sees the ball's speed from the server's state, the goal announced in the chat and,
+	// holding R, the host's match stats (score, end, best player) from the sync RPCs; "Przegrani
+	// schodzą" sends the joiner to the spectators; the host's session exports to TXT and CSV,
+	// compares the two players and shows the host's card (its rival); its career and history hold
+	// the match, and later starts with the same data folder show them again (the match's table and
+	// the day's table, sorted by goals, from the history), until the career is reset. The host's
+	// program ends without leaving: the joiner sees the connection lost.
 	[Fact]
 	public void AMatchPlayedToTheEndIsSavedAndShownAgain()
 	{

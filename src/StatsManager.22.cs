@@ -14,10 +14,10 @@ using UnityEngine;
 public partial class StatsManager : MonoBehaviour {
 
     /// <summary>
-    /// Runs once before the type is first used and fills AchCats with ten fixed category labels.
+    /// Runs once before the type is first used and fills AchCats with twelve fixed category labels.
     /// </summary>
     static StatsManager() {
-        AchCats = new string[] { "MECZE", "WYGRANE", "GOLE", "ASYSTY", "HAT-TRICKI", "PUNKTY", "SERIE", "CZYSTE KONTA", "RANDOMY", "FORFEIT" };
+        AchCats = new string[] { "MECZE", "WYGRANE", "GOLE", "ASYSTY", "HAT-TRICKI", "PUNKTY", "SERIE", "CZYSTE KONTA 1V", "CZYSTE KONTA 2V", "CZYSTE KONTA 3V", "RANDOMY", "FORFEIT" };
     }
 
     /// <summary>

@@ -41,7 +41,7 @@ public class StatsJobTests
 		Assert.DoesNotContain("[Exception]", run);
 		Assert.DoesNotContain("no control", run);
 		foreach (string view in new[] { "SESJA POKOJU", "Potrzeba minimum 2 graczy", "AUTO-BALANCE DRUŻYN", "KARIERA (All-Time)", "RANKING ELO 1v1",
-			"OSIĄGNIĘCIA   Odblokowane: 0/106", "Brak rozegranych turniejów.", "HISTORIA RANDOMÓW", "HISTORIA POKOJU", "Brak meczów tego dnia" })
+			"OSIĄGNIĘCIA   Odblokowane: 0/106", "CZYSTE KONTA 1V   0/10", "Brak rozegranych turniejów.", "HISTORIA RANDOMÓW", "HISTORIA POKOJU", "Brak meczów tego dnia" })
 			Assert.Contains(view, run);
 		Assert.True(File.Exists(Path.Combine(Directory.GetDirectories(data)[0], "CareerStats_odszyfrowane.tsv")));
 	}

@@ -427,10 +427,9 @@ public partial class StatsManager : MonoBehaviour {
 			}
 		}
 
-		// Career is synced from the profile and updated with tournament totals before it is
-		// sorted.
+		// Career is synced from the profile before it is sorted (RecordMatchToPersonalHistory has
+		// already added the tournament totals).
 		SyncProfileIntoCareerList();
-		ApplyTourneyAggToHistoryTail(matchAgg);
 		SortStatsList(careerStatsList);
 
 		if (!Network.isClient && hostAutoAnnounce) AnnounceMatchSummaryToChat(matchAgg, bestKey);

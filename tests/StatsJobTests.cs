@@ -204,6 +204,32 @@ public class StatsJobTests
 		Assert.Equal(new[] { winners[3], losers[3], winners[2] }, new[] { 4, 3, 2 }.Select(r => entry.placements.Single(p => p.result == r).nick));
 	}
 
+	// A two-team cup with the host in it, played to the cup's goal limit through the match itself:
+	// the host's career counts the final once.
+	[Fact]
+	public void ACupFinalPlayedToItsLimitCountsOnceInTheCareer()
+	{
+		GameManager gm;
+		StatsManager sm = Room(out gm);
+		Say(sm, 0, "!cup 1v");
+		Say(sm, 0, "!join");
+		Frames(60);
+		Say(sm, 1, "!join");
+		Say(sm, 0, "!cup start");
+		Frames(300);
+		Press("OK", "Escape", "Rozpocznij Mecz", "Escape");
+		Frames(300);
+		for (int goal = 0; goal < gm.scoreLimit; goal++)
+		{
+			gm.StartCoroutine(gm.OnGoalScored(Team.Red));
+			Frames(400);
+		}
+		Frames(600);
+		Assert.Contains("MISTRZEM TURNIEJU ZOSTAJE: ", Chat());
+		StatsManager.RoomPlayerStats host = Field<List<StatsManager.RoomPlayerStats>>(sm, "careerStatsList").Single(p => p.key == "host");
+		Assert.Equal(new[] { 1, 1 }, new[] { host.tourneyMatches, host.tourneyFinals });
+	}
+
 	// "!ready" from every team player starts the match; "!ff" needs the whole team, then the other
 	// side wins by a goal (no goal limit is set).
 	[Fact]

@@ -105,6 +105,15 @@ public class StatsJobTests
 		return (T)typeof(StatsManager).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(sm);
 	}
 
+	// The host opens a 1v1 cup, the players in these slots join it (a second apart) and the host
+	// starts it.
+	static void StartCup(StatsManager sm, params int[] slots)
+	{
+		Say(sm, 0, "!cup 1v");
+		foreach (int slot in slots) { Say(sm, slot, "!join"); Frames(60); }
+		Say(sm, 0, "!cup start");
+	}
+
 	// The host receives joined players' lines (slots 1-3) in the GamePlay scene built here.
 	static StatsManager Room(out GameManager gm)
 	{
@@ -158,10 +167,7 @@ public class StatsJobTests
 	{
 		GameManager gm;
 		StatsManager sm = Room(out gm);
-		Say(sm, 0, "!cup 1v");
-		Say(sm, 1, "!join");
-		Say(sm, 2, "!join");
-		Say(sm, 0, "!cup start");
+		StartCup(sm, 1, 2);
 		Frames(300);
 		Assert.Equal(new[] { Team.Red, Team.Blue }, new[] { gm.players[1].team, gm.players[2].team }.OrderBy(t => t));
 		Say(sm, 3, "!bet 2-0");
@@ -181,9 +187,7 @@ public class StatsJobTests
 	{
 		GameManager gm;
 		StatsManager sm = Room(out gm);
-		Say(sm, 0, "!cup 1v");
-		for (int i = 0; i < 4; i++) { Say(sm, i, "!join"); Frames(60); }
-		Say(sm, 0, "!cup start");
+		StartCup(sm, 0, 1, 2, 3);
 		object map = Activator.CreateInstance(typeof(Dictionary<,>).MakeGenericType(typeof(string), typeof(StatsManager).GetNestedType("MatchPlayerAgg", BindingFlags.NonPublic)));
 		var winners = new List<string>();
 		var losers = new List<string>();
@@ -211,11 +215,7 @@ public class StatsJobTests
 	{
 		GameManager gm;
 		StatsManager sm = Room(out gm);
-		Say(sm, 0, "!cup 1v");
-		Say(sm, 0, "!join");
-		Frames(60);
-		Say(sm, 1, "!join");
-		Say(sm, 0, "!cup start");
+		StartCup(sm, 0, 1);
 		Frames(300);
 		Press("OK", "Escape", "Rozpocznij Mecz", "Escape");
 		Frames(300);

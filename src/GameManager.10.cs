@@ -135,8 +135,9 @@ public partial class GameManager : MonoBehaviour
                     string goalMessage = team == Team.Red ? "^1CZERWONY GOL!" : "^3NIEBIESKI GOL!";
                     if (!string.IsNullOrEmpty(scorerName))
                     {
-                        // These names get a thank-you line instead of a random shout.
-                        if (scorerName.Contains("^0Samobój") || scorerName.Contains("Agent"))
+                        // An own goal (the " (sam." mark set above) and these names get a thank-you
+                        // line instead of a random shout.
+                        if (scorerName.Contains(" (sam.") || scorerName.Contains("Agent"))
                         {
                             goalMessage = goalMessage + " Rywale dziękują graczowi: " + scorerName + "!";
                         }

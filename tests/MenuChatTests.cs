@@ -1,4 +1,4 @@
-// The in-match menu's chat field, on the real components in this process.
+// The in-match menu's chat, on the real components in this process.
 using UnityEngine;
 using Xunit;
 using static StartProgram;
@@ -17,5 +17,32 @@ public class MenuChatTests
 		GameManager.instance.AddToChat("hello", "Ala", false, false, false);
 		Frames(2);
 		Assert.Equal("message", GUI.GetNameOfFocusedControl());
+	}
+
+	// As a server (on a free port), a goal for Red touched last by a Blue player is an own goal:
+	// the chat thanks that player.
+	[Fact]
+	public void AnOwnGoalIsAnnouncedWithThanksToTheScorer()
+	{
+		LoadScene("GamePlay");
+		Network.InitializeServer(4, 0, false);
+		try
+		{
+			Press("OK", "Escape", "Rozpocznij Mecz", "Escape");
+			Frames(300);
+			GameManager gm = GameManager.instance;
+			gm.lastTouchPlayerRedName = "";
+			gm.lastTouchPlayerBlueName = "Ala";
+			gm.StartCoroutine(gm.OnGoalScored(Team.Red));
+			Frames(2);
+			string chat = typeof(MenuGame).GetField("chatTextArea", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+				.GetValue(gm.menuObject.GetComponent<MenuGame>()) as string;
+			Assert.Contains("CZERWONY GOL! Rywale dziękują graczowi: Ala (sam.!", System.Text.RegularExpressions.Regex.Replace(chat, "<[^>]*>", ""));
+		}
+		finally
+		{
+			Network.Disconnect();
+			Frames(2);
+		}
 	}
 }

@@ -1,10 +1,11 @@
-// The in-match menu's chat, on the real components in this process.
+// The match and its chat on the real components in this process, where a test needs to read the
+// game's state.
 using UnityEngine;
 using Xunit;
 using static StartProgram;
 
 [Collection("Engine")]
-public class MenuChatTests
+public class MatchInProcessTests
 {
 	// Opening the menu puts the keyboard focus in the chat field, and a new chat line brings it back.
 	[Fact]
@@ -44,5 +45,23 @@ public class MenuChatTests
 			Network.Disconnect();
 			Frames(2);
 		}
+	}
+
+	// Hosting alone: Space lifts the hero off the ground (up is -x here) and it lands again.
+	[Fact]
+	public void SpaceMakesTheHeroJumpAndLand()
+	{
+		LoadScene("GamePlay");
+		Press("OK");
+		Frames(60);
+		Transform hero = GameManager.instance.players[0].@object.transform;
+		float ground = hero.position.x;
+		Engine.Hold(KeyCode.Space);
+		Frames(15);
+		float top = hero.position.x;
+		Engine.Release(KeyCode.Space);
+		Frames(120);
+		Assert.True(top < ground - 0.3f, top + " vs " + ground);
+		Assert.InRange(hero.position.x, ground - 0.05f, ground + 0.05f);
 	}
 }

@@ -105,8 +105,8 @@ public class NetworkTests
 	// holding R, the host's match stats (score, end, best player) from the sync RPCs; "Przegrani
 	// schodzą" sends the joiner to the spectators; the host's session exports to TXT and CSV,
 	// compares the two players and shows the host's card (its rival); its career and history hold
-	// the match, and later starts with the same data folder show them again (the match's table and
-	// the day's table, sorted by goals, from the history), until the career is reset. The host's
+	// the match, and later starts with the same data folder show them again (the match's table, the
+	// day's table sorted by goals, the 1v1 ranking), until the career is reset. The host's
 	// program ends without leaving: the joiner sees the connection lost.
 	[Fact]
 	public void AMatchPlayedToTheEndIsSavedAndShownAgain()
@@ -126,10 +126,13 @@ public class NetworkTests
 		string played = h[2];
 		string listed = Regex.Match(h[3], @"\[Button\] ([0-9]{2}:[0-9]{2})   2 : 0  ★ 2G").Groups[1].Value + "   2 : 0";
 		List<string> history = StartProgram.Screens(StartProgram.Run(data, string.Join("\n", career[..3]) + "\nclick HISTORIA\nclick " + listed
-			+ "\nscreen\nclick Statystyki dnia\nclick Gole\nclick Gole▼\nscreen\n", "GamePlay"));
+			+ "\nscreen\nclick Statystyki dnia\nclick Gole\nclick Gole▼\nscreen\nclick ✕ Zamknij\nclick RANKING I OSIĄGNIĘCIA\nscreen\n", "GamePlay"));
 		Assert.Contains("JAK WYGLĄDAŁ POKÓJ  Sala testowa  |  wygrali Czerwoni  | MVP: Gospodarz", history[0]);
 		// The day's table sorted by goals, ascending: the joiner (no goal) above the host.
 		Assert.Matches(@"\[Button\] Gole▲\n(.*\n)*\[Button\] Player[0-9]+\n(.*\n)*\[Button\] Gospodarz\n", history[1]);
+		// The month's 1v1 ranking: the winner's Elo up, the loser's down.
+		Assert.Contains("RANKING ELO 1v1 (offline)", history[2]);
+		Assert.Matches(@"Graczy: 2   Mecze: 1\n(.*\n)*\[Label\] 🥇 Gospodarz\n\[Label\] 4\n\[Label\] 1020\n(.*\n)*\[Label\] 980\n", history[2]);
 		List<string> again = StartProgram.Screens(StartProgram.Run(data, string.Join("\n", career) + "\nclick Wyczyść Karierę\nclick Potwierdź reset!\nscreen\n", "GamePlay"));
 		foreach (string s in new[] { played, again[0] })
 			Assert.Matches(@"KARIERA \(All-Time\)   Mecze: 1(.*\n)*.*Gospodarz\n\[Label\] 1\n\[Label\] 1-0-0\n", s);

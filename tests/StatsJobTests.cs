@@ -8,6 +8,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static StartProgram;
+using static StatsRulesTests;
 
 [Collection("Engine")]
 public class StatsJobTests
@@ -87,22 +88,12 @@ public class StatsJobTests
 		}
 	}
 
-	static StatsManager NewStats()
+	// The match on the pitch ended with this score: the typer and the cup are told, as at a match's
+	// end (no player stats, no best player).
+	static void Result(StatsManager sm, int red, int blue)
 	{
-		StatsManager.instance = null;
-		StatsManager sm = new GameObject("stats").AddComponent<StatsManager>();
-		if (StatsManager.instance != sm) sm.Awake();
-		return sm;
-	}
-
-	static void Call(StatsManager sm, string name, params object[] args)
-	{
-		typeof(StatsManager).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(sm, args);
-	}
-
-	static T Field<T>(StatsManager sm, string name)
-	{
-		return (T)typeof(StatsManager).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(sm);
+		object map = Activator.CreateInstance(typeof(Dictionary<,>).MakeGenericType(typeof(string), typeof(StatsManager).GetNestedType("MatchPlayerAgg", BindingFlags.NonPublic)));
+		Call(sm, "OnMatchFinishedTyperAndTourney", red, blue, "", "", map);
 	}
 
 	// The host opens a 1v1 cup, the players in these slots join it (a second apart) and the host
@@ -172,8 +163,7 @@ public class StatsJobTests
 		Assert.Equal(new[] { Team.Red, Team.Blue }, new[] { gm.players[1].team, gm.players[2].team }.OrderBy(t => t));
 		Say(sm, 3, "!bet 2-0");
 		string red = gm.players[gm.players[1].team == Team.Red ? 1 : 2].nick;
-		object map = Activator.CreateInstance(typeof(Dictionary<,>).MakeGenericType(typeof(string), typeof(StatsManager).GetNestedType("MatchPlayerAgg", BindingFlags.NonPublic)));
-		Call(sm, "OnMatchFinishedTyperAndTourney", 2, 0, "", "", map);
+		Result(sm, 2, 0);
 		Assert.Equal(3, Field<int>(sm, "tourneyState"));
 		Assert.Contains("MISTRZEM TURNIEJU ZOSTAJE: " + red, Chat());
 		object row = Field<System.Collections.IList>(sm, "typerLeaderboard")[0];
@@ -188,7 +178,6 @@ public class StatsJobTests
 		GameManager gm;
 		StatsManager sm = Room(out gm);
 		StartCup(sm, 0, 1, 2, 3);
-		object map = Activator.CreateInstance(typeof(Dictionary<,>).MakeGenericType(typeof(string), typeof(StatsManager).GetNestedType("MatchPlayerAgg", BindingFlags.NonPublic)));
 		var winners = new List<string>();
 		var losers = new List<string>();
 		for (int played = 0; played < 4; played++)
@@ -196,8 +185,8 @@ public class StatsJobTests
 			Frames(300);
 			winners.Add(gm.players.Take(4).Single(p => p.team == Team.Red).nick);
 			losers.Add(gm.players.Take(4).Single(p => p.team == Team.Blue).nick);
-			if (played == 0) Call(sm, "OnMatchFinishedTyperAndTourney", 1, 1, "", "", map);
-			Call(sm, "OnMatchFinishedTyperAndTourney", 2, 0, "", "", map);
+			if (played == 0) Result(sm, 1, 1);
+			Result(sm, 2, 0);
 		}
 		Assert.Contains("Remis (1:1)! Wymagana dogrywka", Chat());
 		Assert.Equal(new[] { losers[0], losers[1] }.OrderBy(n => n), new[] { winners[2], losers[2] }.OrderBy(n => n));
@@ -336,10 +325,5 @@ public class StatsJobTests
 	{
 		var list = Field<System.Collections.IList>(sm, "tourneySignups");
 		return list.Cast<object>().Select(o => (string)o.GetType().GetField("key").GetValue(o)).ToArray();
-	}
-
-	static void SetField(StatsManager sm, string name, object value)
-	{
-		typeof(StatsManager).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(sm, value);
 	}
 }

@@ -31,7 +31,7 @@ public class StatsRulesTests : IDisposable
 
     string CareerFile { get { return Path.Combine(StatsFolder, "CareerStats.dat"); } }
 
-    static StatsManager NewStats()
+    internal static StatsManager NewStats()
     {
         StatsManager.instance = null;
         StatsManager sm = new GameObject("stats").AddComponent<StatsManager>();
@@ -39,18 +39,18 @@ public class StatsRulesTests : IDisposable
         return sm;
     }
 
-    static object Call(StatsManager sm, string name, params object[] args)
+    internal static object Call(StatsManager sm, string name, params object[] args)
     {
         MethodInfo m = typeof(StatsManager).GetMethod(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
         return m.Invoke(m.IsStatic ? null : sm, args);
     }
 
-    static T Field<T>(StatsManager sm, string name)
+    internal static T Field<T>(StatsManager sm, string name)
     {
         return (T)typeof(StatsManager).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(sm);
     }
 
-    static void SetField(StatsManager sm, string name, object value)
+    internal static void SetField(StatsManager sm, string name, object value)
     {
         typeof(StatsManager).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(sm, value);
     }

@@ -53,6 +53,7 @@ namespace UnityEngine
 			{
 				dataFolder = Path.GetFullPath(value);
 				Directory.CreateDirectory(dataFolder);
+				PlayerPrefs.values = null;
 			}
 		}
 

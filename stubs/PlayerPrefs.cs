@@ -8,8 +8,8 @@ namespace UnityEngine
 {
 	public static class PlayerPrefs
 	{
-		static Dictionary<string, object> values;
-		static string loadedFrom;
+		// Dropped by Engine.DataFolder when the folder changes, so the next use reads that folder's file.
+		internal static Dictionary<string, object> values;
 		static bool changed;
 
 		static string FilePath
@@ -17,14 +17,13 @@ namespace UnityEngine
 			get { return Path.Combine(Engine.DataFolder, "PlayerPrefs.txt"); }
 		}
 
-		// Loaded on first use (again when the data folder changes); one line a key: type, key and value, tab-separated and escaped.
+		// Loaded on first use; one line a key: type, key and value, tab-separated and escaped.
 		static Dictionary<string, object> Values
 		{
 			get
 			{
-				if (values != null && loadedFrom == FilePath) return values;
+				if (values != null) return values;
 				values = new Dictionary<string, object>();
-				loadedFrom = FilePath;
 				if (!File.Exists(FilePath)) return values;
 				foreach (string line in File.ReadAllLines(FilePath, Encoding.UTF8))
 				{

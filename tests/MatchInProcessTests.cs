@@ -36,9 +36,7 @@ public class MatchInProcessTests
 			gm.lastTouchPlayerBlueName = "Ala";
 			gm.StartCoroutine(gm.OnGoalScored(Team.Red));
 			Frames(2);
-			string chat = typeof(MenuGame).GetField("chatTextArea", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-				.GetValue(gm.menuObject.GetComponent<MenuGame>()) as string;
-			Assert.Contains("CZERWONY GOL! Rywale dziękują graczowi: Ala (sam.!", System.Text.RegularExpressions.Regex.Replace(chat, "<[^>]*>", ""));
+			Assert.Contains("CZERWONY GOL! Rywale dziękują graczowi: Ala (sam.!", StatsJobTests.Chat());
 		}
 		finally
 		{

@@ -125,7 +125,8 @@ public class StatsJobTests
 		Assert.True(sm.HandleChatCommand(slot, line, false), line);
 	}
 
-	static string Chat()
+	// The menu's chat as plain text (colour tags removed).
+	internal static string Chat()
 	{
 		return System.Text.RegularExpressions.Regex.Replace((string)typeof(MenuGame).GetField("chatTextArea", BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(GameManager.instance.menuObject.GetComponent<MenuGame>()), "<[^>]*>", "");
 	}

@@ -87,7 +87,8 @@ namespace UnityEngine
         }
 
         static NetworkPeerType peer = NetworkPeerType.Disconnected;
-        static NetworkPlayer self;
+        // This process's player: the unassigned id (-1) while it is neither server nor client.
+        static NetworkPlayer self = new NetworkPlayer(-1);
         static int nextPlayer = 1;
         static int lastViewID;
         // Client: the server's clock minus ours, taken at connect.
@@ -280,7 +281,7 @@ namespace UnityEngine
             sendingOffTo.Clear();
             receivingOffFrom.Clear();
             peer = NetworkPeerType.Disconnected;
-            self = new NetworkPlayer();
+            self = new NetworkPlayer(-1);
             clockOffset = 0;
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's NetworkPlayer (the default value, index 0, is the server; clients are 1, 2, ...; see Network.cs).
+// Stand-in for UnityEngine's NetworkPlayer (the default value, index 0, is the server; clients are 1, 2, ...; -1 is a process in no network game; see Network.cs).
 namespace UnityEngine
 {
     public struct NetworkPlayer

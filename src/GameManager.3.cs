@@ -248,7 +248,7 @@ replayFunc.@params.Add(ct);
 		PlayerPrefs.SetInt("aaLevel", aaLevel);
 		PlayerPrefs.SetInt("curveMode", (int) curveMode);
 		PlayerPrefs.SetString("teamShirtsCode", teamShirtsCode);
-		PlayerPrefs.SetInt("languageIndex3", GetLanguageIndex());
+		PlayerPrefs.SetInt("languageIndex3", GameSystem.TranslationSystem.inst.languageIndex);
 		PlayerPrefs.SetInt("giantMode", (giantMode) ? 1 : 0);
 		PlayerPrefs.SetInt("turboMode", (turboMode) ? 1 : 0);
 		PlayerPrefs.SetInt("miniMapEnabled", (miniMapEnabled) ? 1 : 0);

@@ -220,6 +220,8 @@ public partial class MenuGame : MonoBehaviour {
         // This check needs exactly 1, while the two lines above treat any non-zero value as true.
         // A stored 2 would turn names on but leave fullscreen off.
         isFullscreen = PlayerPrefs.GetInt("isFullscreen", 0) == 1;
+        lowQualityMode = PlayerPrefs.GetInt("modLowQuality", 0) == 1;
+        ultraQualityMode = PlayerPrefs.GetInt("modUltraQuality", 0) == 1;
         if (GameManager.instance != null)
             GameManager.instance.playerNamesEnabled = isPlayerNamesOn;
 

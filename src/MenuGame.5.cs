@@ -525,7 +525,7 @@ public partial class MenuGame : MonoBehaviour {
         QualitySettings.vSyncCount = 0;
         PlayerPrefs.SetInt("vSync", 0);
         PlayerPrefs.SetInt("windowScale", windowScale); PlayerPrefs.SetInt("isFullscreen", isFullscreen ? 1 : 0);
-        PlayerPrefs.SetInt("lowQualityMode", lowQualityMode ? 1 : 0); PlayerPrefs.SetInt("ultraQualityMode", ultraQualityMode ? 1 : 0);
+        PlayerPrefs.SetInt("modLowQuality", lowQualityMode ? 1 : 0); PlayerPrefs.SetInt("modUltraQuality", ultraQualityMode ? 1 : 0);
         PlayerPrefs.SetInt("playerNames", isPlayerNamesOn ? 1 : 0); PlayerPrefs.SetInt("betterGameplay", betterGameplay ? 1 : 0);
         PlayerPrefs.SetString("teamShirtsCode", code);
         PlayerPrefs.SetInt("clientKickPrediction", StaticVariables.clientKickPrediction ? 1 : 0);

@@ -309,6 +309,7 @@ public partial class MenuServerList : MonoBehaviour {
     isPlayerNamesOn = PlayerPrefs.GetInt("playerNames", 1) == 1;
     volume = PlayerPrefs.GetFloat("volume", 1f);
     isSoundOn = PlayerPrefs.GetInt("soundEnabled", 1) == 1;
+    AudioManager.ambientEnabled = PlayerPrefs.GetInt("ambientEnabled", 1) == 1;
     StaticVariables.clientKickPrediction = PlayerPrefs.GetInt("clientKickPrediction", 1) == 1;
     // betterGameplay is always true after loading, whatever was stored.
     betterGameplay = true;
@@ -365,6 +366,7 @@ public partial class MenuServerList : MonoBehaviour {
     PlayerPrefs.SetInt("playerNames", (isPlayerNamesOn ? 1 : 0));
     PlayerPrefs.SetFloat("volume", volume);
     PlayerPrefs.SetInt("soundEnabled", (isSoundOn ? 1 : 0));
+    PlayerPrefs.SetInt("ambientEnabled", (AudioManager.ambientEnabled ? 1 : 0));
     PlayerPrefs.SetInt("clientKickPrediction", (StaticVariables.clientKickPrediction ? 1 : 0));
     PlayerPrefs.Save();
     // The Apply calls run after the values are stored, so every field is already in prefs before

@@ -963,12 +963,13 @@ public class NetworkManager : MonoBehaviour
                 {
                     if(GameManager.instance.players[i] == player)
                     {
-                        stats.HandleChatCommand(i, trimmed, teamOnly);
+                        slashCommand = stats.HandleChatCommand(i, trimmed, teamOnly);
                         break;
                     }
                 }
             }
-            return;
+            if(slashCommand)
+                return;
         }
 
         if(player == null)

@@ -457,9 +457,9 @@ public partial class StatsManager : MonoBehaviour
         if (stBtnGoldCal == null) InitStatsPremiumStyles();
 
         int D_y = calendarYear, D_m = calendarMonth, D_d = historySelectedDay;
-        // With no day selected, today is shown and the calendar is moved to today's month.
+        // With no day selected, today is shown; the calendar keeps its month and
         // historySelectedDay itself stays 0.
-        if (D_d <= 0) { DateTime td = DateTime.Now; D_y = td.Year; D_m = td.Month; D_d = td.Day; calendarYear = D_y; calendarMonth = D_m; }
+        if (D_d <= 0) { DateTime td = DateTime.Now; D_y = td.Year; D_m = td.Month; D_d = td.Day; }
         List<MatchRecord> dayMatches = GetMatchesForDay(D_y, D_m, D_d);
         string dayTitle = D_d.ToString("00") + "." + D_m.ToString("00") + "." + D_y;
         // An empty localPlayerKey falls back to the normalised key, so the player's own row can

@@ -44,8 +44,8 @@ public class LobbyTests
 		string first = Run(data,
 			"type * Kowal^1ski", "type \"\" pl", "type 1 1.5", "click Polish",
 			"click 📋  CO NOWEGO ●", "click ZAMKNIJ",
-			// Options: low textures on, Anti-Lag off, volume, shirt code, saved; then names off, cancelled.
-			"click ⚙  OPCJE", "click WYŁ.", "click WŁ.#4", "type 1 0.25", "type \"\" abcd", "click ✓ ZAPISZ",
+			// Options: low textures on, Anti-Lag off, Ambient off, volume, shirt code, saved; then names off, cancelled.
+			"click ⚙  OPCJE", "click WYŁ.", "click WŁ.#4", "click WŁ.#5", "type 1 0.25", "type \"\" abcd", "click ✓ ZAPISZ",
 			"click ⚙  OPCJE", "click WŁ.#3", "click ✕ ANULUJ",
 			// The room form: name, password, size up in steps of 2 to the limit 12.
 			"click + MAINMENUROOMLISTBUTTONCREATEROOM", "type * Moja sala", "type \"\" tajne",
@@ -64,24 +64,27 @@ public class LobbyTests
 		Assert.Contains("[Label] Tryb niskich tekstur\n[Button] WŁ.", s[0]);
 		Assert.Contains("[Label] Anti-Lag\n[Button] WYŁ.", s[0]);
 		Assert.Contains("[Label] Pokaż nicki graczy\n[Button] WŁ.", s[0]);
+		Assert.Contains("[Label] Ambient\n[Button] WYŁ.", s[0]);
 		Assert.Contains("[Slider] 0.25\n[Label] 25%", s[0]);
 		// The room's name and size are kept, its password is not.
 		Assert.Contains("[TextField] Moja sala\n[Label] MAINMENUCREATEROOMPASSWORD\n[TextField]\n", s[1]);
 		Assert.Contains("[Label] 12", s[1]);
 	}
 
-	// Names and sound switched off and the volume set in the lobby's options hold in the match's
-	// options too.
+	// Names, sound and ambient switched off, low textures on and the volume set in the lobby's
+	// options hold in the match's options too; saving those keeps the lobby's language.
 	[Fact]
 	public void LobbyOptionsReachTheMatch()
 	{
-		string screen = StartProgram.Screens(Run(StartProgram.NewDataFolder(),
-			"click ⚙  OPCJE", "click WŁ.#2", "click WŁ.#3", "type 1#2 0.25", "click ✓ ZAPISZ",
+		List<string> s = StartProgram.Screens(Run(StartProgram.NewDataFolder(), "click Polish",
+			"click ⚙  OPCJE", "click WŁ.#2", "click WŁ.#3", "click WŁ.#3", "click WYŁ.", "type 1#2 0.25", "click ✓ ZAPISZ",
 			"click + MAINMENUROOMLISTBUTTONCREATEROOM", "click BUTTONCREATE ▶", "frames 60", "click OK",
-			"key Escape", "click Opcje", "screen"))[0];
-		Assert.Contains("[Label] Pokaż nicki graczy\n  [Button] Wyłączone", screen);
-		Assert.Contains("[Label] SFX\n  [Button] Wyłączone", screen);
-		Assert.Contains("[Slider] 0.25\n  [Label] 25%", screen);
+			"key Escape", "click Opcje", "screen", "click ✓ ZAPISZ", "click Wyjdź", "click Wyjdź", "frames 30", "screen"));
+		Assert.Contains("[Label] Tryb niskich tekstur\n  [Button] Włączone", s[0]);
+		Assert.Contains("[Label] Pokaż nicki graczy\n  [Button] Wyłączone", s[0]);
+		Assert.Contains("[Label] SFX\n  [Button] Wyłączone\n  [Label] Ambient\n  [Button] Wyłączone", s[0]);
+		Assert.Contains("[Slider] 0.25\n  [Label] 25%", s[0]);
+		Assert.Contains("[SelectionGrid] English | [Polish] |", s[1]);
 	}
 
 	[Fact]

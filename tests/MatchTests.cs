@@ -96,14 +96,14 @@ public class MatchTests
 		Assert.DoesNotContain("[Exception]", run);
 	}
 
-	// Options, a shirt preset and the shop's shirt number are kept for the next start; the saved
-	// shirt code is applied at start and the number item stays locked.
+	// Options (low textures under the lobby's key), a shirt preset and the shop's shirt number are
+	// kept for the next start; the saved shirt code is applied at start and the number item stays locked.
 	[Fact]
 	public void OptionsShirtPresetsAndShopChoicesAreKept()
 	{
 		string data = StartProgram.NewDataFolder();
 		string first = StartProgram.Run(data, string.Join("\n",
-			"click OK", "key Escape", "click Opcje", "type \"\" ab12x", "click Włączone#4", "click Włączone#4", "type 1#2 0.5", "click ✓ ZAPISZ",
+			"click OK", "key Escape", "click Opcje", "type \"\" ab12x", "click Włączone#4", "click Włączone#4", "click Wyłączone", "type 1#2 0.5", "click ✓ ZAPISZ",
 			"click Opcje", "screen", "click Zapisane koszulki", "type \"\" Home", "type AB12 CD34", "click ZAPISZ", "click WRÓĆ DO OPCJI",
 			"click 🛒 SHOP — podgląd skórek i numerów", "click arrowRight#3", "quit"), "GamePlay");
 		string run = StartProgram.Run(data, string.Join("\n",
@@ -114,6 +114,8 @@ public class MatchTests
 		Assert.Contains("[Label] SFX\n  [Button] Wyłączone\n  [Label] Ambient\n  [Button] Wyłączone", StartProgram.Screens(first)[0]);
 		Assert.Contains("[Label] SFX\n  [Button] Wyłączone\n  [Label] Ambient\n  [Button] Wyłączone", run);
 		Assert.Contains("[Slider] 0.5\n  [Label] 50%", run);
+		Assert.Contains("[Label] Tryb niskich tekstur\n  [Button] Włączone", run);
+		Assert.Contains("modLowQuality\t1", System.IO.File.ReadAllText(System.IO.Path.Combine(data, "PlayerPrefs.txt")));
 		Assert.Contains("TEAM SHIRTS CODE: CD34", run);
 		Assert.Contains("[Label] 11\n", run);
 		Assert.Contains("ButtonUnlock", run);

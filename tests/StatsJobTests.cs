@@ -48,17 +48,36 @@ public class StatsJobTests
 	}
 
 	// Hosting a room from the lobby, the host's own "!" lines run as commands: !k, !ha, !top, !toph,
-	// !typer (the typer table, as the typer window advertises).
+	// !typer (the typer table, as the typer window advertises); a line no command takes is chat.
 	[Fact]
 	public void HostChatCommandsAnswerInTheChat()
 	{
 		var lines = new List<string> { "click + MAINMENUROOMLISTBUTTONCREATEROOM", "click BUTTONCREATE ▶", "frames 60", "click OK" };
-		foreach (string c in new[] { "!k", "!ha", "!top", "!toph", "!typer" }) lines.AddRange(new[] { "key Return", "type message " + c, "key Return", "frames 10" });
+		foreach (string c in new[] { "!k", "!ha", "!top", "!toph", "!typer", "!zzz test" }) lines.AddRange(new[] { "key Return", "type message " + c, "key Return", "frames 10" });
 		lines.Add("quit");
 		string run = StartProgram.Run(StartProgram.NewDataFolder(), string.Join("\n", lines));
 		Assert.DoesNotContain("[Exception]", run);
-		foreach (string reply in new[] { "!k - ta lista komend", "=== HEADADMIN ===", "=== TOP 10 SESJI POKOJU ===", "=== TOP 10 SESJA + HISTORIA ===", "Tabela jest pusta. Jako Obserwator przed meczem wpisz: " })
+		foreach (string reply in new[] { "!k - ta lista komend", "=== HEADADMIN ===", "=== TOP 10 SESJI POKOJU ===", "=== TOP 10 SESJA + HISTORIA ===", "Tabela jest pusta. Jako Obserwator przed meczem wpisz: ", ": !zzz test" })
 			Assert.Contains(reply, run);
+	}
+
+	// The history window: with no day picked it shows today; "<" shows the month before, whose
+	// day with a match opens it.
+	[Fact]
+	public void TheHistoryCalendarOpensADayOfTheMonthBefore()
+	{
+		StartProgram.LoadScene("GamePlay");
+		StatsManager sm = StatsManager.instance;
+		DateTime today = DateTime.Now, before = today.AddMonths(-1);
+		var record = new StatsManager.MatchRecord { id = "old", day = 15, month = before.Month, year = before.Year - 2012, hour = 14, minute = 5, redScore = 2, roomName = "Sala", mvpNick = "" };
+		foreach (FieldInfo f in typeof(StatsManager.MatchRecord).GetFields())
+			if (f.FieldType.IsArray) f.SetValue(record, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+		Field<List<StatsManager.MatchRecord>>(sm, "matchHistory").Add(record);
+		Call(sm, "RebuildHistoryBuckets");
+		Press("OK", "Escape", "Statystyki", "Pokój", "HISTORIA", "Historia: dziś   ▼", "<");
+		Assert.Contains("Dzień " + today.ToString("dd.MM.yyyy") + "  | Mecze: 0", GuiScreen.Text);
+		Press("15 x1");
+		Assert.Contains("Dzień 15." + before.ToString("MM.yyyy") + "  | Mecze: 1", GuiScreen.Text);
 	}
 
 	// TourneyStats.dat has no reader but LoadLocalStatsFiles, which Awake now runs after the career

@@ -222,6 +222,7 @@ public partial class MenuGame : MonoBehaviour {
         isFullscreen = PlayerPrefs.GetInt("isFullscreen", 0) == 1;
         lowQualityMode = PlayerPrefs.GetInt("modLowQuality", 0) == 1;
         ultraQualityMode = PlayerPrefs.GetInt("modUltraQuality", 0) == 1;
+        windowScale = PlayerPrefs.GetInt("windowScale", 90);
         if (GameManager.instance != null)
             GameManager.instance.playerNamesEnabled = isPlayerNamesOn;
 

@@ -255,8 +255,8 @@ public partial class MenuGame : MonoBehaviour {
     }
 
     /// <summary>
-    /// cachedLosingTeam is cleared on both paths. During replay playback, leaving only stops the
-    /// replay and loads the server list scene. In a live match it resets timeScale to 1 in case a
+    /// cachedLosingTeam is cleared on both paths. During replay playback, leaving stops the replay,
+    /// clears its pause (so the next live match is not held by it) and loads the server list scene. In a live match it resets timeScale to 1 in case a
     /// pause froze it, clears the pause, sets GameManager.leave, and disconnects with a 200 ms
     /// timeout if still connected.
     /// </summary>
@@ -264,6 +264,7 @@ public partial class MenuGame : MonoBehaviour {
         cachedLosingTeam = Team.None;
         if (ReplayManager.instance != null && ReplayManager.instance.isPlaying) {
             ReplayManager.instance.isPlaying = false;
+            ReplayManager.instance.isPaused = false;
             SceneManager.LoadScene("MenuServerList");
         } else {
             Time.timeScale = 1;

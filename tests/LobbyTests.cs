@@ -72,12 +72,13 @@ public class LobbyTests
 	}
 
 	// Names, sound and ambient switched off, low textures on and the volume set in the lobby's
-	// options hold in the match's options too; saving those keeps the lobby's language.
+	// options hold in the match's options too; saving those keeps the lobby's language and window scale.
 	[Fact]
 	public void LobbyOptionsReachTheMatch()
 	{
-		List<string> s = StartProgram.Screens(Run(StartProgram.NewDataFolder(), "click Polish",
-			"click ⚙  OPCJE", "click WŁ.#2", "click WŁ.#3", "click WŁ.#3", "click WYŁ.", "type 1#2 0.25", "click ✓ ZAPISZ",
+		string data = StartProgram.NewDataFolder();
+		List<string> s = StartProgram.Screens(Run(data, "click Polish", "click ⚙  OPCJE", "click WŁ.#2",
+			"click WŁ.#3", "click WŁ.#3", "click WYŁ.", "type 1#2 0.25", "click 60%", "click ✓ ZAPISZ",
 			"click + MAINMENUROOMLISTBUTTONCREATEROOM", "click BUTTONCREATE ▶", "frames 60", "click OK",
 			"key Escape", "click Opcje", "screen", "click ✓ ZAPISZ", "click Wyjdź", "click Wyjdź", "frames 30", "screen"));
 		Assert.Contains("[Label] Tryb niskich tekstur\n  [Button] Włączone", s[0]);
@@ -85,6 +86,7 @@ public class LobbyTests
 		Assert.Contains("[Label] SFX\n  [Button] Wyłączone\n  [Label] Ambient\n  [Button] Wyłączone", s[0]);
 		Assert.Contains("[Slider] 0.25\n  [Label] 25%", s[0]);
 		Assert.Contains("[SelectionGrid] English | [Polish] |", s[1]);
+		Assert.Contains("windowScale\t60", System.IO.File.ReadAllText(System.IO.Path.Combine(data, "PlayerPrefs.txt")));
 	}
 
 	[Fact]

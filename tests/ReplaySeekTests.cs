@@ -11,7 +11,8 @@ public class ReplaySeekTests
 	// Hosting alone with a red shirt code, a recording in which the hero stands, then runs, is saved,
 	// opened from the lobby and played: the hero stands where it stood while the viewer holds an
 	// arrow key, then runs where it ran (the playback starts some 10 frames after the click); a
-	// click on the bar seeks back, and Red keeps the recorded code.
+	// click on the bar seeks back, and Red keeps the recorded code. Paused with P and left, the
+	// replay holds no later match: a room hosted next counts down to JAZDA!.
 	[Fact]
 	public void PlaybackMovesTheRecordedHeroAndASeekKeepsTheShirtCode()
 	{
@@ -48,8 +49,16 @@ public class ReplaySeekTests
 		Frames(2);
 		Assert.True(ReplayManager.instance.currentFrame < before);
 		Assert.Equal("AB12", GameManager.instance.teamRedShirtCode);
+		Engine.KeyDown(KeyCode.P);
+		Frames(2);
+		Assert.True(ReplayManager.instance.isPaused);
 		Press("Wyjdź", "Wyjdź");
 		Assert.False(ReplayManager.instance.isPlaying);
+		StartProgram.LoadScene("GamePlay");
+		Press("OK", "Escape", "Rozpocznij Mecz", "Escape");
+		bool started = false;
+		for (int i = 0; i < 400 && !started; i++) { Frames(1); started = GuiScreen.Text.Contains("JAZDA!"); }
+		Assert.True(started);
 	}
 
 	static float HeroZ()

@@ -256,9 +256,9 @@ public partial class MenuGame : MonoBehaviour {
 
     /// <summary>
     /// cachedLosingTeam is cleared on both paths. During replay playback, leaving stops the replay,
-    /// clears its pause (so the next live match is not held by it) and loads the server list scene. In a live match it resets timeScale to 1 in case a
-    /// pause froze it, clears the pause, sets GameManager.leave, and disconnects with a 200 ms
-    /// timeout if still connected.
+    /// clears its pause (so the next live match is not held by it) and loads the server list scene.
+    /// In a live match it resets timeScale to 1 in case a pause froze it, clears the pause, sets
+    /// GameManager.leave, and disconnects with a 200 ms timeout if still connected.
     /// </summary>
     private void ExecuteLeaveAction() {
         cachedLosingTeam = Team.None;

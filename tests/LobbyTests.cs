@@ -86,7 +86,7 @@ public class LobbyTests
 		Assert.Contains("[Label] SFX\n  [Button] Wyłączone\n  [Label] Ambient\n  [Button] Wyłączone", s[0]);
 		Assert.Contains("[Slider] 0.25\n  [Label] 25%", s[0]);
 		Assert.Contains("[SelectionGrid] English | [Polish] |", s[1]);
-		Assert.Contains("windowScale\t60", System.IO.File.ReadAllText(System.IO.Path.Combine(data, "PlayerPrefs.txt")));
+		Assert.Contains("windowScale\t60", StartProgram.Prefs(data));
 	}
 
 	[Fact]

@@ -81,7 +81,7 @@ public class MatchTests
 		Assert.Contains("[Label] Stadion:\n[Label] " + drawn.Groups[1].Value + "\n", s[3]);
 		Assert.Contains("[Label] Piłka:\n[Label] " + drawn.Groups[2].Value + "\n", s[3]);
 		Assert.Contains("[Label] 04  Belki świetlne\n  [Button] WYBRANY", s[4]);
-		Assert.Contains("playerNameBannerStyle\t3", System.IO.File.ReadAllText(System.IO.Path.Combine(data, "PlayerPrefs.txt")));
+		Assert.Contains("playerNameBannerStyle\t3", StartProgram.Prefs(data));
 	}
 
 	// Volleyball: the serve drops the ball onto the net; running at it kicks it (touch counted) into
@@ -115,7 +115,7 @@ public class MatchTests
 		Assert.Contains("[Label] SFX\n  [Button] Wyłączone\n  [Label] Ambient\n  [Button] Wyłączone", run);
 		Assert.Contains("[Slider] 0.5\n  [Label] 50%", run);
 		Assert.Contains("[Label] Tryb niskich tekstur\n  [Button] Włączone", run);
-		Assert.Contains("modLowQuality\t1", System.IO.File.ReadAllText(System.IO.Path.Combine(data, "PlayerPrefs.txt")));
+		Assert.Contains("modLowQuality\t1", StartProgram.Prefs(data));
 		Assert.Contains("TEAM SHIRTS CODE: CD34", run);
 		Assert.Contains("[Label] 11\n", run);
 		Assert.Contains("ButtonUnlock", run);

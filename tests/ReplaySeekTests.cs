@@ -56,9 +56,8 @@ public class ReplaySeekTests
 		Assert.False(ReplayManager.instance.isPlaying);
 		StartProgram.LoadScene("GamePlay");
 		Press("OK", "Escape", "Rozpocznij Mecz", "Escape");
-		bool started = false;
-		for (int i = 0; i < 400 && !started; i++) { Frames(1); started = GuiScreen.Text.Contains("JAZDA!"); }
-		Assert.True(started);
+		for (int i = 0; i < 400 && !GuiScreen.Text.Contains("JAZDA!"); i++) Frames(1);
+		Assert.Contains("JAZDA!", GuiScreen.Text);
 	}
 
 	static float HeroZ()

@@ -70,6 +70,12 @@ public static class StartProgram
 		return dir;
 	}
 
+	// The prefs a run left in its data folder, as the PlayerPrefs stand-in writes them.
+	public static string Prefs(string data)
+	{
+		return File.ReadAllText(Path.Combine(data, "PlayerPrefs.txt"));
+	}
+
 	// Runs the program on the script; returns all it printed.
 	public static string Run(string data, string script, string scene = null)
 	{

@@ -132,13 +132,14 @@ public partial class GameManager : MonoBehaviour {
 					if (!string.IsNullOrEmpty(scorerName)){
 						// Otherwise one of the nine phrases is picked at random, because the
 						// integer Random.Range excludes its upper bound.
-						if (scorerName.Contains("^0Samobój") || scorerName.Contains("Agent")){ // contains Samobój or Agent
+						if (scorerName.Contains(" (sam.") || scorerName.Contains("^0Samobój") || scorerName.Contains("Agent")){ // contains own-goal suffix, Samobój or Agent
 							goalInfo += " Rywale dziękują graczowi: " + scorerName + "!";
 						}else{
 							string[] goalPhrases = new string[] { "^0ALE URWAŁ!", "^0CO ZA STRZAŁ!", "^0BRAMKARZ PŁACZE!", "^0RYWALE W STRACHU!", "^0PETARA", "^0TWIERDZA KŁODZKO", "^0ALE TO BYŁO DOBRE!", "^0PRZYJEBAŁ", "^0STADION OSZALAŁ!" };
 							goalInfo += " (" + scorerName + ") - " + goalPhrases[Random.Range(0, goalPhrases.Length)];
 						}
 					}
+					AddCommandToChatAtServer(goalInfo);
 					NetworkManager.instance.GetComponent<NetworkView>().RPC("U", RPCMode.Others, 4, Vector3.zero, 1f);
 
 					if (!string.IsNullOrEmpty(scorerName) && NetworkManager.instance != null)
@@ -244,15 +245,17 @@ public partial class GameManager : MonoBehaviour {
 		yield return w1;
 		// A download counts only with no error and a width above 8 pixels; narrower images are
 		// treated as missing.
-		if (string.IsNullOrEmpty(w1.error) && w1.texture != null && w1.texture.width > 8){
-			tex1 = w1.texture;
+		Texture2D dl1 = string.IsNullOrEmpty(w1.error) ? w1.texture : null;
+		if (dl1 != null && dl1.width > 8){
+			tex1 = dl1;
 			tex1.wrapMode = TextureWrapMode.Repeat;
 		}
 
 		WWW w2 = new WWW(url2);
 		yield return w2;
-		if (string.IsNullOrEmpty(w2.error) && w2.texture != null && w2.texture.width > 8){
-			tex2 = w2.texture;
+		Texture2D dl2 = string.IsNullOrEmpty(w2.error) ? w2.texture : null;
+		if (dl2 != null && dl2.width > 8){
+			tex2 = dl2;
 			tex2.wrapMode = TextureWrapMode.Repeat;
 		}
 

@@ -299,7 +299,8 @@ public partial class GameManager : MonoBehaviour
 			f.@params.Add(Convert.ToByte(i));
 			ReplayManager.instance.AddReplayFunc(f);
 		}
-		StatsManager.instance.StatPlayerEnd(i);
+		if ((!Network.isClient) && (!ReplayManager.instance.isPlaying))
+			StatsManager.instance.StatPlayerEnd(i);
 		return true;
 	}
 
@@ -373,7 +374,7 @@ public partial class GameManager : MonoBehaviour
 	/// </summary>
 	public virtual void SendChangeViewID2(int i)
 	{
-		if ((!Network.isServer) || (i <= 0) || (players[i].networkPlayer == Network.player))
+		if ((!Network.isServer) || (i <= 0) || (players[i].networkPlayer == Network.player) || (!(bool)players[i].@object))
 			return;
 		HeroController heroController = players[i].@object.GetComponent("HeroController") as HeroController;
 		NetworkView networkView = heroController ? heroController.networkView2.GetComponent<NetworkView>() : players[i].@object.GetComponent<NetworkView>();

@@ -172,8 +172,11 @@ public partial class GameManager : MonoBehaviour
 		if(pi < 0 || pi >= StaticVariables.maxPlayersMax)
 			return;
 
-		players[pi].currentItem = it;
-		players[pi].currentShirtNumber = sn;
+		if(!Network.isServer)
+		{
+			players[pi].currentItem = it;
+			players[pi].currentShirtNumber = sn;
+		}
 
 		if(Network.isServer)
 		{

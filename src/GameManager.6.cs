@@ -185,7 +185,7 @@ public partial class GameManager : MonoBehaviour
                 // negative here and is clamped to 0 later.
                 case 52:
                     w_mass = baseMass * 1.5f;
-                    w_drag = baseDrag - 0.24f;
+                    w_drag = Mathf.Max(0f, baseDrag - 0.24f);
                     w_bounce = baseBounce - 0.32f;
                     safePhysics.bounceCombine = PhysicMaterialCombine.Maximum;
                     safeVisualMat.color = new Color(0.08f, 0.08f, 0.08f);

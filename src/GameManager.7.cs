@@ -378,7 +378,9 @@ public partial class GameManager : MonoBehaviour
             }
             // Extra balls are added only while a main ball exists.
             while (extraBalls.Count < maxActiveBalls - 1 && ballObject != null) {
+                int countBefore = extraBalls.Count;
                 AddOneExtraBall();
+                if (extraBalls.Count == countBefore) break;
             }
         }
 

@@ -146,13 +146,13 @@ public partial class GameManager : MonoBehaviour
                 // the wing length, so both sides stay the same size at any width.
                 DrawBannerBar(new Rect(rect.xMax - wing - 3f, rect.y + 2f, wing, 2f), brilliant);
                 DrawBannerBar(new Rect(rect.xMax - wing - 2f, rect.y + 5f, Mathf.Max(4f, wing - 4f), 1f), accent);
-                DrawBannerBar(new Rect(rect.xMax - wing + 2f, rect.y + 7f, Mathf.Max(3f, wing - 8f), 1f), braceCore);
+                DrawBannerBar(new Rect(rect.xMax - wing - 1f, rect.y + 7f, Mathf.Max(3f, wing - 8f), 1f), braceCore);
                 DrawBannerBar(new Rect(rect.x + 3f, rect.yMax - 4f, wing, 2f), brilliant);
                 DrawBannerBar(new Rect(rect.x + 6f, rect.yMax - 6f, Mathf.Max(4f, wing - 4f), 1f), accent);
                 DrawBannerBar(new Rect(rect.x + 9f, rect.yMax - 8f, Mathf.Max(3f, wing - 8f), 1f), braceCore);
                 DrawBannerBar(new Rect(rect.xMax - wing - 3f, rect.yMax - 4f, wing, 2f), brilliant);
                 DrawBannerBar(new Rect(rect.xMax - wing - 2f, rect.yMax - 6f, Mathf.Max(4f, wing - 4f), 1f), accent);
-                DrawBannerBar(new Rect(rect.xMax - wing + 2f, rect.yMax - 8f, Mathf.Max(3f, wing - 8f), 1f), braceCore);
+                DrawBannerBar(new Rect(rect.xMax - wing - 1f, rect.yMax - 8f, Mathf.Max(3f, wing - 8f), 1f), braceCore);
                 // Two small whitened dots at mid-height mark where the wings end, one on each
                 // side, each 5 pixels past its wing's end.
                 DrawBannerBar(new Rect(rect.x + wing + 5f, mid - 1f, 2f, 2f), brilliant);

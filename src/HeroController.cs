@@ -491,7 +491,7 @@ public void KickNowServer(float kickPower, float kickCurvePower, bool check) {
     if (kickPower != 0) 
         kickPower = kickPowerMax;
 
-    canKick = !check || GameManager.instance.CanKick(_heroModelTransform.position, null);
+    canKick = !check || GameManager.instance.CanKick(_heroModelTransform != null ? _heroModelTransform.position : transform.position, null);
     if (canKick && kickPower > 0 && !GameManager.instance.isPaused &&
         kickWaitTimer >= StaticVariables.kickWaitTime) {
 
@@ -648,11 +648,11 @@ public void OnCollisionStay(Collision collision) {
         if (contactPoint.z < posi.z - 0.1f && speedHorizontal < -2.5f) {
             speedHorizontal = -2.5f;
         }
-        if (contactPoint.x > posi.x + 0.1f && speedVertical > 2.5f) {
-            speedVertical = 2.5f;
-        }
-        if (contactPoint.x < posi.x - 0.1f && speedVertical < -2.5f) {
+        if (contactPoint.x > posi.x + 0.1f && speedVertical < -2.5f) {
             speedVertical = -2.5f;
+        }
+        if (contactPoint.x < posi.x - 0.1f && speedVertical > 2.5f) {
+            speedVertical = 2.5f;
         }
     }
 

@@ -3,7 +3,7 @@
  */
 using UnityEngine;
 
-public class MenuBallEffect
+public partial class MenuBallEffect
 {
     public enum MenuGameState {
         Main,

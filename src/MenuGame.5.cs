@@ -311,6 +311,8 @@ public partial class MenuGame : MonoBehaviour {
             showWorldCupRandomizerWindow = false;
             selectedContinentKey = null;
             randomFifaTeamResult = "";
+            GUILayout.EndHorizontal();
+            GUILayout.EndArea();
             return;
         }
         GUILayout.EndHorizontal();
@@ -406,7 +408,7 @@ public partial class MenuGame : MonoBehaviour {
     private void CloseAllPopups() {
         help = playerOptions = options = linkCopy = leaveConfirmation = false;
         saveReplayDialog = saveReplayConfirmation = changeBall = changeStadium = false;
-        showWorldCupRandomizerWindow = showHGJokesWindow = betterGameplay = false;
+        showWorldCupRandomizerWindow = showHGJokesWindow = false;
         showShopWindow = showModsWindow = antiLagWindow = false;
         showMatchSettingsWindow = false;
         showRandomizerWindow = false;

@@ -358,32 +358,34 @@ public partial class MenuGame : MonoBehaviour
         isReplayRecording = ReplayManager.instance.isRecording;
         InitializeTurboBall();
         HandleEscapeOrTab();
+        // Letter shortcuts are skipped while a message is being typed in the chat field.
+        bool typingMessage = !string.IsNullOrEmpty(chatInput);
 
-        if (Input.GetKeyDown(KeyCode.O))
+        if (!typingMessage && Input.GetKeyDown(KeyCode.O))
         {
             // Closing only clears the flag. Opening goes through OpenOptionsWindow instead of
             // setting the flag directly.
             if (options) options = false;
             else OpenOptionsWindow();
         }
-        if (Input.GetKeyDown(KeyCode.H))
+        if (!typingMessage && Input.GetKeyDown(KeyCode.H))
         {
             // Each of these shortcuts closes the shop before toggling its own popup, so the shop
             // never stays open under another popup.
             showShopWindow = false;
             help = !help;
         }
-        if (Input.GetKeyDown(KeyCode.A))
+        if (!typingMessage && Input.GetKeyDown(KeyCode.A))
         {
             showShopWindow = false;
             antiLagWindow = !antiLagWindow;
         }
-        if (Input.GetKeyDown(KeyCode.S))
+        if (!typingMessage && Input.GetKeyDown(KeyCode.S))
         {
             showShopWindow = false;
             changeStadium = !changeStadium;
         }
-        if (Input.GetKeyDown(KeyCode.B))
+        if (!typingMessage && Input.GetKeyDown(KeyCode.B))
         {
             showShopWindow = false;
             changeBall = !changeBall;

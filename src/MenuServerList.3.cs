@@ -107,17 +107,20 @@ public partial class MenuServerList : MonoBehaviour
         GUIStyle roomEntryStyle = new GUIStyle();
         roomEntryStyle.normal.background = CreateSolidTex(4, 4, new Color(0.02f, 0.02f, 0.03f, 0.85f));
         GUI.Box(new Rect(0, 0, Screen.width, Screen.height), string.Empty, roomEntryStyle);
+        Destroy(roomEntryStyle.normal.background);
 
         Rect centerRect = new Rect(Screen.width * 0.5f - 200, Screen.height * 0.5f - 80, 400, 160);
         GUIStyle eva = new GUIStyle();
         eva.normal.background = CreateSolidTex(4, 4, new Color(0.06f, 0.06f, 0.08f, 1f));
         GUI.DrawTexture(new Rect(centerRect.x - 10, centerRect.y - 10, centerRect.width + 20, centerRect.height + 20), texGlowCyan);
         GUI.Box(centerRect, string.Empty, eva);
+        Destroy(eva.normal.background);
         GUI.Box(centerRect, string.Empty, styleOutline);
 
         GUIStyle accBar = new GUIStyle();
         accBar.normal.background = CreateSolidTex(4, 4, new Color(0f, 0.9f, 0.8f, 1f));
         GUI.Box(new Rect(centerRect.x, centerRect.y, centerRect.width, 3), string.Empty, accBar);
+        Destroy(accBar.normal.background);
 
         GUILayout.BeginArea(new Rect(centerRect.x + 10, centerRect.y + 10, centerRect.width - 20, centerRect.height - 20));
         GUILayout.FlexibleSpace();
@@ -250,7 +253,7 @@ public partial class MenuServerList : MonoBehaviour
                 // An element shifts right only when it is greater than the one being placed and
                 // its key is not cc, so a cc entry stops the scan. For example, with cc "DE" and
                 // keys [DE, US, AT], AT moves past US but stops behind DE, giving [DE, AT, US].
-                for (; k >= d && ((string.Compare(a[k - d].comment[1].ToString() + a[k - d].comment[2].ToString(), tempHostData.comment[1].ToString() + tempHostData.comment[2].ToString(), true) > 0 &&
+                for (; k >= l + d && ((string.Compare(a[k - d].comment[1].ToString() + a[k - d].comment[2].ToString(), tempHostData.comment[1].ToString() + tempHostData.comment[2].ToString(), true) > 0 &&
                                    (a[k - d].comment[1].ToString() + a[k - d].comment[2].ToString() != cc))); k -= d)
                     a[k] = a[k - d];
                 a[k] = tempHostData;
@@ -367,7 +370,7 @@ public partial class MenuServerList : MonoBehaviour
                 break;
             }
         // In windowed mode nothing is changed.
-        if (Screen.fullScreen) Screen.SetResolution(Screen.resolutions[filInd[indResList]].width, Screen.resolutions[filInd[indResList]].height, Screen.fullScreen, Screen.resolutions[filInd[indResList]].refreshRate);
+        if (Screen.fullScreen && filInd.Length > 0) Screen.SetResolution(Screen.resolutions[filInd[indResList]].width, Screen.resolutions[filInd[indResList]].height, Screen.fullScreen, Screen.resolutions[filInd[indResList]].refreshRate);
     }
 
     /// <summary>

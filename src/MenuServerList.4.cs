@@ -400,6 +400,7 @@ if (GUILayout.Button("📜  HISTORIA (pokoje / turnieje)", styleBtnSecondary, _h
     // History and Typer clear each other's flag; Commands clears both.
     showHistory = true;
     showTyper = false;
+    showCommands = false;
 }
 
 GUILayout.Space(6f);

@@ -422,7 +422,7 @@ void HideSaveReplayConfirmation_Internal()
 
     /// <summary>
     /// Builds a w×h texture whose colour blends row by row from top into bottom. Row y gets
-    /// Lerp(top, bottom, y/(h-1)); for h = 64, row 32 gets t = 32/63 ≈ 0.51. SetPixels fills rows
+    /// Lerp(top, bottom, (h-1-y)/(h-1)); for h = 64, row 32 gets t = 31/63 ≈ 0.49. SetPixels fills rows
     /// starting at the texture's lower edge, so row 0 is the bottom row.
     /// </summary>
     Texture2D RLGradient(int w, int h, Color top, Color bottom)
@@ -431,7 +431,7 @@ void HideSaveReplayConfirmation_Internal()
         for (int y = 0; y < h; y++)
         {
             // h must be at least 2, because h - 1 is the divisor; with h = 1 the result is 0/0.
-            float t = (float)y / (h - 1);
+            float t = (float)(h - 1 - y) / (h - 1);
             Color c = Color.Lerp(top, bottom, t);
             // Every pixel in a row gets the same colour, so the width only sets how wide the
             // texture is.
@@ -628,6 +628,7 @@ void HideSaveReplayConfirmation_Internal()
             GUIStyle glowBar = new GUIStyle();
             glowBar.normal.background = RLTex(2, 2, new Color(1.0f, 0.9f, 0.5f, 0.6f));
             GUI.Box(new Rect(lastRect.x, lastRect.y, lastRect.width, 1), "", glowBar);
+            Destroy(glowBar.normal.background);
         }
         else
         {

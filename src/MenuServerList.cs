@@ -555,6 +555,8 @@ public partial class MenuServerList : MonoBehaviour
 						}
 					}
 				}
+				string selectedGuid = (selectedServer >= 0 && hostDataVisible != null && selectedServer < hostDataVisible.Length) ? hostDataVisible[selectedServer].guid : null;
+				selectedServer = -1;
 				hostDataVisible = new HostData[num];
 				hostDataVisiblePing = new Ping[num];
 				hostDataVisiblePingIsDone = new bool[num];
@@ -605,6 +607,10 @@ public partial class MenuServerList : MonoBehaviour
 								hostDataVisibleShowDarker[num3] = false;
 							}
 							hostDataVisibleFilterNumber[num3] = num4;
+							if (selectedGuid != null && hostData[l].guid == selectedGuid)
+							{
+								selectedServer = num3;
+							}
 							num3++;
 						}
 					}

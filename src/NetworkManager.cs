@@ -529,14 +529,14 @@ public class NetworkManager : MonoBehaviour
                             {
                                 if(validStateCount>=2 && (float)(interpolationTime-bufferedStates[0].timestamp) < extrapolationLimit)
                                 {
-                                    if(lastTimeStamp!=bufferedStates[0].timestamp && bufferedStates[0].timestamp - bufferedStates[1].timestamp>0)
+                                    if(lastTimeStamp2!=bufferedStates[0].timestamp && bufferedStates[0].timestamp - bufferedStates[1].timestamp>0)
                                     {
                                         ballVelocity = bufferedStates[0].ballPosition - bufferedStates[1].ballPosition;
                                         ballVelocity /= (float)(bufferedStates[0].timestamp - bufferedStates[1].timestamp);
                                         GameManager.instance.ballObject.GetComponent<Rigidbody>().velocity = ballVelocity;
                                     }
 
-                                    lastTimeStamp = bufferedStates[0].timestamp;
+                                    lastTimeStamp2 = bufferedStates[0].timestamp;
 
                                     if(GameManager.instance.ballObject.GetComponent<Rigidbody>()!=null)
                                         GameManager.instance.ballObject.GetComponent<Rigidbody>().angularVelocity = Vector3.zero;
@@ -1298,7 +1298,6 @@ public class NetworkManager : MonoBehaviour
                     bufferedStates[i].players[playerIndex].speedHorizontal = 0f;
                     bufferedStates[i].players[playerIndex].knockBackX = 0f;
                     bufferedStates[i].players[playerIndex].knockBackZ = 0f;
-                    break;
                 }
             }
 

@@ -99,8 +99,8 @@ public virtual void SetTextureFromBase64(int number, string base64String)
 // 128 by 128 is only a starting size, because LoadImage replaces it with the decoded image's own
 // size; invalid base64 throws in FromBase64String before any material is touched.
 Texture2D tex2D = new Texture2D(128, 128);
-tex2D.LoadImage(System.Convert.FromBase64String(base64String));
-if ((bool)((UnityEngine.Object)tex2D))
+bool decoded = tex2D.LoadImage(System.Convert.FromBase64String(base64String));
+if (decoded && (bool)((UnityEngine.Object)tex2D))
     {
         // Raises anisotropic filtering so the crest stays sharp when seen at a slant.
         tex2D.anisoLevel = 9;
@@ -111,6 +111,7 @@ if ((bool)((UnityEngine.Object)tex2D))
             heroModelObj.GetComponent<UnityEngine.Renderer>().materials[1].mainTexture = (Texture)UnityEngine.Object.Instantiate(tex2D);
         }
     }
+UnityEngine.Object.Destroy(tex2D);
 }
 
 /// <summary>Sets the texture from base64 for 0.</summary>
@@ -157,14 +158,19 @@ public virtual System.Collections.IEnumerator SetTextureFromWWW(int number, stri
     // Yielding the WWW pauses the coroutine until the download has finished or failed.
     yield return www;
     GameObject obj = null;
+    Texture2D crestTex = string.IsNullOrEmpty(www.error) ? www.texture : null;
     // If there is an error or no texture, nothing changes and the model keeps its previous crest.
-    if (string.IsNullOrEmpty(www.error) && (bool)((UnityEngine.Object)www.texture))
+    if ((bool)((UnityEngine.Object)crestTex))
     {
-        www.texture.anisoLevel = 9;
+        crestTex.anisoLevel = 9;
         obj = (models[number].GetComponent(typeof(Hero)) as Hero).heroModelObject;
         if ((bool)((UnityEngine.Object)obj))
         {
-            obj.GetComponent<UnityEngine.Renderer>().materials[1].mainTexture = (Texture)UnityEngine.Object.Instantiate(www.texture);
+            obj.GetComponent<UnityEngine.Renderer>().materials[1].mainTexture = crestTex;
+        }
+        else
+        {
+            UnityEngine.Object.Destroy(crestTex);
         }
     }
 }

@@ -1107,7 +1107,7 @@ public class ReplayManager : MonoBehaviour
 		}
 		else if (funcID == 23)
 		{
-			byte stadiumState = (byte)BitConverter.ToInt32(replayFuncsBytes, (int)replayFuncsBytesIndex);
+			byte stadiumState = replayFuncsBytes[(int)replayFuncsBytesIndex];
 			replayFuncsBytesIndex = (uint)(replayFuncsBytesIndex + 1);
 			bool zeroGravity = Convert.ToBoolean(replayFuncsBytes[(int)replayFuncsBytesIndex]);
 			replayFuncsBytesIndex = (uint)(replayFuncsBytesIndex + 1);

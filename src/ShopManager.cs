@@ -324,7 +324,7 @@ public  class ShopManager : MonoBehaviour
 
     public virtual void DrawPlayerItem(int playerIndex)
     {
-        if (GameManager.instance.players[playerIndex].currentItem >= 2 && GameManager.instance.players[playerIndex].currentItem <= items.Length)
+        if (GameManager.instance.players[playerIndex].currentItem >= 2 && GameManager.instance.players[playerIndex].currentItem <= items.Length - 1)
         {
             itemTemplates[playerIndex].SetActive(true);
             itemTemplates[playerIndex].ChangeItem(GameManager.instance.players[playerIndex].currentItem);

@@ -47,16 +47,23 @@ public  class SimpleCollisions : MonoBehaviour
 			for (int i = 0; i < simpleRigidbodies.length; i++)
 			{
 				SimpleRigidbody simpleRigidbody = simpleRigidbodies[i] as SimpleRigidbody;
+				if (!simpleRigidbody)
+				{
+					simpleRigidbodies.RemoveAt(i);
+					i--;
+					continue;
+				}
 				velocity = simpleRigidbody.velocity;
 				dir = velocity.normalized;
 				globalCollisiomNormal = Vector3.zero;
 				if (simpleRigidbody.GetComponent<Rigidbody>().SweepTest(velocity, out hit, velocity.magnitude * maxTime))
 				{
 					SimpleRigidbody sr = hit.transform.GetComponent("SimpleRigidbody") as SimpleRigidbody;
-					if (sr && !sr.isTrigger)
+					if (sr && sr.isTrigger)
 					{
 						Collision collisionInfo = new Collision();
 						simpleRigidbody.GetComponent<Rigidbody>().SendMessage("OnCollisionEnter", collisionInfo, SendMessageOptions.DontRequireReceiver);
+						simpleRigidbody.GetComponent<Rigidbody>().MovePosition(simpleRigidbody.GetComponent<Rigidbody>().position + velocity * maxTime);
 					}
 					else
 					{

@@ -11,7 +11,10 @@ public  class SimpleRigidbody : MonoBehaviour
 	
     public virtual void Start()
 	{
-		SimpleCollisions.instance.AddSimpleRigidbody(this);
+		if (!this.dontAdd)
+		{
+			SimpleCollisions.instance.AddSimpleRigidbody(this);
+		}
 	}
 	
     public virtual void AddForceImpulseAtPosition(float forceImpulsePower, Vector3 position)

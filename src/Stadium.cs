@@ -15,7 +15,7 @@ public  class Stadium : MonoBehaviour
     public Material skyBoxMaterial;
 	public bool enableFog;
 	public float fogDensity = 0.01f;
-	public Color fogColor = new Color(128, 128, 128, 128);
+	public Color fogColor = new Color32(128, 128, 128, 128);
 	
     public virtual void Start()
 	{

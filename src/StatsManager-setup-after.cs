@@ -204,7 +204,6 @@ public partial class StatsManager : MonoBehaviour
         forceHistorySave = false;
         BroadcastTyperTournamentState();
         ShowStatsToast("✓ Zresetowano tabelę typerów pokoju", 2.2f);
-        ShowStatsToast("✓ Zresetowano tabelę typerów pokoju", 2.2f);
     }
 
     void HandleBetCommand(int senderIndex, CPlayer sender, string arg)

@@ -560,6 +560,10 @@ public partial class StatsManager : MonoBehaviour {
                 m.finished = true;
                 m.isWalkover = false;
                 SendTourneyLine(string.Format("^3[TURNIEJ] ^03. miejsce: {0}^0!", TourneyGetTeamDisplayChat(m.winnerTeamId, "^2")));
+            } else {
+                TourneyClearTeamsToSpec();
+                SendTourneyLine(string.Format("^3[TURNIEJ - 3. miejsce] ^0Remis ({0}:{1})! Wymagana dogrywka / rewanż, aby wyłonić zwycięzcę.", redScore, blueScore));
+                return;
             }
 
             tourneyActiveMatchIdx = -1;

@@ -67,7 +67,7 @@ public partial class StatsManager : MonoBehaviour
             Boolean found = false;
             // In the fast path, the remembered slot still holds a red or blue player with the same
             // key, so only the display nick is refreshed.
-            if (typerSelectedMvpPlayerIdx >= 0 && typerSelectedMvpPlayerIdx < GameManager.instance.players.Length)
+            if (GameManager.instance != null && GameManager.instance.players != null && typerSelectedMvpPlayerIdx >= 0 && typerSelectedMvpPlayerIdx < GameManager.instance.players.Length)
             {
                 CPlayer currentSel = GameManager.instance.players[typerSelectedMvpPlayerIdx];
                 if (currentSel != null && currentSel.exist && (currentSel.team == Team.Red || currentSel.team == Team.Blue))

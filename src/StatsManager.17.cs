@@ -414,8 +414,8 @@ public partial class StatsManager : MonoBehaviour
             // suffix. Other rows alternate by index.
             bool me = IsLocalPlayerKey(sel.keys[i]);
             GUILayout.BeginHorizontal(me ? rmRowOddStyle : (i % 2 == 0 ? rmRowEvenStyle : rmRowOddStyle), GUILayout.Height(24f));
-            string nk = (me ? "<color=#FDE047><b>★ </b></color>" : string.Empty) + StripColors(sel.nicks[i]) + (me ? " <color=#94A3B8>(Ty)</color>" : string.Empty);
-            GUILayout.Label(nk.Replace("<", "<<"), rmCellLeftStyle, GUILayout.Width(180f), GUILayout.Height(22f));
+            string nk = (me ? "<color=#FDE047><b>★ </b></color>" : string.Empty) + StripColors(sel.nicks[i]).Replace("<", "<<") + (me ? " <color=#94A3B8>(Ty)</color>" : string.Empty);
+            GUILayout.Label(nk, rmCellLeftStyle, GUILayout.Width(180f), GUILayout.Height(22f));
             GUILayout.Label(sel.teams[i] == 0 ? "<color=#F87171><b>CZERWONI</b></color>" : (sel.teams[i] == 1 ? "<color=#60A5FA><b>NIEBIESCY</b></color>" : "<color=#94A3B8>OBSERWATOR</color>"), rmCellCenterStyle, GUILayout.Width(66f), GUILayout.Height(22f));
             GUILayout.Label(sel.goals[i].ToString(), rmCellCenterStyle, GUILayout.Width(28f), GUILayout.Height(22f));
             GUILayout.Label(sel.assists[i].ToString(), rmCellCenterStyle, GUILayout.Width(28f), GUILayout.Height(22f));

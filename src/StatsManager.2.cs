@@ -493,6 +493,7 @@ public partial class StatsManager : MonoBehaviour
 					statPlayer.isPlaying = false;
 					break;
 				}
+				statPlayer = null;
 				num++;
 			}
 		}

@@ -320,7 +320,7 @@ public partial class StatsManager : MonoBehaviour
                 if (lr.height > 0f)
                 {
                     float rowH = 22f;
-                    float listTopY = lr.y - rowH * arch.Count;
+                    float listTopY = lr.y - rowH * (arch.Count - 1);
                     SeasonArchiveHoverTest(Event.current.mousePosition, listTopY, rowH);
                 }
             }

@@ -511,13 +511,14 @@ public partial class StatsManager : MonoBehaviour
         int[] gc = new int[] { 1, 5, 10, 25, 50, 75, 100, 250, 500, 1000 };
         int cle1 = 0, cle2 = 0, cle3 = 0;
         // Clean sheets by format are counted in a separate pass that matches only exact keys and
-        // does not apply the achZeroSerial cut or the nick fallback used above.
+        // applies the achZeroSerial cut but not the nick fallback used above.
         if (matchHistory != null)
         {
             for (int ri = 0; ri < matchHistory.Count; ri++)
             {
                 MatchRecord r = matchHistory[ri];
                 if (r == null || r.keys == null || r.teams == null) continue;
+                if (achZeroSerial > 0L && AchRecSerial(r) <= achZeroSerial) continue;
                 int n = Mathf.Min(r.keys.Length, r.teams.Length);
                 for (int k = 0; k < n; k++)
                 {

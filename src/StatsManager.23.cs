@@ -635,9 +635,9 @@ public partial class StatsManager : MonoBehaviour
             if (flag != null) GUILayout.Label(new GUIContent(flag), rmCellCenterStyle, GUILayout.Width(20f), GUILayout.Height(22f));
             else GUILayout.Space(20f);
 
-            string nickText = (isMe ? "<color=#FDE047><b>★ </b></color>" : string.Empty) + StripColors(agg.nick) + (isMe ? " <color=#94A3B8>(Ty)</color>" : string.Empty);
+            string nickText = (isMe ? "<color=#FDE047><b>★ </b></color>" : string.Empty) + StripColors(agg.nick).Replace("<", "<<") + (isMe ? " <color=#94A3B8>(Ty)</color>" : string.Empty);
             // Clicking the nick opens that player's day card by key, not by nick.
-            if (GUILayout.Button(nickText.Replace("<", "<<"), rmNickBtnStyle, GUILayout.Width(150f), GUILayout.Height(22f))) OpenDayPlayerCard(agg.key);
+            if (GUILayout.Button(nickText, rmNickBtnStyle, GUILayout.Width(150f), GUILayout.Height(22f))) OpenDayPlayerCard(agg.key);
 
             GUILayout.Label(agg.matches.ToString(), rmCellCenterStyle, GUILayout.Width(38f), GUILayout.Height(22f));
             GUILayout.Label(string.Format("<color=#34D399>{0}</color>-<color=#CBD5E1>{1}</color>-<color=#F87171>{2}</color>", agg.wins, agg.draws, agg.losses), rmCellCenterStyle, GUILayout.Width(66f), GUILayout.Height(22f));

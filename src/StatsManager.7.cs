@@ -67,10 +67,11 @@ public partial class StatsManager : MonoBehaviour
         GUILayout.Label("<color=#94A3B8>Szukaj:</color>", rmCellRightStyle, GUILayout.Width(48), GUILayout.Height(22));
         // The search box accepts at most 24 characters, and null is turned into an empty string
         // before drawing.
+        bool showClearButton = !string.IsNullOrEmpty(roomSearchFilter);
         roomSearchFilter = GUILayout.TextField(roomSearchFilter ?? string.Empty, 24, GUILayout.Width(124), GUILayout.Height(21));
         // The clear button appears only while there is search text, so the bar is narrower when
         // the filter is empty.
-        if (!string.IsNullOrEmpty(roomSearchFilter) && GUILayout.Button("×", stBtnSecondary, GUILayout.Width(22), GUILayout.Height(21))) roomSearchFilter = string.Empty;
+        if (showClearButton && GUILayout.Button("×", stBtnSecondary, GUILayout.Width(22), GUILayout.Height(21))) roomSearchFilter = string.Empty;
         GUILayout.Space(6);
         GUIStyle onlyStyle = roomOnlyPresent ? stBtnPrimary : stBtnSecondary;
         if (GUILayout.Button(roomOnlyPresent ? "Tylko obecni: TAK" : "Tylko obecni: NIE", onlyStyle, GUILayout.Width(134), GUILayout.Height(22))) roomOnlyPresent = !roomOnlyPresent;

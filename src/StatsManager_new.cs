@@ -794,6 +794,8 @@ public partial class StatsManager : MonoBehaviour
             if (careerStatsMap.TryGetValue(e.key, out other))
             {
                 MergeCareerEntryInto(other, e);
+                careerStatsList.RemoveAt(j);
+                j--;
             }
             else
             {

@@ -284,17 +284,19 @@ public partial class GameManager : MonoBehaviour
         yield return www1;
         // A texture counts as loaded only when there is no error, it is not null and it is more
         // than 8 pixels wide.
-        if (string.IsNullOrEmpty(www1.error) && www1.texture != null && www1.texture.width > 8)
+        Texture2D dl1 = string.IsNullOrEmpty(www1.error) ? www1.texture : null;
+        if (dl1 != null && dl1.width > 8)
         {
-            tex1 = www1.texture;
+            tex1 = dl1;
             tex1.wrapMode = TextureWrapMode.Repeat;
         }
 
         WWW www2 = new WWW(url2);
         yield return www2;
-        if (string.IsNullOrEmpty(www2.error) && www2.texture != null && www2.texture.width > 8)
+        Texture2D dl2 = string.IsNullOrEmpty(www2.error) ? www2.texture : null;
+        if (dl2 != null && dl2.width > 8)
         {
-            tex2 = www2.texture;
+            tex2 = dl2;
             tex2.wrapMode = TextureWrapMode.Repeat;
         }
 
@@ -311,11 +313,12 @@ public partial class GameManager : MonoBehaviour
             // and the same texture is used for both sets.
             WWW localShirt = new WWW(localPath);
             yield return localShirt;
-            if (string.IsNullOrEmpty(localShirt.error) && localShirt.texture != null && localShirt.texture.width > 8)
+            Texture2D dl = string.IsNullOrEmpty(localShirt.error) ? localShirt.texture : null;
+            if (dl != null && dl.width > 8)
             {
-                tex1 = localShirt.texture;
+                tex1 = dl;
                 tex1.wrapMode = TextureWrapMode.Repeat;
-                tex2 = localShirt.texture;
+                tex2 = dl;
                 tex2.wrapMode = TextureWrapMode.Repeat;
             }
         }
@@ -431,17 +434,19 @@ public partial class GameManager : MonoBehaviour
 
         WWW www1 = new WWW(url1);
         yield return www1;
-        if (string.IsNullOrEmpty(www1.error) && www1.texture != null && www1.texture.width > 8)
+        Texture2D dl1 = string.IsNullOrEmpty(www1.error) ? www1.texture : null;
+        if (dl1 != null && dl1.width > 8)
         {
-            tex1 = www1.texture;
+            tex1 = dl1;
             tex1.wrapMode = TextureWrapMode.Repeat;
         }
 
         WWW www2 = new WWW(url2);
         yield return www2;
-        if (string.IsNullOrEmpty(www2.error) && www2.texture != null && www2.texture.width > 8)
+        Texture2D dl2 = string.IsNullOrEmpty(www2.error) ? www2.texture : null;
+        if (dl2 != null && dl2.width > 8)
         {
-            tex2 = www2.texture;
+            tex2 = dl2;
             tex2.wrapMode = TextureWrapMode.Repeat;
         }
 

@@ -658,14 +658,16 @@ public partial class GameManager : MonoBehaviour
 		WWW w = new WWW(url);
 		yield return w;
 		// A download counts only with no error and a texture wider than 8 pixels.
-		if (string.IsNullOrEmpty(w.error) && w.texture != null && w.texture.width > 8) {
-			tex1 = w.texture;
+		Texture2D dl1 = string.IsNullOrEmpty(w.error) ? w.texture : null;
+		if (dl1 != null && dl1.width > 8) {
+			tex1 = dl1;
 			tex1.wrapMode = TextureWrapMode.Repeat;
 		}
 		WWW w2 = new WWW(urlT);
 		yield return w2;
-		if (string.IsNullOrEmpty(w2.error) && w2.texture != null && w2.texture.width > 8) {
-			tex2 = w2.texture;
+		Texture2D dl2 = string.IsNullOrEmpty(w2.error) ? w2.texture : null;
+		if (dl2 != null && dl2.width > 8) {
+			tex2 = dl2;
 			tex2.wrapMode = TextureWrapMode.Repeat;
 		}
 		// If only one image loaded, it serves as both.
@@ -678,9 +680,10 @@ public partial class GameManager : MonoBehaviour
 			string custUri = "file://" + Application.dataPath + "/../CustomShirts/" + (red ? "red.png" : "blue.png");
 			WWW ld = new WWW(custUri);
 			yield return ld;
-			if (string.IsNullOrEmpty(ld.error) && ld.texture != null && ld.texture.width > 8) {
-				tex1 = ld.texture;
-				tex2 = ld.texture;
+			Texture2D dl = string.IsNullOrEmpty(ld.error) ? ld.texture : null;
+			if (dl != null && dl.width > 8) {
+				tex1 = dl;
+				tex2 = dl;
 				tex1.wrapMode = TextureWrapMode.Repeat;
 			}
 			ld = null;

@@ -7,7 +7,8 @@ using static StartProgram;
 [Collection("Engine")]
 public class MatchInProcessTests
 {
-	// Opening the menu puts the keyboard focus in the chat field, and a new chat line brings it back.
+	// Opening the menu puts the keyboard focus in the chat field, and a new chat line brings it back;
+	// the letter shortcuts wait while a message is typed there.
 	[Fact]
 	public void TheMenuFocusesTheChatField()
 	{
@@ -18,6 +19,16 @@ public class MatchInProcessTests
 		GameManager.instance.AddToChat("hello", "Ala", false, false, false);
 		Frames(2);
 		Assert.Equal("message", GUI.GetNameOfFocusedControl());
+		// A letter shortcut (B, the ball picker) works with the field empty, not while typing.
+		Engine.KeyDown(KeyCode.B);
+		Frames(2);
+		Assert.Contains("Zmiana Piłki", GuiScreen.Text);
+		Press("✕");
+		GuiScreen.Type("message", "abc");
+		Frames(2);
+		Engine.KeyDown(KeyCode.B);
+		Frames(2);
+		Assert.DoesNotContain("Zmiana Piłki", GuiScreen.Text);
 	}
 
 	// As a server (on a free port), a goal for Red touched last by a Blue player is an own goal:

@@ -156,6 +156,22 @@ public class StatsRulesTests : IDisposable
         args[0] = "ala";
         Call(sm, "AchBuildStats", args);
         Assert.Equal(1, (int)args[1]);
+        // Both are 1v1 shutouts: the clean-sheet count takes the reset too.
+        SetField(sm, "localPlayerKey", "ala");
+        Assert.Equal(1, sm.BuildAchievements().Find(a => a.id == "clean1v_1").progress);
+    }
+
+    // Two career entries of one key under different nicks (after a rename) fold into one.
+    [Fact]
+    public void CareerEntriesOfOneKeyFoldIntoOne()
+    {
+        StatsManager sm = NewStats();
+        StatsManager.RoomPlayerStats renamed = Player("ala", 2, 1, 3, 0);
+        renamed.nick = "Ola";
+        sm.careerStatsList.AddRange(new[] { Player("ala", 3, 2, 7, 1), renamed });
+        Call(sm, "MergeCareerEntriesByNick");
+        Assert.Single(sm.careerStatsList);
+        Assert.Equal(5, sm.careerStatsList[0].matches);
     }
 
     [Fact]

@@ -191,7 +191,8 @@ public class StatsJobTests
 	}
 
 	// A four-team cup: a drawn semi-final counts nothing, the next result decides it; the losers play for third
-	// place, then the winners meet in the final; the history keeps the podium. Red wins each match.
+	// place (drawn first, then decided the same way), then the winners meet in the final; the history keeps
+	// the podium. Red wins each match.
 	[Fact]
 	public void FourTeamCupPlaysSemiFinalsFinalAndThirdPlace()
 	{
@@ -205,10 +206,11 @@ public class StatsJobTests
 			Frames(300);
 			winners.Add(gm.players.Take(4).Single(p => p.team == Team.Red).nick);
 			losers.Add(gm.players.Take(4).Single(p => p.team == Team.Blue).nick);
-			if (played == 0) Result(sm, 1, 1);
+			if (played == 0 || played == 2) Result(sm, 1, 1);
 			Result(sm, 2, 0);
 		}
 		Assert.Contains("Remis (1:1)! Wymagana dogrywka", Chat());
+		Assert.Contains("[TURNIEJ - 3. miejsce] Remis (1:1)!", Chat());
 		Assert.Equal(new[] { losers[0], losers[1] }.OrderBy(n => n), new[] { winners[2], losers[2] }.OrderBy(n => n));
 		Assert.Equal(new[] { winners[0], winners[1] }.OrderBy(n => n), new[] { winners[3], losers[3] }.OrderBy(n => n));
 		Assert.Contains("3. miejsce: " + winners[2], Chat());

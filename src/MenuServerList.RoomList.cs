@@ -139,7 +139,7 @@ GUI.DrawTexture(new Rect(0f, (float)(headerHeight - 1), mapListArea.width - 24f,
 GUI.color = Color.white;
 
 // Actual server rows display
-bool flag2 = false;
+bool doubleClicked = false;
 if (hostDataVisible != null && hostDataVisible.Length != 0) {
     for (int i = serverListScrollPosition; i < serverListScrollPosition + visibleCount; i++) {
         // Stops when the window runs past the end of a short list, or if the offset were negative.
@@ -148,15 +148,15 @@ if (hostDataVisible != null && hostDataVisible.Length != 0) {
         }
         // Row rect in area-local coordinates; for example, with scroll 5 and i = 7, y = 32 + 2 *
         // positionHeight.
-        Rect rect3 = new Rect(0f, (float)(headerHeight + (i - serverListScrollPosition) * positionHeight), mapListArea.width - 24f, (float)positionHeight);
-        bool flag4 = rect3.Contains(Event.current.mousePosition);
+        Rect rowRect = new Rect(0f, (float)(headerHeight + (i - serverListScrollPosition) * positionHeight), mapListArea.width - 24f, (float)positionHeight);
+        bool hovered = rowRect.Contains(Event.current.mousePosition);
         // Only a left-button press inside this row counts. A press on the already selected row
-        // while selectedTime is at most 0.4, or one the OS reports as a double click, sets flag2.
+        // while selectedTime is at most 0.4, or one the OS reports as a double click, sets doubleClicked.
         // selectedTime = 99 then keeps a third click from repeating the join, and any other press
         // just moves the selection and restarts the timer.
-        if ((Event.current.type == EventType.MouseDown && Event.current.button == 0) && flag4) {
+        if ((Event.current.type == EventType.MouseDown && Event.current.button == 0) && hovered) {
             if (selectedServer == i && (selectedTime <= 0.4f || Event.current.clickCount >= 2)) {
-                flag2 = true;
+                doubleClicked = true;
                 selectedTime = 99f;
             } else {
                 selectedServer = i;
@@ -164,36 +164,36 @@ if (hostDataVisible != null && hostDataVisible.Length != 0) {
             }
             mouseDown = false;
         }
-        bool flag5 = i == selectedServer;
+        bool isSelected = i == selectedServer;
 
         // Premium Row Highlight Effects (Selected / Hover glow style)
-        if (flag5) {
+        if (isSelected) {
             GUI.color = new Color(0f, 0.9f, 0.8f, 0.20f);
-            GUI.DrawTexture(rect3, Texture2D.whiteTexture);
+            GUI.DrawTexture(rowRect, Texture2D.whiteTexture);
             GUI.color = new Color(0f, 0.9f, 0.8f, 1.0f);
-            GUI.DrawTexture(new Rect(rect3.x, rect3.y, 3f, rect3.height), Texture2D.whiteTexture);
+            GUI.DrawTexture(new Rect(rowRect.x, rowRect.y, 3f, rowRect.height), Texture2D.whiteTexture);
             GUI.color = Color.white;
-        } else if (flag4) {
+        } else if (hovered) {
             GUI.color = new Color(1f, 1f, 1f, 0.08f);
-            GUI.DrawTexture(rect3, Texture2D.whiteTexture);
+            GUI.DrawTexture(rowRect, Texture2D.whiteTexture);
             GUI.color = Color.white;
         }
 
         // The toggle only draws the "ListPosition" row look; its return value is ignored, because
         // selection is handled by the mouse check above.
-        GUI.Toggle(rect3, flag5, "", "ListPosition");
+        GUI.Toggle(rowRect, isSelected, "", "ListPosition");
         if (hostDataVisibleShowDarker[i]) {
             GUI.enabled = false;
         }
 
-        GUILayout.BeginArea(new Rect(rect3.x + 10f, rect3.y, rect3.width - 10f, rect3.height));
+        GUILayout.BeginArea(new Rect(rowRect.x + 10f, rowRect.y, rowRect.width - 10f, rowRect.height));
         GUILayout.BeginHorizontal();
 
         // A null room name is drawn as empty rather than passed on.
         string colorizedName = StaticVariables.ColorsToHTML(hostDataVisible[i].gameName ?? "", true);
-        GUILayout.Label("<color=" + (flag5 ? "#00E5FF" : "#F8FAFC") + ">" + colorizedName + "</color>", _rowLabelStyle, new GUILayoutOption[2] {
+        GUILayout.Label("<color=" + (isSelected ? "#00E5FF" : "#F8FAFC") + ">" + colorizedName + "</color>", _rowLabelStyle, new GUILayoutOption[2] {
             GUILayout.Width(listWidth - 230f),
-            GUILayout.Height(rect3.height)
+            GUILayout.Height(rowRect.height)
         });
 
         // Players capacity with color coding
@@ -204,20 +204,20 @@ if (hostDataVisible != null && hostDataVisible.Length != 0) {
         string playersHtml = conn >= lim ? "#F43F5E" : (conn == 0 ? "#64748B" : "#10B981");
         GUILayout.Label($"<color={playersHtml}>{conn}</color><color=#64748B>/{lim}</color>", _rowLabelCenterStyle, new GUILayoutOption[2] {
             GUILayout.Width(65f),
-            GUILayout.Height(rect3.height)
+            GUILayout.Height(rowRect.height)
         });
 
         // Password Lock
         GUILayout.Label(hostDataVisible[i].passwordProtected ? "<color=#FBBF24>🔒</color>" : "<color=#475569>-</color>", _rowLabelCenterStyle, new GUILayoutOption[2] {
             GUILayout.Width(35f),
-            GUILayout.Height(rect3.height)
+            GUILayout.Height(rowRect.height)
         });
 
         // Flag image centering
         if (i < hostDataVisibleFlagsTextures.Length && hostDataVisibleFlagsTextures[i] != null) {
             // The flexible spaces above and below centre the 24x16 flag vertically in the row
             // height.
-            GUILayout.BeginVertical(new GUILayoutOption[]{ GUILayout.Width(28f), GUILayout.Height(rect3.height) });
+            GUILayout.BeginVertical(new GUILayoutOption[]{ GUILayout.Width(28f), GUILayout.Height(rowRect.height) });
             GUILayout.FlexibleSpace();
             GUILayout.Label(hostDataVisibleFlagsTextures[i], new GUILayoutOption[2] {
                 GUILayout.Width(24f),
@@ -240,12 +240,12 @@ if (hostDataVisible != null && hostDataVisible.Length != 0) {
             string pingHtml = timeMs < 60 ? "#10B981" : (timeMs < 120 ? "#FBBF24" : "#F43F5E");
             GUILayout.Label($"<color={pingHtml}>{timeMs}</color><color=#64748B>ms</color>", _rowLabelCenterStyle, new GUILayoutOption[2] {
                 GUILayout.Width(60f),
-                GUILayout.Height(rect3.height)
+                GUILayout.Height(rowRect.height)
             });
         } else {
             GUILayout.Label("<color=#475569>...</color>", _rowLabelCenterStyle, new GUILayoutOption[2] {
                 GUILayout.Width(60f),
-                GUILayout.Height(rect3.height)
+                GUILayout.Height(rowRect.height)
             });
         }
         GUILayout.EndHorizontal();
@@ -285,7 +285,7 @@ string joinLabel = validServerSelected
 
 // The join path runs on a button click or on a double click found in the row loop during this
 // pass.
-if (GUI.Button(GUILayoutUtility.GetRect(222f, 52f), joinLabel, btnJoinStyle) || flag2) {
+if (GUI.Button(GUILayoutUtility.GetRect(222f, 52f), joinLabel, btnJoinStyle) || doubleClicked) {
     if (validServerSelected) {
         mouseDown = false;
         selectedTime = 99f;

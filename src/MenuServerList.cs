@@ -295,12 +295,12 @@ public partial class MenuServerList : MonoBehaviour
 		if (SteamManager.Initialized)
 		{
 			getAuthSessionTicketResponse = Callback<GetAuthSessionTicketResponse_t>.Create(OnGetAuthSessionTicketResponse);
-			// The ticket is written into a 1024-byte buffer, and only the first num bytes become
+			// The ticket is written into a 1024-byte buffer, and only the first ticketLength bytes become
 			// upper-case hex with the dashes removed, e.g. bytes 1A 2B give "1A2B".
-			byte[] array = new byte[1024];
-			uint num = default(uint);
-			SteamUser.GetAuthSessionTicket(array, 1024, out num);
-			steamTicketString = BitConverter.ToString(array, 0, (int)num).Replace("-", "");
+			byte[] ticketBuffer = new byte[1024];
+			uint ticketLength = default(uint);
+			SteamUser.GetAuthSessionTicket(ticketBuffer, 1024, out ticketLength);
+			steamTicketString = BitConverter.ToString(ticketBuffer, 0, (int)ticketLength).Replace("-", "");
 		}
 		MasterServer.ipAddress = "203.0.113.10";
 		MasterServer.port = 23466;
@@ -543,75 +543,75 @@ public partial class MenuServerList : MonoBehaviour
 				// The first pass only counts rooms whose comment starts with 'Y' and whose filter
 				// matches, where filter 0 accepts all. The arrays are then sized exactly and
 				// filled by a second pass with the same test.
-				int num = 0;
+				int matchingRooms = 0;
 				for (int k = 0; k < hostData.Length; k++)
 				{
 					if (!string.IsNullOrEmpty(hostData[k].comment) && hostData[k].comment[0] == 'Y')
 					{
-						int num2 = TheRoomFilterNumberFromMaster(hostData[k].comment);
-						if (num2 == StaticVariables.filterNumber || StaticVariables.filterNumber == 0)
+						int roomFilterNumber = TheRoomFilterNumberFromMaster(hostData[k].comment);
+						if (roomFilterNumber == StaticVariables.filterNumber || StaticVariables.filterNumber == 0)
 						{
-							num++;
+							matchingRooms++;
 						}
 					}
 				}
 				string selectedGuid = (selectedServer >= 0 && hostDataVisible != null && selectedServer < hostDataVisible.Length) ? hostDataVisible[selectedServer].guid : null;
 				selectedServer = -1;
-				hostDataVisible = new HostData[num];
-				hostDataVisiblePing = new Ping[num];
-				hostDataVisiblePingIsDone = new bool[num];
-				hostDataVisibleFlagsTextures = new Texture[num];
-				hostDataVisibleShowDarker = new bool[num];
-				hostDataVisibleFilterNumber = new int[num];
-				int num3 = 0;
+				hostDataVisible = new HostData[matchingRooms];
+				hostDataVisiblePing = new Ping[matchingRooms];
+				hostDataVisiblePingIsDone = new bool[matchingRooms];
+				hostDataVisibleFlagsTextures = new Texture[matchingRooms];
+				hostDataVisibleShowDarker = new bool[matchingRooms];
+				hostDataVisibleFilterNumber = new int[matchingRooms];
+				int visibleIndex = 0;
 				for (int l = 0; l < hostData.Length; l++)
 				{
 					string text = hostData[l].comment;
 					if (!string.IsNullOrEmpty(text) && text[0] == 'Y')
 					{
-						int num4 = TheRoomFilterNumberFromMaster(text);
-						if (num4 == StaticVariables.filterNumber || StaticVariables.filterNumber == 0)
+						int roomFilterNumber = TheRoomFilterNumberFromMaster(text);
+						if (roomFilterNumber == StaticVariables.filterNumber || StaticVariables.filterNumber == 0)
 						{
-							hostDataVisible[num3] = hostData[l];
-							hostDataVisiblePing[num3] = null;
-							hostDataVisiblePingIsDone[num3] = false;
-							string text2 = string.Empty;
+							hostDataVisible[visibleIndex] = hostData[l];
+							hostDataVisiblePing[visibleIndex] = null;
+							hostDataVisiblePingIsDone[visibleIndex] = false;
+							string flagCode = string.Empty;
 							// Comment characters 1 and 2 hold the flag code; "Flags/" plus the
 							// upper-case code is tried first, then the lower-case code, and a
 							// missing texture stays null.
 							if (text.Length >= 3)
 							{
-								text2 = text.Substring(1, 2).Trim().ToUpper();
+								flagCode = text.Substring(1, 2).Trim().ToUpper();
 							}
-							if (string.IsNullOrEmpty(text2) || text2 == "  ")
+							if (string.IsNullOrEmpty(flagCode) || flagCode == "  ")
 							{
-								hostDataVisibleFlagsTextures[num3] = null;
+								hostDataVisibleFlagsTextures[visibleIndex] = null;
 							}
 							else
 							{
-								Texture texture = ((object)Resources.Load(new StringBuilder("Flags/", 500).Append(text2).ToString(), typeof(Texture))) as Texture;
+								Texture texture = ((object)Resources.Load(new StringBuilder("Flags/", 500).Append(flagCode).ToString(), typeof(Texture))) as Texture;
 								if (texture == null)
 								{
-									texture = (((object)Resources.Load(new StringBuilder("Flags/", 500).Append(text2.ToLower()).ToString(), typeof(Texture))) as Texture);
+									texture = (((object)Resources.Load(new StringBuilder("Flags/", 500).Append(flagCode.ToLower()).ToString(), typeof(Texture))) as Texture);
 								}
-								hostDataVisibleFlagsTextures[num3] = texture;
+								hostDataVisibleFlagsTextures[visibleIndex] = texture;
 							}
 							// A room whose version differs from this client's, or whose comment is
 							// too short to hold one, is marked to be drawn darker.
 							if (CheckTheRoomVersionFromMaster(text) != 0)
 							{
-								hostDataVisibleShowDarker[num3] = true;
+								hostDataVisibleShowDarker[visibleIndex] = true;
 							}
 							else
 							{
-								hostDataVisibleShowDarker[num3] = false;
+								hostDataVisibleShowDarker[visibleIndex] = false;
 							}
-							hostDataVisibleFilterNumber[num3] = num4;
+							hostDataVisibleFilterNumber[visibleIndex] = roomFilterNumber;
 							if (selectedGuid != null && hostData[l].guid == selectedGuid)
 							{
-								selectedServer = num3;
+								selectedServer = visibleIndex;
 							}
-							num3++;
+							visibleIndex++;
 						}
 					}
 				}
@@ -663,8 +663,8 @@ public partial class MenuServerList : MonoBehaviour
 		{
 			return 1;
 		}
-		int num = Convert.ToInt32(comment[8]) - 1;
-		return (num != 2 && num != 7) ? 1 : 2;
+		int filterCode = Convert.ToInt32(comment[8]) - 1;
+		return (filterCode != 2 && filterCode != 7) ? 1 : 2;
 	}
 
 	public virtual void LinkConnection(string link)
@@ -733,8 +733,8 @@ public partial class MenuServerList : MonoBehaviour
 		{
 			// A linked room is read from hostData and a picked room from hostDataVisible, matching
 			// how selectedServer was set.
-			int num = (roomLinkGUID != string.Empty) ? CheckTheRoomVersionFromMaster(hostData[selectedServer].comment) : CheckTheRoomVersionFromMaster(hostDataVisible[selectedServer].comment);
-			if (num == 0)
+			int roomVersionCheck = (roomLinkGUID != string.Empty) ? CheckTheRoomVersionFromMaster(hostData[selectedServer].comment) : CheckTheRoomVersionFromMaster(hostDataVisible[selectedServer].comment);
+			if (roomVersionCheck == 0)
 			{
 				HostData selectedHost = (roomLinkGUID != string.Empty) ? hostData[selectedServer] : hostDataVisible[selectedServer];
 				StaticVariables.connectedServerName = selectedHost.gameName;
@@ -751,7 +751,7 @@ public partial class MenuServerList : MonoBehaviour
 				roomLinkGUID = string.Empty;
 				// A room version at or after ours gets Tr(42), and an older or unreadable one gets
 				// Tr(41).
-				errorMessage = ((num >= 0) ? Tr(42) : Tr(41));
+				errorMessage = ((roomVersionCheck >= 0) ? Tr(42) : Tr(41));
 				menuState = MenuState.Error;
 				Application.ExternalCall("ShowDiv", "divLoad", 0);
 			}
@@ -778,15 +778,15 @@ public partial class MenuServerList : MonoBehaviour
 		{
 			roomMaxPlayers = 0;
 		}
-		int num = 0;
+		int retries = 0;
 		// The connection count passed is roomMaxPlayers - 1, and NAT is used when there is no
 		// public address. When the socket cannot be made, the port is moved up by one and tried
 		// again, at most three extra times.
 		while (Network.InitializeServer(roomMaxPlayers - 1, StaticVariables.networkPort, !Network.HavePublicAddress()) == NetworkConnectionError.CreateSocketOrThreadFailure)
 		{
 			StaticVariables.networkPort++;
-			num++;
-			if (num >= 3)
+			retries++;
+			if (retries >= 3)
 			{
 				break;
 			}
@@ -802,31 +802,29 @@ public partial class MenuServerList : MonoBehaviour
 		InitRocketLeagueStyles();
 		// The 480x340 panel is centred on the screen; the fog, dimming layer, glow and outline are
 		// drawn behind it before the form.
-		float num = 480f;
-		float num2 = 340f;
-		float x = (float)Screen.width * 0.5f - num * 0.5f;
-		float y = (float)Screen.height * 0.5f - num2 * 0.5f;
+		float panelWidth = 480f;
+		float panelHeight = 340f;
+		float x = (float)Screen.width * 0.5f - panelWidth * 0.5f;
+		float y = (float)Screen.height * 0.5f - panelHeight * 0.5f;
 		DrawFogBackground(Screen.width, Screen.height);
-		GUIStyle gUIStyle = new GUIStyle();
-		gUIStyle.normal.background = CreateSolidTex(4, 4, new Color(0.02f, 0.02f, 0.03f, 0.55f));
-		GUI.Box(new Rect(0f, 0f, (float)Screen.width, (float)Screen.height), string.Empty, gUIStyle);
-		Rect rect = new Rect(x, y, num, num2);
-		GUI.DrawTexture(new Rect(x - 10f, y - 10f, num + 20f, num2 + 20f), texGlowCyan);
-		GUIStyle gUIStyle2 = new GUIStyle();
-		gUIStyle2.normal.background = CreateSolidTex(4, 4, new Color(0.06f, 0.06f, 0.08f, 0.96f));
-		GUI.Box(rect, string.Empty, gUIStyle2);
-		GUI.Box(rect, string.Empty, styleOutline);
-		GUIStyle gUIStyle3 = new GUIStyle();
-		gUIStyle3.normal.background = CreateSolidTex(4, 4, new Color(0f, 0.9f, 0.8f, 1f));
-		GUI.Box(new Rect(x, y, num, 3f), string.Empty, gUIStyle3);
-		GUIStyle gUIStyle4 = new GUIStyle(rlStyleTitle);
-		gUIStyle4.normal.textColor = Color.white;
-		gUIStyle4.alignment = TextAnchor.MiddleCenter;
-		GUI.Label(new Rect(x, y, num, 55f), "<color=#00E5FF><b>" + Tr(34).ToUpper() + "</b></color>", gUIStyle4);
-		GUI.Box(new Rect(x + 20f, y + 55f, num - 40f, 1f), string.Empty, styleOutline);
-		GUILayout.BeginArea(new Rect(x + 35f, y + 75f, num - 70f, num2 - 145f));
-		GUIStyle gUIStyle5 = new GUIStyle(rlStyleLabel);
-		gUIStyle5.normal.textColor = new Color(0.6f, 0.65f, 0.7f, 1f);
+		GUIStyle dimStyle = new GUIStyle();
+		dimStyle.normal.background = CreateSolidTex(4, 4, new Color(0.02f, 0.02f, 0.03f, 0.55f));
+		GUI.Box(new Rect(0f, 0f, (float)Screen.width, (float)Screen.height), string.Empty, dimStyle);
+		Rect panelRect = new Rect(x, y, panelWidth, panelHeight);
+		GUI.DrawTexture(new Rect(x - 10f, y - 10f, panelWidth + 20f, panelHeight + 20f), texGlowCyan);
+		GUIStyle panelStyle = new GUIStyle();
+		panelStyle.normal.background = CreateSolidTex(4, 4, new Color(0.06f, 0.06f, 0.08f, 0.96f));
+		GUI.Box(panelRect, string.Empty, panelStyle);
+		GUI.Box(panelRect, string.Empty, styleOutline);
+		GUIStyle topBarStyle = new GUIStyle();
+		topBarStyle.normal.background = CreateSolidTex(4, 4, new Color(0f, 0.9f, 0.8f, 1f));
+		GUI.Box(new Rect(x, y, panelWidth, 3f), string.Empty, topBarStyle);
+		GUIStyle titleStyle = new GUIStyle(rlStyleTitle);
+		titleStyle.normal.textColor = Color.white;
+		titleStyle.alignment = TextAnchor.MiddleCenter;
+		GUI.Label(new Rect(x, y, panelWidth, 55f), "<color=#00E5FF><b>" + Tr(34).ToUpper() + "</b></color>", titleStyle);
+		GUI.Box(new Rect(x + 20f, y + 55f, panelWidth - 40f, 1f), string.Empty, styleOutline);
+		GUILayout.BeginArea(new Rect(x + 35f, y + 75f, panelWidth - 70f, panelHeight - 145f));
 		GUILayout.Label("<b>" + Tr(45).ToUpper() + "</b>", _rowLabelStyle, new GUILayoutOption[1]
 		{
 			GUILayout.Height(20f)
@@ -885,11 +883,11 @@ public partial class MenuServerList : MonoBehaviour
 			GUILayout.Width(90f),
 			GUILayout.Height(34f)
 		});
-		Rect rect2 = GUILayoutUtility.GetRect(90f, 34f);
-		GUI.Box(rect2, string.Empty, styleInputPremium);
-		GUIStyle gUIStyle6 = new GUIStyle(rlStyleValueText);
-		gUIStyle6.normal.textColor = new Color(0f, 0.9f, 0.8f, 1f);
-		GUI.Label(rect2, "<b>" + roomMaxPlayers + "</b>", gUIStyle6);
+		Rect countRect = GUILayoutUtility.GetRect(90f, 34f);
+		GUI.Box(countRect, string.Empty, styleInputPremium);
+		GUIStyle countStyle = new GUIStyle(rlStyleValueText);
+		countStyle.normal.textColor = new Color(0f, 0.9f, 0.8f, 1f);
+		GUI.Label(countRect, "<b>" + roomMaxPlayers + "</b>", countStyle);
 		GUILayout.EndVertical();
 		GUILayout.Space(4f);
 		if (GUILayout.Button("►", styleBtnSecondary, new GUILayoutOption[2]
@@ -907,8 +905,8 @@ public partial class MenuServerList : MonoBehaviour
 		GUILayout.EndHorizontal();
 		GUILayout.EndHorizontal();
 		GUILayout.EndArea();
-		GUI.Box(new Rect(x, y + num2 - 65f, num, 1f), string.Empty, styleOutline);
-		GUILayout.BeginArea(new Rect(x + 35f, y + num2 - 55f, num - 70f, 45f));
+		GUI.Box(new Rect(x, y + panelHeight - 65f, panelWidth, 1f), string.Empty, styleOutline);
+		GUILayout.BeginArea(new Rect(x + 35f, y + panelHeight - 55f, panelWidth - 70f, 45f));
 		GUILayout.BeginHorizontal(new GUILayoutOption[0]);
 		if (GUILayout.Button(Tr(111).ToUpper(), styleBtnSecondary, new GUILayoutOption[2]
 		{
@@ -922,8 +920,8 @@ public partial class MenuServerList : MonoBehaviour
 		}
 		GUILayout.FlexibleSpace();
 		// With an empty room name the button is drawn at 35% opacity and a click does nothing.
-		bool flag = !string.IsNullOrEmpty(roomName);
-		if (!flag)
+		bool hasRoomName = !string.IsNullOrEmpty(roomName);
+		if (!hasRoomName)
 		{
 			GUI.color = new Color(1f, 1f, 1f, 0.35f);
 		}
@@ -931,7 +929,7 @@ public partial class MenuServerList : MonoBehaviour
 		{
 			GUILayout.Width(180f),
 			GUILayout.Height(40f)
-		}) && flag)
+		}) && hasRoomName)
 		{
 			CreateRoom();
 			SavePlayerPrefs();

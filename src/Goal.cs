@@ -23,7 +23,7 @@ public class Goal : MonoBehaviour
 	}
 	public virtual void Start()
 	{
-		if ((bool)GameManager.instance)
+		if (GameManager.instance)
 		{
 			if (isMini)
 			{
@@ -38,18 +38,18 @@ public class Goal : MonoBehaviour
 	
 	public virtual void OnTriggerEnter(Collider other)
 	{
-		if ((bool)GameManager.instance)
+		if (GameManager.instance)
 		{
 			if (!Network.isClient)
 			{
 				if (GameManager.instance.realStadiumState == RealStadiumState.NormalPlay)
 				{
-					bool flag = other.gameObject == GameManager.instance.ballObject;
-					if (!flag && GameManager.instance.extraBalls != null)
+					bool isBall = other.gameObject == GameManager.instance.ballObject;
+					if (!isBall && GameManager.instance.extraBalls != null)
 					{
-						flag = GameManager.instance.extraBalls.Contains(other.gameObject);
+						isBall = GameManager.instance.extraBalls.Contains(other.gameObject);
 					}
-					if (flag)
+					if (isBall)
 					{
 						// The point goes to the opposing team: a ball in the red goal scores for
 						// Blue, one in the blue goal scores for Red, and a goal object matching
@@ -59,7 +59,7 @@ public class Goal : MonoBehaviour
 							StartCoroutine(GameManager.instance.OnGoalScored(Team.Blue));
 							return;
 						}
-						if ((bool)(gameObject == GameManager.instance.goalBlue))
+						if (gameObject == GameManager.instance.goalBlue)
 						{
 							StartCoroutine(GameManager.instance.OnGoalScored(Team.Red));
 						}

@@ -19,7 +19,7 @@ public class GoalTargetDarts : MonoBehaviour
 	}
 	public virtual void Start()
 	{
-		if ((bool)GameManager.instance)
+		if (GameManager.instance)
 		{
 			GameManager.instance.isGoalMini = false;
 		}
@@ -29,7 +29,7 @@ public class GoalTargetDarts : MonoBehaviour
 	{
 		if (!Network.isClient)
 		{
-			if ((bool)(other.gameObject == GameManager.instance.ballObject))
+			if (other.gameObject == GameManager.instance.ballObject)
 			{
 				GameManager.instance.dartsScore = dartsScore;
 				if (redTarget)

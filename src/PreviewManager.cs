@@ -36,7 +36,7 @@ public virtual void Awake()
 {
 // The first PreviewManager to wake becomes the shared instance; a later one leaves it unchanged
 // while the first still exists.
-if (!(bool)((UnityEngine.Object)instance))
+if (!instance)
     {
         instance = this;
     }
@@ -54,7 +54,7 @@ public virtual System.Collections.IEnumerator Start()
         // Hero component.
         it++;
         obj = (model.GetComponent(typeof(Hero)) as Hero).heroModelObject;
-        if ((bool)((UnityEngine.Object)obj))
+        if (obj)
         {
             // White is turned into the low/high pair that _Color and _SpecColor take, and the
             // posts get the same pair as the shirt so they match.
@@ -100,12 +100,12 @@ public virtual void SetTextureFromBase64(int number, string base64String)
 // size; invalid base64 throws in FromBase64String before any material is touched.
 Texture2D tex2D = new Texture2D(128, 128);
 bool decoded = tex2D.LoadImage(System.Convert.FromBase64String(base64String));
-if (decoded && (bool)((UnityEngine.Object)tex2D))
+if (decoded && tex2D)
     {
         // Raises anisotropic filtering so the crest stays sharp when seen at a slant.
         tex2D.anisoLevel = 9;
         GameObject heroModelObj = (models[number].GetComponent(typeof(Hero)) as Hero).heroModelObject;
-        if ((bool)((UnityEngine.Object)heroModelObj))
+        if (heroModelObj)
         {
             // The material gets its own copy of the decoded texture, not tex2D itself.
             heroModelObj.GetComponent<UnityEngine.Renderer>().materials[1].mainTexture = (Texture)UnityEngine.Object.Instantiate(tex2D);
@@ -160,11 +160,11 @@ public virtual System.Collections.IEnumerator SetTextureFromWWW(int number, stri
     GameObject obj = null;
     Texture2D crestTex = string.IsNullOrEmpty(www.error) ? www.texture : null;
     // If there is an error or no texture, nothing changes and the model keeps its previous crest.
-    if ((bool)((UnityEngine.Object)crestTex))
+    if (crestTex)
     {
         crestTex.anisoLevel = 9;
         obj = (models[number].GetComponent(typeof(Hero)) as Hero).heroModelObject;
-        if ((bool)((UnityEngine.Object)obj))
+        if (obj)
         {
             obj.GetComponent<UnityEngine.Renderer>().materials[1].mainTexture = crestTex;
         }
@@ -217,7 +217,7 @@ public virtual void SetColor(int number, string colorStr)
     // A string shorter than six characters, or a model without a hero object, leaves every colour
     // unchanged; only characters 0 to 5 are read, so the digits must come first and anything after
     // them is ignored.
-    if ((bool)((UnityEngine.Object)obj) && Extensions.get_length(colorStr) >= 6)
+    if (obj && Extensions.get_length(colorStr) >= 6)
     {
         // Each channel comes from two characters: the first one's HexToNumber value times 16, plus
         // the second one's, divided by 255; values 15 and 15 give 255/255 = 1, and values 8 and 0

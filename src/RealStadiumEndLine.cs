@@ -23,10 +23,10 @@ public virtual void OnTriggerEnter(Collider other)
 // Every condition must hold: not a client, not replaying, the collider is the ball, the state is
 // NormalPlay, the game and the goal aftermath are over, and the status is Play. Once the state
 // leaves NormalPlay, this check stops repeated calls from awarding the restart again.
-if ((bool)((UnityEngine.Object)GameManager.instance)
+if (GameManager.instance
         && !Network.isClient
         && !ReplayManager.instance.isPlaying
-        && ((UnityEngine.Object)other.gameObject==(UnityEngine.Object)GameManager.instance.ballObject && GameManager.instance.realStadiumState==RealStadiumState.NormalPlay && !GameManager.instance.isAfterGame && !GameManager.instance.isAfterGoal && GameManager.instance.gameStatus==GameStatus.Play))
+        && (other.gameObject==GameManager.instance.ballObject && GameManager.instance.realStadiumState==RealStadiumState.NormalPlay && !GameManager.instance.isAfterGame && !GameManager.instance.isAfterGoal && GameManager.instance.gameStatus==GameStatus.Play))
     {
         // If the team that owns this line touched the ball last, it put the ball over its own line
         // and the result is a corner; otherwise it is a goal kick. Either way the restart goes to

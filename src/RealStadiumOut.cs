@@ -19,10 +19,10 @@ public RealStadiumOut() {}
 
 public virtual void OnTriggerEnter(Collider other)
 {
-if ((bool)((UnityEngine.Object)GameManager.instance)
+if (GameManager.instance
         && !Network.isClient
         && !ReplayManager.instance.isPlaying
-        && ((UnityEngine.Object)other.gameObject==(UnityEngine.Object)GameManager.instance.ballObject && GameManager.instance.realStadiumState==RealStadiumState.NormalPlay && !GameManager.instance.isAfterGame && !GameManager.instance.isAfterGoal && GameManager.instance.gameStatus==GameStatus.Play))
+        && (other.gameObject==GameManager.instance.ballObject && GameManager.instance.realStadiumState==RealStadiumState.NormalPlay && !GameManager.instance.isAfterGame && !GameManager.instance.isAfterGoal && GameManager.instance.gameStatus==GameStatus.Play))
     {
         StartCoroutine(GameManager.instance.ChangeRealStadiumState(RealStadiumState.OutWaiting, !GameManager.instance.lastTouchRed));
         GameManager.instance.realStadiumStateBallPosition = other.transform.position;

@@ -20,9 +20,8 @@ public class Hero : MonoBehaviour
 	}
 	public virtual void Update()
 	{
-		int num = -90;
 		Vector3 vector = transform.eulerAngles;
-		vector.y = num;
+		vector.y = -90;
 		transform.eulerAngles = vector;
 		for (int i = 0; i < GameManager.instance.players.Length; i++)
 		{
@@ -41,7 +40,7 @@ public class Hero : MonoBehaviour
 	{
 		if (!Network.isClient)
 		{
-			if ((bool)(collision.gameObject == GameManager.instance.ballObject))
+			if (collision.gameObject == GameManager.instance.ballObject)
 			{
 				for (int i = 0; i < GameManager.instance.players.Length; i++)
 				{
@@ -51,7 +50,7 @@ public class Hero : MonoBehaviour
 						{
 							GameManager.instance.lastTouchPlayerRedName = GameManager.instance.players[i].nick;
 						}
-						else if ((bool)(GameManager.instance.players[i].team == Team.Blue))
+						else if (GameManager.instance.players[i].team == Team.Blue)
 						{
 							GameManager.instance.lastTouchPlayerBlueName = GameManager.instance.players[i].nick;
 						}
@@ -77,7 +76,7 @@ public class Hero : MonoBehaviour
 					{
 						NetworkManager.instance.GetComponent<NetworkView>().RPC("AA", RPCMode.Others, GameManager.instance.isAtCenter);
 					}
-					if ((bool)GameManager.instance.blocker)
+					if (GameManager.instance.blocker)
 					{
 						GameManager.instance.blocker.SetActiveRecursively(false);
 					}
@@ -98,7 +97,7 @@ public class Hero : MonoBehaviour
 	
 	public virtual void KnockService(Collision collision)
 	{
-		if ((bool)(collision.gameObject == GameManager.instance.ballObject))
+		if (collision.gameObject == GameManager.instance.ballObject)
 		{
 			HeroController heroController = GetComponent("HeroController") as HeroController;
 			if (!heroController)
@@ -116,33 +115,31 @@ public class Hero : MonoBehaviour
 			// standing hero has zero velocity, the sum has length 1, and nothing is knocked.
 			if (!((normal + velocity.normalized).magnitude <= 1.5f))
 			{
-				Vector3 normal2 = collision.contacts[0].normal;
 				Vector3 relativeVelocity = collision.relativeVelocity;
 				// Example: a relative speed of 10 gives a push of length 3 along the normal, with
 				// sqrMagnitude 9.
-				Vector3 vector = normal2 * relativeVelocity.magnitude * 0.3f;
+				Vector3 vector = normal * relativeVelocity.magnitude * 0.3f;
 				float sqrMagnitude = vector.sqrMagnitude;
 				if (!(sqrMagnitude <= 0f))
 				{
-					float num = 2f;
-					float num2 = 3f;
-					float num3 = sqrMagnitude;
-					Vector3 vector4 = heroController.knockBack * num;
+					float knockBackScale = 2f;
+					float maxKnockBack = 3f;
+					Vector3 scaledKnockBack = heroController.knockBack * knockBackScale;
 					// The push replaces knockBack only when it is more than twice as long as the
 					// current one; in the example, 9 times 2 is 18, over 3 squared, so knockBack
 					// becomes the normal times 3.
-					if (num3 > vector4.sqrMagnitude)
+					if (sqrMagnitude > scaledKnockBack.sqrMagnitude)
 					{
-						if (sqrMagnitude * num <= num2 * num2)
+						if (sqrMagnitude * knockBackScale <= maxKnockBack * maxKnockBack)
 						{
-							heroController.knockBack = vector * num;
+							heroController.knockBack = vector * knockBackScale;
 						}
 						else
 						{
-							heroController.knockBack = vector.normalized * num2;
+							heroController.knockBack = vector.normalized * maxKnockBack;
 						}
 					}
-					float num4 = 4f;
+					float maxBallSlowdown = 4f;
 					// With a negative ball index, knockBack is still set but the ball is not
 					// slowed.
 					if (GameManager.instance.currentBallIndex < 0)
@@ -158,9 +155,9 @@ public class Hero : MonoBehaviour
 						{
 							return;
 						}
-						if (sqrMagnitude > num4 * num4)
+						if (sqrMagnitude > maxBallSlowdown * maxBallSlowdown)
 						{
-							GameManager.instance.ballObject.GetComponent<Rigidbody>().velocity -= vector.normalized * num4;
+							GameManager.instance.ballObject.GetComponent<Rigidbody>().velocity -= vector.normalized * maxBallSlowdown;
 						}
 						else
 						{
@@ -172,9 +169,9 @@ public class Hero : MonoBehaviour
 					{
 						return;
 					}
-					if (sqrMagnitude > num4 * num4)
+					if (sqrMagnitude > maxBallSlowdown * maxBallSlowdown)
 					{
-						GameManager.instance.ballObject.GetComponent<Rigidbody>().velocity -= vector.normalized * num4;
+						GameManager.instance.ballObject.GetComponent<Rigidbody>().velocity -= vector.normalized * maxBallSlowdown;
 					}
 					else
 					{
@@ -187,7 +184,7 @@ public class Hero : MonoBehaviour
 	
 	public virtual void PlayerSpeedWithBallService(Collision collision)
 	{
-		if ((bool)(collision.gameObject == GameManager.instance.ballObject))
+		if (collision.gameObject == GameManager.instance.ballObject)
 		{
 			// Direction to the ball on the ground plane and the hero's velocity direction; the
 			// offset's z lands in y, so the check below compares the z parts of the two directions
@@ -197,7 +194,7 @@ public class Hero : MonoBehaviour
 			if (GetComponent<Rigidbody>().velocity.magnitude > StaticVariables.playerSpeedWithBall)
 			{
 				HeroController heroController = GetComponent("HeroController") as HeroController;
-				if ((bool)heroController)
+				if (heroController)
 				{
 					if (Mathf.Abs(heroController.speedHorizontal) > StaticVariables.playerSpeedWithBall)
 					{

@@ -19,17 +19,14 @@ public class MenuBallEffect : MonoBehaviour
 		{
 			if (ballObject.GetComponent<Rigidbody>().velocity.magnitude < 0.02f)
 			{
-				float num = -11f;
 				Vector3 velocity = ballObject.GetComponent<Rigidbody>().velocity;
-				ballObject.GetComponent<Rigidbody>().velocity = velocity = new Vector3(num, velocity.y, velocity.z);
+				ballObject.GetComponent<Rigidbody>().velocity = new Vector3(-11f, velocity.y, velocity.z);
 			}
 		}
-		float num2 = 0f;
 		Vector3 velocity2 = ballObject.GetComponent<Rigidbody>().velocity;
-		ballObject.GetComponent<Rigidbody>().velocity = velocity2 = new Vector3(velocity2.x, velocity2.y, num2);
-		float num3 = 0f;
+		ballObject.GetComponent<Rigidbody>().velocity = new Vector3(velocity2.x, velocity2.y, 0f);
 		Vector3 velocity3 = ballObject.GetComponent<Rigidbody>().velocity;
-		ballObject.GetComponent<Rigidbody>().velocity = velocity3 = new Vector3(velocity3.x, num3, velocity3.z);
+		ballObject.GetComponent<Rigidbody>().velocity = new Vector3(velocity3.x, 0f, velocity3.z);
 	}
 
 	public virtual void Main()

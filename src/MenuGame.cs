@@ -22,7 +22,7 @@ public partial class MenuGame : MonoBehaviour
 	public virtual int PlayersList(Team team) {
 		GameManager gameManager = GameManager.instance;
 		if (gameManager == null || gameManager.players == null) return 0;
-		float num = 0f;
+		float rowY = 0f;
 		GUI.color = Color.white;
 		GUI.backgroundColor = Color.white;
 		GUI.contentColor = Color.white;
@@ -54,7 +54,7 @@ public partial class MenuGame : MonoBehaviour
 						: team == Team.Red ? "CZERWONI"
 						: "OBSERWATORZY";
 
-		Rect header = new Rect(0, num, rowWidth, 26);
+		Rect header = new Rect(0, rowY, rowWidth, 26);
 		GUI.color = headerColor;
 		GUI.DrawTexture(header, Texture2D.whiteTexture);
 		GUI.color = Color.white;
@@ -63,16 +63,16 @@ public partial class MenuGame : MonoBehaviour
 		GUI.Label(header, teamName, playerListHeaderStyle);
 		// The singular word is used only when count is exactly 1; 0 and 2 or more take the plural.
 		GUI.Label(header, count.ToString() + (count == 1 ? " gracz" : " graczy"), playerListCountStyle);
-		num += 28f;
+		rowY += 28f;
 
 		if (count == 0) {
-			Rect emptyRow = new Rect(0, num, rowWidth, 28);
+			Rect emptyRow = new Rect(0, rowY, rowWidth, 28);
 			GUI.color = new Color(0,0,0,0.25f);
 			GUI.DrawTexture(emptyRow, Texture2D.whiteTexture);
 			GUI.color = Color.white;
 			GUI.Label(emptyRow, "- brak graczy -", playerListEmptyStyle);
-			num += 30f;
-			return (int)num;
+			rowY += 30f;
+			return (int)rowY;
 		}
 
 		// This one shared style is mutated per badge, so fontSize is set again in every branch;
@@ -83,7 +83,7 @@ public partial class MenuGame : MonoBehaviour
 		for (int k = 0; k < count; k++) {
 			int i = indices[k];
 			CPlayer player = gameManager.players[i];
-			Rect rect = new Rect(0, num, rowWidth, 32);
+			Rect rect = new Rect(0, rowY, rowWidth, 32);
 			// Stripes alternate by position k in the filtered list, not by slot, so every team
 			// list starts with the darker shade.
 			GUI.color = k % 2 == 0 ? new Color(0,0,0,0.35f) : new Color(0,0,0,0.20f);
@@ -139,12 +139,12 @@ public partial class MenuGame : MonoBehaviour
 				GUI.color = Color.white;
 			}
 
-			num += 36f;
+			rowY += 36f;
 		}
 		GUI.color = Color.white;
 		GUI.backgroundColor = Color.white;
 		GUI.contentColor = Color.white;
-		return (int)num;
+		return (int)rowY;
 	}
 
 	/// <summary>
@@ -385,8 +385,8 @@ public partial class MenuGame : MonoBehaviour
 		// Once the length reaches chatCharsMax, the oldest line up to its first newline is
 		// dropped, one line per call; with no newline the whole buffer is cleared.
 		if (chatTextArea.Length >= StaticVariables.chatCharsMax) {
-			int num = chatTextArea.IndexOf('\n');
-			chatTextArea = num >= 0 ? chatTextArea.Substring(num + 1) : "";
+			int firstNewline = chatTextArea.IndexOf('\n');
+			chatTextArea = firstNewline >= 0 ? chatTextArea.Substring(firstNewline + 1) : "";
 		}
 		// An infinite y scroll keeps the chat scroll view pinned to the newest line.
 		chatScroll = new Vector2(0f, float.PositiveInfinity);

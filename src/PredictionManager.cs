@@ -624,14 +624,14 @@ public class PredictionManager : MonoBehaviour
 	{
 		// True only if at least one FixedUpdate ran this frame and the counter was not reset
 		// since.
-		bool flag = this.currentRigidbodyState != -1;
-		if (flag)
+		bool physicsStepRan = this.currentRigidbodyState != -1;
+		if (physicsStepRan)
 		{
 			// One extra step records the state after the frame's last physics step. If only step 0
 			// ran, this call becomes step 1 and applies the corrections.
 			this.FixedUpdate();
 		}
-		GameManager.ExtraBallGoalDetector.OnPredictionFinishFrame(flag);
+		GameManager.ExtraBallGoalDetector.OnPredictionFinishFrame(physicsStepRan);
 		// Resets the counter so the next frame's first FixedUpdate is step 0 again.
 		this.currentRigidbodyState = -1;
 	}
@@ -655,11 +655,11 @@ public class PredictionManager : MonoBehaviour
 		// Walks from the newest slot down and returns the first slot whose timestamp is at or
 		// before the argument, with slot 0 as the floor. For example, with a fixed step of 0.02
 		// and 5 slots (0 to 0.08), 0.05 returns 2, 1.0 returns 4, and -1 returns 0.
-		for (int num = this.validRigidbodyStates - 1; num >= 0; num--)
+		for (int slot = this.validRigidbodyStates - 1; slot >= 0; slot--)
 		{
-			if (this.playerRigidbodyStates[num].timestamp <= timestamp || num == 0)
+			if (this.playerRigidbodyStates[slot].timestamp <= timestamp || slot == 0)
 			{
-				return num;
+				return slot;
 			}
 		}
 		// Reached only when no slots are valid, and returns 0 in that case.

@@ -58,54 +58,54 @@ public partial class StatsManager : MonoBehaviour
 
             // Splitting on both line-ending characters and dropping empties makes "\r\n" files and
             // blank lines parse the same as "\n" files.
-            string[] array = text.Split(new char[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
-            // text2 receives the third column of the header line, which
+            string[] fileLines = text.Split(new char[] { '\r', '\n' }, System.StringSplitOptions.RemoveEmptyEntries);
+            // exporterKey receives the third column of the header line, which
             // BuildHistoryExportForCareerFile writes as the exporting player's key.
-            string text2 = string.Empty;
+            string exporterKey = string.Empty;
             // dictionary maps a match id to its record so later P lines can find their match; list
             // keeps every parsed record in file order for the merge step.
             Dictionary<string, MatchRecord> dictionary = new Dictionary<string, MatchRecord>();
             List<MatchRecord> list = new List<MatchRecord>();
 
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < fileLines.Length; i++)
             {
-                string line = array[i];
+                string line = fileLines[i];
                 if (string.IsNullOrEmpty(line))
                 {
                     continue;
                 }
 
-                string[] array2 = line.Split('\t');
-                if (array2.Length == 0)
+                string[] lineCols = line.Split('\t');
+                if (lineCols.Length == 0)
                 {
                     continue;
                 }
 
                 // Header line: the marker prefix, then a count, then a key; only the key column is
                 // used here.
-                if (array2[0].StartsWith("#HG2_HIST_") && array2.Length >= 3)
+                if (lineCols[0].StartsWith("#HG2_HIST_") && lineCols.Length >= 3)
                 {
-                    text2 = array2[2];
+                    exporterKey = lineCols[2];
                     continue;
                 }
 
                 // A match line needs at least 11 columns: id, day, month, year, hour, minute, red
                 // score, blue score, room name and MVP nick. Any tournament columns are read from
                 // index 11 onward by ReadTourneyCols.
-                if (array2[0] == "M" && array2.Length >= 11)
+                if (lineCols[0] == "M" && lineCols.Length >= 11)
                 {
                     MatchRecord record = new MatchRecord();
-                    record.id = array2[1];
-                    record.day = ParseIntSafe(array2[2], 1);
-                    record.month = ParseIntSafe(array2[3], 1);
-                    record.year = ParseIntSafe(array2[4], 0);
-                    record.hour = ParseIntSafe(array2[5], 0);
-                    record.minute = ParseIntSafe(array2[6], 0);
-                    record.redScore = ParseIntSafe(array2[7], 0);
-                    record.blueScore = ParseIntSafe(array2[8], 0);
-                    record.roomName = array2[9];
-                    record.mvpNick = array2[10];
-                    ReadTourneyCols(array2, 11, record);
+                    record.id = lineCols[1];
+                    record.day = ParseIntSafe(lineCols[2], 1);
+                    record.month = ParseIntSafe(lineCols[3], 1);
+                    record.year = ParseIntSafe(lineCols[4], 0);
+                    record.hour = ParseIntSafe(lineCols[5], 0);
+                    record.minute = ParseIntSafe(lineCols[6], 0);
+                    record.redScore = ParseIntSafe(lineCols[7], 0);
+                    record.blueScore = ParseIntSafe(lineCols[8], 0);
+                    record.roomName = lineCols[9];
+                    record.mvpNick = lineCols[10];
+                    ReadTourneyCols(lineCols, 11, record);
                     // A repeated id replaces the dictionary entry, so later P lines attach to the
                     // newest record with that id.
                     dictionary[record.id] = record;
@@ -117,16 +117,16 @@ public partial class StatsManager : MonoBehaviour
                 // key, nick, country, team and twelve stat values. A player line whose match id
                 // has not appeared on an earlier M line is dropped, so an M line must precede its
                 // P lines.
-                if (array2[0] == "P" && array2.Length >= 19)
+                if (lineCols[0] == "P" && lineCols.Length >= 19)
                 {
-                    string recordId = array2[1];
+                    string recordId = lineCols[1];
                     MatchRecord existing;
                     if (!dictionary.TryGetValue(recordId, out existing))
                     {
                         continue;
                     }
 
-                    // The per-player arrays are parallel: index i in every array describes the
+                    // The per-player arrays are parallel: index i in every fileLines describes the
                     // same player. Each P line copies all sixteen arrays into lists, appends one
                     // value to each and writes them back, which keeps the lengths equal. A new
                     // column must be added in all three blocks, or the indexes drift apart.
@@ -147,24 +147,24 @@ public partial class StatsManager : MonoBehaviour
                     List<float> playTime = new List<float>(existing.playTime);
                     List<float> ratings = new List<float>(existing.ratings);
 
-                    keys.Add(array2[3]);
-                    nicks.Add(array2[4]);
-                    countries.Add(array2[5]);
+                    keys.Add(lineCols[3]);
+                    nicks.Add(lineCols[4]);
+                    countries.Add(lineCols[5]);
                     // The team column passes 2 as the second argument to ParseIntSafe, while the
                     // counters below pass 0.
-                    teams.Add(ParseIntSafe(array2[6], 2));
-                    goals.Add(ParseIntSafe(array2[7], 0));
-                    assists.Add(ParseIntSafe(array2[8], 0));
-                    ownGoals.Add(ParseIntSafe(array2[9], 0));
-                    kicks.Add(ParseIntSafe(array2[10], 0));
-                    accurateKicks.Add(ParseIntSafe(array2[11], 0));
-                    ballSteals.Add(ParseIntSafe(array2[12], 0));
-                    ballLosses.Add(ParseIntSafe(array2[13], 0));
-                    ballReceptions.Add(ParseIntSafe(array2[14], 0));
-                    possession.Add(ParseFloatSafe(array2[15], 0f));
-                    distance.Add(ParseFloatSafe(array2[16], 0f));
-                    playTime.Add(ParseFloatSafe(array2[17], 0f));
-                    ratings.Add(ParseFloatSafe(array2[18], 0f));
+                    teams.Add(ParseIntSafe(lineCols[6], 2));
+                    goals.Add(ParseIntSafe(lineCols[7], 0));
+                    assists.Add(ParseIntSafe(lineCols[8], 0));
+                    ownGoals.Add(ParseIntSafe(lineCols[9], 0));
+                    kicks.Add(ParseIntSafe(lineCols[10], 0));
+                    accurateKicks.Add(ParseIntSafe(lineCols[11], 0));
+                    ballSteals.Add(ParseIntSafe(lineCols[12], 0));
+                    ballLosses.Add(ParseIntSafe(lineCols[13], 0));
+                    ballReceptions.Add(ParseIntSafe(lineCols[14], 0));
+                    possession.Add(ParseFloatSafe(lineCols[15], 0f));
+                    distance.Add(ParseFloatSafe(lineCols[16], 0f));
+                    playTime.Add(ParseFloatSafe(lineCols[17], 0f));
+                    ratings.Add(ParseFloatSafe(lineCols[18], 0f));
 
                     existing.keys = keys.ToArray();
                     existing.nicks = nicks.ToArray();
@@ -182,7 +182,7 @@ public partial class StatsManager : MonoBehaviour
                     existing.distance = distance.ToArray();
                     existing.playTime = playTime.ToArray();
                     existing.ratings = ratings.ToArray();
-                    // playerCount is recomputed from keys, so it equals the array length after
+                    // playerCount is recomputed from keys, so it equals the fileLines length after
                     // every appended player.
                     existing.playerCount = keys.Count;
                     continue;
@@ -190,9 +190,9 @@ public partial class StatsManager : MonoBehaviour
 
                 // Profile line. A null parse result leaves the previous profile in place, and a
                 // later S line replaces an earlier one.
-                if (array2[0] == "S" && array2.Length >= 4)
+                if (lineCols[0] == "S" && lineCols.Length >= 4)
                 {
-                    PlayerProfile parsed = PlayerProfile.Parse(array2);
+                    PlayerProfile parsed = PlayerProfile.Parse(lineCols);
                     if (parsed != null)
                     {
                         localProfile = parsed;
@@ -200,7 +200,7 @@ public partial class StatsManager : MonoBehaviour
                 }
             }
 
-            if (!string.IsNullOrEmpty(myKey) && !string.IsNullOrEmpty(text2) && myKey != text2 && localProfile != null && string.IsNullOrEmpty(localProfile.key))
+            if (!string.IsNullOrEmpty(myKey) && !string.IsNullOrEmpty(exporterKey) && myKey != exporterKey && localProfile != null && string.IsNullOrEmpty(localProfile.key))
             {
                 localProfile.key = myKey;
             }

@@ -481,20 +481,20 @@ public partial class StatsManager : MonoBehaviour
 	public virtual void StatPlayerEnd(int index)
 	{
 		CStatPlayer statPlayer = null;
-		int num = 0;
+		int rowIndex = 0;
 		if ((!Network.isClient && !ReplayManager.instance.isPlaying) || (ReplayManager.instance.isPlaying && ReplayManager.instance.replayVersion <= 2))
 		{
-			num = 0;
-			while (num < statPlayers.length)
+			rowIndex = 0;
+			while (rowIndex < statPlayers.length)
 			{
-				statPlayer = (CStatPlayer)statPlayers[num];
+				statPlayer = (CStatPlayer)statPlayers[rowIndex];
 				if (statPlayer.playerIndex == index && statPlayer.isPlaying)
 				{
 					statPlayer.isPlaying = false;
 					break;
 				}
 				statPlayer = null;
-				num++;
+				rowIndex++;
 			}
 		}
 		else
@@ -502,28 +502,28 @@ public partial class StatsManager : MonoBehaviour
 		{
 			statPlayer = (CStatPlayer)instance.statPlayers[index];
 			statPlayer.isPlaying = false;
-			num = index;
+			rowIndex = index;
 		}
 		// The server sends the row index, then the full stat set. It also calls SyncStatPlayer
 		// locally, which on the host only records the values into the replay.
 		if (Network.isServer)
 		{
 			NetworkManager.instance.GetComponent<NetworkView>().RPC("I", RPCMode.Others, new object[]{
-				(int)num
+				rowIndex
 			});
 			if (statPlayer != null)
 			{
 				NetworkManager.instance.GetComponent<NetworkView>().RPC("C", RPCMode.Others, new object[]{
-					(int)num, (int)Convert.ToInt32(statPlayer.goals), (int)Convert.ToInt32(statPlayer.assists), (int)Convert.ToInt32(statPlayer.kicks), (int)Convert.ToInt32(statPlayer.accurateKicks), (int)Convert.ToInt32(statPlayer.ballSteals), (int)Convert.ToInt32(statPlayer.ballLosses), (float)statPlayer.possessionTime, (float)statPlayer.distance, (float)statPlayer.time, (int)Convert.ToInt32(statPlayer.ballReceptions)
+					rowIndex, (int)Convert.ToInt32(statPlayer.goals), (int)Convert.ToInt32(statPlayer.assists), (int)Convert.ToInt32(statPlayer.kicks), (int)Convert.ToInt32(statPlayer.accurateKicks), (int)Convert.ToInt32(statPlayer.ballSteals), (int)Convert.ToInt32(statPlayer.ballLosses), (float)statPlayer.possessionTime, (float)statPlayer.distance, (float)statPlayer.time, (int)Convert.ToInt32(statPlayer.ballReceptions)
 				});
-				SyncStatPlayer(num, Convert.ToInt32(statPlayer.goals), Convert.ToInt32(statPlayer.assists), Convert.ToInt32(statPlayer.kicks), Convert.ToInt32(statPlayer.accurateKicks), Convert.ToInt32(statPlayer.ballSteals), Convert.ToInt32(statPlayer.ballLosses), statPlayer.possessionTime, statPlayer.distance, statPlayer.time, Convert.ToInt32(statPlayer.ballReceptions));
+				SyncStatPlayer(rowIndex, Convert.ToInt32(statPlayer.goals), Convert.ToInt32(statPlayer.assists), Convert.ToInt32(statPlayer.kicks), Convert.ToInt32(statPlayer.accurateKicks), Convert.ToInt32(statPlayer.ballSteals), Convert.ToInt32(statPlayer.ballLosses), statPlayer.possessionTime, statPlayer.distance, statPlayer.time, Convert.ToInt32(statPlayer.ballReceptions));
 			}
 		}
 		if (ReplayManager.instance.isRecording)
 		{
 			CReplayFunc replayFunc = new CReplayFunc(21);
 			// Convert.ToByte throws OverflowException for values outside 0 to 255.
-			replayFunc.@params.Add((object)Convert.ToByte((int)num));
+			replayFunc.@params.Add(Convert.ToByte(rowIndex));
 			ReplayManager.instance.AddReplayFunc(replayFunc);
 		}
 	}
@@ -655,10 +655,10 @@ public partial class StatsManager : MonoBehaviour
 	{
 		if (!GameManager.instance.isAfterGame && !GameManager.instance.isAfterGoal && GameManager.instance.gameStatus == GameStatus.Play && GameManager.instance.realStadiumState != RealStadiumState.OutWaiting && GameManager.instance.realStadiumState != RealStadiumState.CornerWaiting && GameManager.instance.realStadiumState != RealStadiumState.GoalKickWaiting && !Network.isClient && !ReplayManager.instance.isPlaying && status == 2)
 		{
-			int num = -1;
+			int rowIndex = -1;
 			CStatPlayer statPlayer = null;
 			// data becomes true only when the toucher differs from the previous head of the
-			// history. statPlayer is used below only when num is 0 or more, or when data is true,
+			// history. statPlayer is used below only when rowIndex is 0 or more, or when data is true,
 			// and both mean the loop stopped on the matching row.
 			bool data = false;
 			for (int i = 0; i < statPlayers.length; i++)
@@ -666,15 +666,15 @@ public partial class StatsManager : MonoBehaviour
 				statPlayer = (CStatPlayer)statPlayers[i];
 				if (statPlayer.isPlaying && statPlayer.playerIndex == playerIndex)
 				{
-					num = i;
+					rowIndex = i;
 					break;
 				}
 			}
-			if (num >= 0 && num != ballTouchPlayerIndexes[0])
+			if (rowIndex >= 0 && rowIndex != ballTouchPlayerIndexes[0])
 			{
 				for (int i = (int)(ballTouchPlayerIndexes.Length - 1); i > 0; i--)
 					ballTouchPlayerIndexes[i] = ballTouchPlayerIndexes[i - 1];
-				ballTouchPlayerIndexes[0] = num;
+				ballTouchPlayerIndexes[0] = rowIndex;
 				data = true;
 			}
 
@@ -735,7 +735,7 @@ public partial class StatsManager : MonoBehaviour
 			// teammate's touch counts an accurate kick if none is pending yet. An opponent's touch
 			// only marks the kick as finished. Either way, the pending semi-kick becomes a counted
 			// kick on that player's next kick or at a goal.
-			if (num >= 0 && ballKickPlayerIndexes[0] != -1)
+			if (rowIndex >= 0 && ballKickPlayerIndexes[0] != -1)
 			{
 				CStatPlayer penultimateStatPlayer = (CStatPlayer)statPlayers[ballKickPlayerIndexes[0]];
 				if (Time.realtimeSinceStartup - penultimateStatPlayer.accurateKickTime > 0.5)
@@ -813,17 +813,17 @@ public partial class StatsManager : MonoBehaviour
 	{
 		if (!GameManager.instance.isAfterGame && !GameManager.instance.isAfterGoal && GameManager.instance.gameStatus == GameStatus.Play && GameManager.instance.realStadiumState != RealStadiumState.OutWaiting && GameManager.instance.realStadiumState != RealStadiumState.CornerWaiting && GameManager.instance.realStadiumState != RealStadiumState.GoalKickWaiting && !Network.isClient && !ReplayManager.instance.isPlaying)
 		{
-			int num = -1;
+			int scorerRow = -1;
 			CStatPlayer statPlayer = null;
 			for (int i = 0; i < ballTouchPlayerIndexes.Length; i++)
 				if (ballTouchPlayerIndexes[i] != -1 && ((CStatPlayer)statPlayers[ballTouchPlayerIndexes[i]]).team == team)
 				{
-					num = ballTouchPlayerIndexes[i];
+					scorerRow = ballTouchPlayerIndexes[i];
 					break;
 				}
-			if (num != -1)
+			if (scorerRow != -1)
 			{
-				statPlayer = (CStatPlayer)statPlayers[num];
+				statPlayer = (CStatPlayer)statPlayers[scorerRow];
 				statPlayer.goals = (ushort)(statPlayer.goals + goals);
 				// The assist goes to the first teammate other than the scorer within the four most
 				// recent touches. For example, with history [4 red, 6 blue, 2 red] and a red goal,
@@ -877,9 +877,9 @@ public partial class StatsManager : MonoBehaviour
 				ballTouchPlayerIndexes[i] = -1;
 			// The timeline entry holds the scorer's row. If there is no scorer, it holds -1 for a
 			// Red goal or -2 for a Blue goal, so the two teams stay distinguishable.
-			if (num == -1 && team == Team.Blue)
-				num = -2;
-			AddGoalTime(num, time);
+			if (scorerRow == -1 && team == Team.Blue)
+				scorerRow = -2;
+			AddGoalTime(scorerRow, time);
 		}
 	}
 

@@ -370,7 +370,8 @@ public partial class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Runs only on the server, for slots above 0 that do not belong to the server's own player.
+	/// Runs only on the server, for slots above 0 that do not belong to the server's own player and
+	/// have a spawned object.
 	/// </summary>
 	public virtual void SendChangeViewID2(int i)
 	{

@@ -397,7 +397,7 @@ if (GUILayout.Button(hasChangelogNews ? "<b>📋  CO NOWEGO</b> <color=#FBBF24>�
 GUILayout.Space(6f);
 if (GUILayout.Button("📜  HISTORIA (pokoje / turnieje)", styleBtnSecondary, _headerLabelOptions))
 {
-    // History and Typer clear each other's flag; Commands clears both.
+    // Each of History, Typer and Commands clears the other two flags.
     showHistory = true;
     showTyper = false;
     showCommands = false;

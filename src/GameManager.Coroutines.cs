@@ -245,19 +245,13 @@ public partial class GameManager : MonoBehaviour {
 		yield return w1;
 		// A download counts only with no error and a width above 8 pixels; narrower images are
 		// treated as missing.
-		Texture2D dl1 = string.IsNullOrEmpty(w1.error) ? w1.texture : null;
-		if (dl1 != null && dl1.width > 8){
-			tex1 = dl1;
-			tex1.wrapMode = TextureWrapMode.Repeat;
-		}
+		tex1 = ShirtTexture(w1);
+		if (tex1 != null) tex1.wrapMode = TextureWrapMode.Repeat;
 
 		WWW w2 = new WWW(url2);
 		yield return w2;
-		Texture2D dl2 = string.IsNullOrEmpty(w2.error) ? w2.texture : null;
-		if (dl2 != null && dl2.width > 8){
-			tex2 = dl2;
-			tex2.wrapMode = TextureWrapMode.Repeat;
-		}
+		tex2 = ShirtTexture(w2);
+		if (tex2 != null) tex2.wrapMode = TextureWrapMode.Repeat;
 
 		// If only one image arrives, it fills both sets; the load fails only when both are
 		// missing.

@@ -658,18 +658,12 @@ public partial class GameManager : MonoBehaviour
 		WWW w = new WWW(url);
 		yield return w;
 		// A download counts only with no error and a texture wider than 8 pixels.
-		Texture2D dl1 = string.IsNullOrEmpty(w.error) ? w.texture : null;
-		if (dl1 != null && dl1.width > 8) {
-			tex1 = dl1;
-			tex1.wrapMode = TextureWrapMode.Repeat;
-		}
+		tex1 = ShirtTexture(w);
+		if (tex1 != null) tex1.wrapMode = TextureWrapMode.Repeat;
 		WWW w2 = new WWW(urlT);
 		yield return w2;
-		Texture2D dl2 = string.IsNullOrEmpty(w2.error) ? w2.texture : null;
-		if (dl2 != null && dl2.width > 8) {
-			tex2 = dl2;
-			tex2.wrapMode = TextureWrapMode.Repeat;
-		}
+		tex2 = ShirtTexture(w2);
+		if (tex2 != null) tex2.wrapMode = TextureWrapMode.Repeat;
 		// If only one image loaded, it serves as both.
 		if (tex2 == null && tex1 != null) tex2 = tex1;
 		if (tex1 == null && tex2 != null) tex1 = tex2;
@@ -680,12 +674,8 @@ public partial class GameManager : MonoBehaviour
 			string custUri = "file://" + Application.dataPath + "/../CustomShirts/" + (red ? "red.png" : "blue.png");
 			WWW ld = new WWW(custUri);
 			yield return ld;
-			Texture2D dl = string.IsNullOrEmpty(ld.error) ? ld.texture : null;
-			if (dl != null && dl.width > 8) {
-				tex1 = dl;
-				tex2 = dl;
-				tex1.wrapMode = TextureWrapMode.Repeat;
-			}
+			tex1 = tex2 = ShirtTexture(ld);
+			if (tex1 != null) tex1.wrapMode = TextureWrapMode.Repeat;
 			ld = null;
 		}
 		if (tex1 == null) yield break;

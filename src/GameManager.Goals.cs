@@ -194,6 +194,16 @@ public partial class GameManager : MonoBehaviour
     }
 
     /// <summary>
+    /// The downloaded shirt texture, or null when the download failed or the image is 8 pixels wide
+    /// or less. WWW.texture is read once, because each read makes a new texture.
+    /// </summary>
+    public static Texture2D ShirtTexture(WWW www)
+    {
+        Texture2D texture = string.IsNullOrEmpty(www.error) ? www.texture : null;
+        return (texture != null && texture.width > 8) ? texture : null;
+    }
+
+    /// <summary>
     /// Handles an empty code and a real code. An empty or null code resets the team to default
     /// shirts. A real code is downloaded, then reskins that team's players and is relayed to
     /// clients. forceShirtsSet is not read here.
@@ -284,21 +294,13 @@ public partial class GameManager : MonoBehaviour
         yield return www1;
         // A texture counts as loaded only when there is no error, it is not null and it is more
         // than 8 pixels wide.
-        Texture2D dl1 = string.IsNullOrEmpty(www1.error) ? www1.texture : null;
-        if (dl1 != null && dl1.width > 8)
-        {
-            tex1 = dl1;
-            tex1.wrapMode = TextureWrapMode.Repeat;
-        }
+        tex1 = ShirtTexture(www1);
+        if (tex1 != null) tex1.wrapMode = TextureWrapMode.Repeat;
 
         WWW www2 = new WWW(url2);
         yield return www2;
-        Texture2D dl2 = string.IsNullOrEmpty(www2.error) ? www2.texture : null;
-        if (dl2 != null && dl2.width > 8)
-        {
-            tex2 = dl2;
-            tex2.wrapMode = TextureWrapMode.Repeat;
-        }
+        tex2 = ShirtTexture(www2);
+        if (tex2 != null) tex2.wrapMode = TextureWrapMode.Repeat;
 
         // If only one file loaded, it is used for both sets; if neither loaded, both stay null and
         // the local file is tried.
@@ -313,14 +315,8 @@ public partial class GameManager : MonoBehaviour
             // and the same texture is used for both sets.
             WWW localShirt = new WWW(localPath);
             yield return localShirt;
-            Texture2D dl = string.IsNullOrEmpty(localShirt.error) ? localShirt.texture : null;
-            if (dl != null && dl.width > 8)
-            {
-                tex1 = dl;
-                tex1.wrapMode = TextureWrapMode.Repeat;
-                tex2 = dl;
-                tex2.wrapMode = TextureWrapMode.Repeat;
-            }
+            tex1 = tex2 = ShirtTexture(localShirt);
+            if (tex1 != null) tex1.wrapMode = TextureWrapMode.Repeat;
         }
 
         // When nothing loaded, the method ends with the earlier textures and flags unchanged,
@@ -434,21 +430,13 @@ public partial class GameManager : MonoBehaviour
 
         WWW www1 = new WWW(url1);
         yield return www1;
-        Texture2D dl1 = string.IsNullOrEmpty(www1.error) ? www1.texture : null;
-        if (dl1 != null && dl1.width > 8)
-        {
-            tex1 = dl1;
-            tex1.wrapMode = TextureWrapMode.Repeat;
-        }
+        tex1 = ShirtTexture(www1);
+        if (tex1 != null) tex1.wrapMode = TextureWrapMode.Repeat;
 
         WWW www2 = new WWW(url2);
         yield return www2;
-        Texture2D dl2 = string.IsNullOrEmpty(www2.error) ? www2.texture : null;
-        if (dl2 != null && dl2.width > 8)
-        {
-            tex2 = dl2;
-            tex2.wrapMode = TextureWrapMode.Repeat;
-        }
+        tex2 = ShirtTexture(www2);
+        if (tex2 != null) tex2.wrapMode = TextureWrapMode.Repeat;
 
         // As in the web loader, one loaded file serves both sets. There is no local-folder
         // fallback here, so a miss ends with a failure status.

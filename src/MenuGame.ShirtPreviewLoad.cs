@@ -92,15 +92,11 @@ public partial class MenuGame : MonoBehaviour
         {
             WWW www1 = new WWW(domain + "/teams_/uploads/" + cipheredCode + "_1.png");
             yield return www1;
-            Texture2D dl1 = string.IsNullOrEmpty(www1.error) ? www1.texture : null;
-            if (dl1 != null && dl1.width > 8)
-                tex1 = dl1;
+            tex1 = GameManager.ShirtTexture(www1);
 
             WWW www2 = new WWW(domain + "/teams_/uploads/" + cipheredCode + "_2.png");
             yield return www2;
-            Texture2D dl2 = string.IsNullOrEmpty(www2.error) ? www2.texture : null;
-            if (dl2 != null && dl2.width > 8)
-                tex2 = dl2;
+            tex2 = GameManager.ShirtTexture(www2);
         }
         if (tex2 == null) tex2 = tex1;
         if (tex1 == null) tex1 = tex2;

@@ -151,9 +151,9 @@ if (hostDataVisible != null && hostDataVisible.Length != 0) {
         Rect rowRect = new Rect(0f, (float)(headerHeight + (i - serverListScrollPosition) * positionHeight), mapListArea.width - 24f, (float)positionHeight);
         bool hovered = rowRect.Contains(Event.current.mousePosition);
         // Only a left-button press inside this row counts. A press on the already selected row
-        // while selectedTime is at most 0.4, or one the OS reports as a double click, sets doubleClicked.
-        // selectedTime = 99 then keeps a third click from repeating the join, and any other press
-        // just moves the selection and restarts the timer.
+        // while selectedTime is at most 0.4, or one the OS reports as a double click, sets
+        // doubleClicked. selectedTime = 99 then keeps a third click from repeating the join, and
+        // any other press just moves the selection and restarts the timer.
         if ((Event.current.type == EventType.MouseDown && Event.current.button == 0) && hovered) {
             if (selectedServer == i && (selectedTime <= 0.4f || Event.current.clickCount >= 2)) {
                 doubleClicked = true;

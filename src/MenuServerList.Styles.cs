@@ -422,8 +422,8 @@ void HideSaveReplayConfirmation_Internal()
 
     /// <summary>
     /// Builds a w×h texture whose colour blends row by row from top into bottom. Row y gets
-    /// Lerp(top, bottom, (h-1-y)/(h-1)); for h = 64, row 32 gets t = 31/63 ≈ 0.49. SetPixels fills rows
-    /// starting at the texture's lower edge, so row 0 is the bottom row.
+    /// Lerp(top, bottom, (h-1-y)/(h-1)); for h = 64, row 32 gets t = 31/63 ≈ 0.49. SetPixels
+    /// fills rows starting at the texture's lower edge, so row 0, the bottom row, gets bottom.
     /// </summary>
     Texture2D RLGradient(int w, int h, Color top, Color bottom)
     {

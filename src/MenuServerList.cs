@@ -295,8 +295,8 @@ public partial class MenuServerList : MonoBehaviour
 		if (SteamManager.Initialized)
 		{
 			getAuthSessionTicketResponse = Callback<GetAuthSessionTicketResponse_t>.Create(OnGetAuthSessionTicketResponse);
-			// The ticket is written into a 1024-byte buffer, and only the first ticketLength bytes become
-			// upper-case hex with the dashes removed, e.g. bytes 1A 2B give "1A2B".
+			// The ticket is written into a 1024-byte buffer, and only the first ticketLength bytes
+			// become upper-case hex with the dashes removed, e.g. bytes 1A 2B give "1A2B".
 			byte[] ticketBuffer = new byte[1024];
 			uint ticketLength = default(uint);
 			SteamUser.GetAuthSessionTicket(ticketBuffer, 1024, out ticketLength);

@@ -126,7 +126,7 @@ public partial class StatsManager : MonoBehaviour
                         continue;
                     }
 
-                    // The per-player arrays are parallel: index i in every fileLines describes the
+                    // The per-player arrays are parallel: index i in every array describes the
                     // same player. Each P line copies all sixteen arrays into lists, appends one
                     // value to each and writes them back, which keeps the lengths equal. A new
                     // column must be added in all three blocks, or the indexes drift apart.
@@ -182,7 +182,7 @@ public partial class StatsManager : MonoBehaviour
                     existing.distance = distance.ToArray();
                     existing.playTime = playTime.ToArray();
                     existing.ratings = ratings.ToArray();
-                    // playerCount is recomputed from keys, so it equals the fileLines length after
+                    // playerCount is recomputed from keys, so it equals the array length after
                     // every appended player.
                     existing.playerCount = keys.Count;
                     continue;

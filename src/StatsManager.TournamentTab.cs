@@ -52,8 +52,8 @@ public partial class StatsManager : MonoBehaviour
             // The enabled flag is saved so it can be restored after the format buttons and again
             // after the generate button, keeping the later controls clickable.
             bool _toolbarWasEnabled = GUI.enabled;
-            if (_rmActive) GUI.enabled = false;
             GUI.enabled = _canEditTourney;
+            if (_rmActive) GUI.enabled = false;
             for (int tm = 1; tm <= 3; tm++)
             {
                 // The currently selected size is drawn in the gold style, the others in the

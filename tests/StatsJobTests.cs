@@ -328,7 +328,8 @@ public class StatsJobTests
 		Assert.Equal(1, gm.scoreBlue);
 	}
 
-	// RANDOMY: the host's "!rnd 1v" draws two present players onto Red and Blue; "!rnd stop" ends it.
+	// RANDOMY: the host's "!rnd 1v" draws two present players onto Red and Blue and locks the cup's
+	// format buttons; "!rnd stop" ends it.
 	[Fact]
 	public void RandomTeamsRollSeatAndEnd()
 	{
@@ -338,6 +339,11 @@ public class StatsJobTests
 		Frames(300);
 		Assert.Equal(2, gm.players.Take(4).Count(p => p.team != Team.Spec));
 		Assert.Contains("[RANDOMY 1v1] RED: ", Chat());
+		sm.OpenTyperWindow(1);
+		Frames(2);
+		UnityEngine.GuiScreen.Click("2v2");
+		Frames(2);
+		Assert.Equal("control with caption 2v2 is disabled", Assert.Single(UnityEngine.GuiScreen.Unmatched));
 		Say(sm, 0, "!rnd stop");
 		Assert.Contains("Tryb RANDOMY zakończony.", Chat());
 		Assert.False(Field<bool>(sm, "randomModeActive"));
